@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class StateHitWall : PlayerState 
+{
+    bool hasHitWall;
+
+    public override void Awake()
+    {
+        base.Awake();
+        hasHitWall = false;
+    }
+
+    void Update()
+    {
+        if(player.MovieClip.isSequenceComplete("slide"))
+        {
+            player.OnSlideComplete();
+        }
+
+        inputController.Reset();
+    }
+
+    public override void Enter(FSMData data = null)
+    {
+        base.Enter(data);
+        player.MovieClip.setSequence("hitWall", false, true);
+
+        player.FollowMusic = false;
+        // Freeze waits for the next physics step and runs once per entry.
+        hasHitWall = true;
+    }
+
+    void FixedUpdate()
+    {
+        if (hasHitWall)
+        {
+            hasHitWall = false;
+            player.Freeze();
+        }
+    }
+
+}
