@@ -1,0 +1,64 @@
+// Stand-in for Signalphire's AndroidBuddy permissions plugin: there is no Android device, so a permission is never granted and a request answers denied.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AndroidPermissionRequestResult
+{
+	public Signalphire.AndroidBuddyPermissions.StatusResponse Status;
+	public bool NeverAskAgain;
+}
+
+namespace Signalphire
+{
+	public static class AndroidBuddyPermissions
+	{
+		public enum StatusResponse
+		{
+			PERMISSION_GRANTED,
+			PERMISSION_DENIED,
+			PERMISSION_RESPONSE_CAN_REQUEST,
+			PERMISSION_RESPONSE_PROVIDE_RATIONALE
+		}
+	}
+
+	public class AndroidBuddy
+	{
+		static AndroidBuddy instance;
+
+		public static event Action<List<AndroidPermissionRequestResult>> OnAndroidPermissionCallback;
+
+		public static AndroidBuddy Instance
+		{
+			get
+			{
+				if(instance == null)
+					instance = new AndroidBuddy();
+				return instance;
+			}
+		}
+
+		public void ControlledInitialize()
+		{
+		}
+
+		public AndroidBuddyPermissions.StatusResponse GetAndroidPermissionStatus(string permission)
+		{
+			return AndroidBuddyPermissions.StatusResponse.PERMISSION_RESPONSE_CAN_REQUEST;
+		}
+
+		public void RequestAndroidPermissions(string[] permissions)
+		{
+			List<AndroidPermissionRequestResult> results = new List<AndroidPermissionRequestResult>();
+			foreach(string permission in permissions)
+				results.Add(new AndroidPermissionRequestResult { Status = AndroidBuddyPermissions.StatusResponse.PERMISSION_DENIED });
+			if(OnAndroidPermissionCallback != null)
+				OnAndroidPermissionCallback(results);
+		}
+
+		public void GotoAppSettings()
+		{
+			Debug.Log("AndroidBuddy: GotoAppSettings (no Android device)");
+		}
+	}
+}
