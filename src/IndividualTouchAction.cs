@@ -9,6 +9,7 @@ public class IndividualTouchAction {
 
     public enum Phase {
 
+	    Down = Start, None = -1,	// Down is another name for Start; None is never set
 	    Start, 	// this is the first frame a finger is touching the screen
 	    Hold,	// the finger is touching the screen
 	    Up	    // the finger is off the screen (just WAS touching the screen)

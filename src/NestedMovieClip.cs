@@ -23,6 +23,11 @@ public class NestedMovieClip : IMovieClipInternal {
     /// </summary>
     private Dictionary<string, List<GAFMovieClip>> cachedSymbols;
 
+    public NestedMovieClip(GAFMovieClip gafMC) {
+        this.gafMC = gafMC;
+        objectsManager = gafMC.GetComponent<GAFObjectsManager>();
+    }
+
     public string GetCurrentSequence() {
         return gafMC.currentSequence != null ? gafMC.currentSequence.name : null;
     }

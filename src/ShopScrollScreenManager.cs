@@ -1246,9 +1246,9 @@ public class ShopScrollScreenManager : UIScreenManager {
         // Reportando achievements
         if(assetIdCompra == "earth") {
             if(strNumeroCompra == "4") { // Camiseta
-                AchievementsManager.ReportAchievementProgress(AchievementsManager.ID_BUY_STEVENTSHIRT);
+                AchievementsManager.ReportAchievementProgress(AchievementsManager.ID_BUY_STEVENTSHIRT, 100);
             } else if(strNumeroCompra == "15") { // Lentes
-                AchievementsManager.ReportAchievementProgress(AchievementsManager.ID_BUY_GARNETGLASSES);
+                AchievementsManager.ReportAchievementProgress(AchievementsManager.ID_BUY_GARNETGLASSES, 100);
             }
         }
     }

@@ -154,9 +154,14 @@ namespace UnityEngine
 		public static int sleepTimeout = -1;
 	}
 
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
 	public static class Application
 	{
 		public static bool isEditor { get { return false; } }
+
+		/// <summary>This stand-in has no network.</summary>
+		public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
 		public static bool isPlaying { get { return true; } }
 
 		public static string persistentDataPath

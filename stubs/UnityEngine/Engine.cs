@@ -495,7 +495,7 @@ namespace UnityEngine
 					copy[e.Key] = CopyValue(e.Value, map, all);
 				return copy;
 			}
-			if(!t.IsDefined(typeof(SerializableAttribute), false) && !StandIn(t))
+			if(!t.IsDefined(typeof(SerializableAttribute), false))
 				return value;
 			if(t.GetConstructor(Type.EmptyTypes) == null && !t.IsValueType)
 				return value;

@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks a field that tunes a tutorial.
+/// </summary>
+[AttributeUsage(AttributeTargets.Field)]
+public class TutorialAttribute : Attribute {
+}
