@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,7 +14,6 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
-		PlayerPrefs.FilePath = prefsFile;
 		Screen.width = 1280;
 		Screen.height = 720;
 		Restart();
@@ -29,6 +29,47 @@ public abstract class GameTest : IDisposable
 			foreach(FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 				if(f.FieldType == t)
 					f.SetValue(null, null);
+		UIScreenManager.prevScene = string.Empty;
+		TransicionScript.showingTransition = false;
+	}
+
+	/// <summary>Loads the scene as the build would and lets its objects start.</summary>
+	protected static void Load(string scene)
+	{
+		SceneManager.LoadScene(scene);
+		HostPlayer.Frames(2);
+	}
+
+	/// <summary>Runs frames until done() holds; fails after the given seconds of game time.</summary>
+	protected static void RunUntil(Func<bool> done, float seconds = 10f)
+	{
+		for(int frames = (int)(seconds / Time.frameStep); !done(); frames--)
+		{
+			Assert.True(frames > 0, "timed out");
+			Engine.Step();
+		}
+	}
+
+	protected static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
+
+	/// <summary>Runs the program with the typed commands and returns what it printed.</summary>
+	protected static string Run(params string[] commands)
+	{
+		string script = Path.GetTempFileName();
+		File.WriteAllLines(script, commands);
+		StringWriter output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Program.Main(new[] { script });
+		}
+		finally
+		{
+			Console.SetOut(console);
+			File.Delete(script);
+		}
+		return output.ToString();
 	}
 
 	public void Dispose()

@@ -1,28 +1,7 @@
-using System;
-using System.IO;
 using Xunit;
 
 public class HostTests : GameTest
 {
-	protected static string Run(params string[] commands)
-	{
-		string script = Path.GetTempFileName();
-		File.WriteAllLines(script, commands);
-		StringWriter output = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(output);
-		try
-		{
-			Program.Main(new[] { script });
-		}
-		finally
-		{
-			Console.SetOut(console);
-			File.Delete(script);
-		}
-		return output.ToString();
-	}
-
 	[Fact]
 	public void StartsOnSplashAndEndsOnQuit()
 	{
