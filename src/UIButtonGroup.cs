@@ -93,13 +93,10 @@ public class UIButtonGroup : MonoBehaviour {
 
 
 
-	/// <summary>
-	/// Start does not set buttonIniciado, so a later startButtonGroup call will initialize the
-	/// buttons a second time.
-	/// </summary>
 	private void Start() {
 		if (!buttonIniciado) {
 			initializeButtons();
+			buttonIniciado = true;
 			if(!scrollable){
 				InitializePages();
 				setListenersBotonesNavegacion();
@@ -228,9 +225,8 @@ public class UIButtonGroup : MonoBehaviour {
 	#region Pages
 	void InitializePages () {
 		if(!scrollable){
-			// Integer division runs before FloorToInt, so leftover buttons make no extra page: 10
-			// buttons at 4 per page give 2 pages. A buttonsPerPage of 0 throws here.
-			pages = Mathf.FloorToInt(groupItemButtons.Count / buttonsPerPage);
+			// Leftover buttons make a last, partly filled page. A buttonsPerPage of 0 throws here.
+			pages = Mathf.CeilToInt((float)groupItemButtons.Count / buttonsPerPage);
 		}
 	}
 	#endregion
@@ -479,7 +475,7 @@ public class UIButtonGroup : MonoBehaviour {
 			fin = buttonsPerPage * current;
 		}
 		
-		for (int i = ini; i < fin; i++) {
+		for (int i = ini; i < fin && i < groupItemButtons.Count; i++) {
 			groupItemButtons[i].gameObject.SetActive(true);
 		}
 	}

@@ -60,8 +60,8 @@ public class UserManualTextfield : MonoBehaviour {
 				}
 
 				if (go.GetComponent<MeshRenderer> ()) {
-					// The original shape's renderer stays on only when keepDisabledFlash is true.
-					go.GetComponent<MeshRenderer> ().enabled = keepDisabledFlash;
+					// The original shape's renderer is hidden, and kept hidden, when keepDisabledFlash is true.
+					go.GetComponent<MeshRenderer> ().enabled = !keepDisabledFlash;
 					go.gameObject.AddComponent<FlashTextfield>().keepDisabled = keepDisabledFlash;
 				}
 								

@@ -62,13 +62,14 @@ namespace UnityEngine.SceneManagement
 			foreach(KeyValuePair<string, AsyncOperation> l in loading.ToArray())
 			{
 				AsyncOperation op = l.Value;
-				op.progress = Mathf.Min(0.9f, op.progress + 0.3f);
 				if(op.progress >= 0.9f && op.allowSceneActivation && pending == null)
 				{
 					loading.Remove(l);
 					pending = l.Key;
 					pendingOperation = op;
 				}
+				else
+					op.progress = Mathf.Min(0.9f, op.progress + 0.3f);
 			}
 		}
 
