@@ -72,6 +72,7 @@ public static partial class Scenes
 		screen.AddComponent<SplashAudioManager>();
 		UIScreenManager manager = screen.AddComponent<UIScreenManager>();
 		Add("play", screen.transform).AddComponent<Button>().onClick.AddListener(() => manager.LoadLevelAsync("SelectSlot"));
+		SplashOthers(screen);
 	}
 
 	/// <summary>The loader prefabs: its sounds, a clip that enters then idles, the percentage text and a background.</summary>

@@ -551,5 +551,27 @@ namespace UnityEngine
 			this.stateName = stateName;
 			this.normalizedTime = normalizedTimeOffset;
 		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo(stateName, normalizedTime);
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		readonly string stateName;
+		public readonly float normalizedTime;
+
+		internal AnimatorStateInfo(string stateName, float normalizedTime)
+		{
+			this.stateName = stateName;
+			this.normalizedTime = normalizedTime;
+		}
+
+		public bool IsName(string name)
+		{
+			return name == stateName;
+		}
 	}
 }
