@@ -118,6 +118,10 @@ public class GameplayScreenManager : UIScreenManager
             case ResultPopupManager.ResultPopupEventType.Continue:
                 LevelWonContinue();
                 break;
+
+            case ResultPopupManager.ResultPopupEventType.Revive:
+                LevelController.Instance.ReviveAfterAd();
+                break;
         }
     }
 

@@ -335,10 +335,9 @@ public class LevelWonPopupManager : ResultPopupManager
             timeToWaitAfterLastStarAnimation = 1.8f;
         }
 
-        // The blocker is released only after at least one star has played. It waits 0.5, 1.1 or
-        // 1.8 seconds, depending on the last star reached, so the final star animation can finish
-        // first. With zero stars this coroutine never releases it.
-        if(lastStars >= 1 && fullScreenBlocker != null)
+        // The blocker is released 0.5, 1.1 or 1.8 seconds after the last star reached (0.5 with
+        // none), so the final star animation can finish first.
+        if(fullScreenBlocker != null)
         {
             yield return new WaitForSeconds(timeToWaitAfterLastStarAnimation);
             fullScreenBlocker.gameObject.SetActive(false);
@@ -490,15 +489,14 @@ public class LevelWonPopupManager : ResultPopupManager
         Debug.Log("adRewardCoinsEarnedText.TextComponent.text: " + adRewardCoinsEarnedText.TextComponent.text);
         Debug.Log("coinsEarnedIngame: " + coinsEarnedIngame);
 
-        // The popup text shows twice the in-game coins, so 15 coins display as 30.
+        // The reward is twice the in-game coins, shown and saved: 15 coins add 30.
         int coinsReward = coinsEarnedIngame * 2;
         adRewardCoinsEarnedText.TextComponent.text = coinsReward.ToString();
 
         // The starting balance comes from config "moneyStart" when the slot has no "money" yet.
         // float.Parse throws if that entry is not numeric.
         float coinsMoney = Persistence.Instance.GetFloatInSlot("money", -1, float.Parse(Config.Instance.GetItem("moneyStart", -1).ToString()));
-        // The saved balance grows by coinsEarnedIngame, while the popup text shows coinsReward.
-        coinsMoney = coinsMoney + coinsEarnedIngame;
+        coinsMoney = coinsMoney + coinsReward;
         Persistence.Instance.SetFloatInSlot("money", coinsMoney, -1);
 
         AchievementsManager.ReportAchievementProgress(AchievementsManager.ID_ADS_LEVELWON, 100);
