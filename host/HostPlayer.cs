@@ -79,6 +79,10 @@ public static class HostPlayer
 			case "frames":
 				Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
 				break;
+			case "load":
+				SceneManager.LoadScene(words[1]);
+				Frames(1);
+				break;
 			case "scene":
 				Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
 				break;

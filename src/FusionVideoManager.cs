@@ -494,8 +494,7 @@ public class FusionVideoManager : MonoBehaviour
 	#region evaluateInput
 	void evaluateInput()
 	{
-		// With no touches left the list is cleared. Entries are indexed by touch index i, so the
-		// list has to match Input.touches.
+		// With no touches left the list is cleared. Entries are indexed by touch index i.
 		if(Input.touchCount == 0 && touchesList.Count > 0)
 		{
 			touchesList = new List<TouchClass>();
@@ -503,12 +502,15 @@ public class FusionVideoManager : MonoBehaviour
 		for(int i=0 ; i<Input.touchCount ; i++)
 		{
 			Touch touch = Input.GetTouch(i);
+			// A finger already down when the game started gets an entry too.
+			if(touchesList.Count <= i)
+				touchesList.Add(new TouchClass());
 			switch(touch.phase)
 			{
 				case TouchPhase.Began:
 				{
 					TouchClass t = new TouchClass();
-					touchesList.Add(t);
+					touchesList[i] = t;
 					touchesList[i].nroTouch = i;
 					touchesList[i].touchActive = true;
 					touchesList[i].couldBeSwipe = true;
@@ -976,10 +978,9 @@ public class FusionVideoManager : MonoBehaviour
 	
 			// The clip is driven by the audio, not the other way round. Any drift makes the clip
 			// jump to the audio frame, and the action marks follow from frameActual.
-			if(frameActual != audioPositionInFrames)
+			// In the first 300 ms the audio position is negative; the clip then plays on by itself.
+			if(audioPositionInFrames >= 0 && frameActual != audioPositionInFrames)
 			{
-				// In the first 300 ms the audio position is negative, so this cast to uint wraps
-				// around to a very large frame number.
 				uint index = (uint)audioPositionInFrames;
 				fusionVideo.gotoAndPlay(index);
 				if(caminosAcciones != null)
@@ -1001,8 +1002,8 @@ public class FusionVideoManager : MonoBehaviour
 					if(!cameraRectList[contCameraFrame].valorCameraRect)
 					{
 						// Positions the video so the target rect's top-left corner lands at the
-						// origin. Note that the y offset uses sizeCameraRect.x.
-						targetPos = new Vector3(-cameraRectList[contCameraFrame+1].posCameraRect.x - ((anchoScreen/2)*cameraRectList[contCameraFrame+1].sizeCameraRect.x) , -cameraRectList[contCameraFrame+1].posCameraRect.y + ((alturaScreen/2)*cameraRectList[contCameraFrame+1].sizeCameraRect.x) , 0);
+						// origin.
+						targetPos = new Vector3(-cameraRectList[contCameraFrame+1].posCameraRect.x - ((anchoScreen/2)*cameraRectList[contCameraFrame+1].sizeCameraRect.x) , -cameraRectList[contCameraFrame+1].posCameraRect.y + ((alturaScreen/2)*cameraRectList[contCameraFrame+1].sizeCameraRect.y) , 0);
 						targetSize = new Vector2(cameraRectList[contCameraFrame+1].sizeCameraRect.x*anchoScreen, cameraRectList[contCameraFrame+1].sizeCameraRect.y*alturaScreen);
 						startReferenceResolution = canvas.GetComponent<CanvasScaler>().referenceResolution;
 						startPos = fusionVideo.transform.localPosition;

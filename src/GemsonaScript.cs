@@ -44,11 +44,10 @@ public class GemsonaScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Index comes from the shared manager, so it must be below DanceSequences.Count or the list
-	/// lookup throws.
+	/// Index comes from the shared manager, drawn from one dancer's list; it wraps into this one's.
 	/// </summary>
 	public void startDancing(){
-		gemsona.setSequence (danceSequences [fusionGameManager.NroMove], true);
+		gemsona.setSequence (danceSequences [fusionGameManager.NroMove % danceSequences.Count], true);
 		gemsona.gotoAndPlay (1);
 		startCheck = true;
 	}
@@ -67,7 +66,7 @@ public class GemsonaScript : MonoBehaviour {
 	void Update(){
 		if (startCheck) {
 			if(gemsonaMC.isCurrentSequenceComplete){
-				gemsona.setSequence (danceSequences [fusionGameManager.NextMove], true);
+				gemsona.setSequence (danceSequences [fusionGameManager.NextMove % danceSequences.Count], true);
 				gemsona.gotoAndPlay (1);
 
 				if(nroGemsona == 2)

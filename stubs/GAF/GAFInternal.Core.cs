@@ -83,7 +83,18 @@ namespace GAFInternal.Core
 			playing = true;
 		}
 
+		/// <summary>Stops and goes back to the first frame of the current sequence; pause keeps the frame.</summary>
 		public void stop()
+		{
+			pause();
+			if(sequence != null)
+			{
+				frame = sequence.startFrame;
+				reload();
+			}
+		}
+
+		public void pause()
 		{
 			controlled = true;
 			playing = false;
@@ -150,7 +161,7 @@ namespace GAFInternal.Core
 					else if(settings.wrapMode == GAFWrapMode.Loop)
 						frame = sequence.startFrame;
 					else
-						stop();
+						pause();
 				}
 			}
 			reload();

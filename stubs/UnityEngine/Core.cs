@@ -69,6 +69,8 @@ namespace UnityEngine
 		static readonly List<Touch> touchList = new List<Touch>();
 		static bool mouseHeld, mouseDown;
 		public static Vector3 mousePosition;
+		/// <summary>As on a device: a new touch also presses the mouse button.</summary>
+		public static bool simulateMouseWithTouches = true;
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
@@ -105,9 +107,9 @@ namespace UnityEngine
 			else
 			{
 				touchList.Add(t);
-				mouseDown = true;
+				mouseDown = simulateMouseWithTouches;
 			}
-			mouseHeld = true;
+			mouseHeld = simulateMouseWithTouches;
 			mousePosition = new Vector3(x, y, 0f);
 		}
 
@@ -143,6 +145,7 @@ namespace UnityEngine
 			down.Clear();
 			touchList.Clear();
 			mouseHeld = mouseDown = false;
+			simulateMouseWithTouches = true;
 		}
 	}
 
