@@ -525,7 +525,7 @@ public class ShopScrollScreenManager : UIScreenManager {
         if (tabButtonGroup.isTabController)
         {
             soundManager.playSound(soundManager.tabs);
-            currentTab = int.Parse(uiBtn.Id) - 1;
+            currentTab = int.Parse(uiBtn.Id);
             tabEnter(int.Parse(uiBtn.Id));
             setExtraButtonsMask(int.Parse(uiBtn.Id) - 1, 0);
             updateGemsonaView("customization");
@@ -1046,7 +1046,7 @@ public class ShopScrollScreenManager : UIScreenManager {
     {
         UIMovieClip uiMC = postAdsPopup.GetComponentInChildren<UIMovieClip>();
         panelSobreGemsona.SetActive(false);
-        popupCollider.enabled = false;
+        popupAdsCollider.enabled = false;
         uiMC.callExit();
 
         if (tutorMC != null)
@@ -1200,7 +1200,7 @@ public class ShopScrollScreenManager : UIScreenManager {
 
             shopPopUpMC.callExit();
             showAds_btn.SetActive(hasInternet);
-            panelSobreGemsona.SetActive(false);
+            panelPopUp.SetActive(false);
 
             onBackButtonPressed = GoToMap;
         }
@@ -2590,8 +2590,7 @@ public class ShopScrollScreenManager : UIScreenManager {
     }
 
     /// <summary>
-    /// The level key uses the button's 1-based position. A level equal to powerup_max_level shows
-    /// the button as owned.
+    /// A stock equal to powerup_max_amount shows the button as owned.
     /// </summary>
     private void setPowerUpLevel(UIButtonGroup uiBtnGroup, UIButton uiBtn, int nroBoton) {
         nroBoton++;
@@ -2605,8 +2604,8 @@ public class ShopScrollScreenManager : UIScreenManager {
 
                 if (uiBtnGroup.buttonGroupName.Contains("powerup")) {
                     string bgName = getStringFromBgName(uiBtnGroup.buttonGroupName);
-                    int nroValue = Persistence.Instance.GetIntInSlot("levelowned_" + bgName + "_" + nroBoton.ToString(), -1, 0);
-                    float tamDivPowerupLevel = int.Parse(Config.Instance.GetItem("powerup_max_level", -1).ToString());
+                    int nroValue = Persistence.Instance.GetIntInSlot("levelowned_" + bgName + "_" + uiBtn.Id, -1, 0);
+                    float tamDivPowerupLevel = int.Parse(Config.Instance.GetItem("powerup_max_amount", -1).ToString());
 
                     if (nroValue == 0) {
                         gaf.settings.playAutomatically = false;
@@ -3102,7 +3101,7 @@ public class ShopScrollScreenManager : UIScreenManager {
 
         UIMovieClip uiMC = postAdsPopup.GetComponentInChildren<UIMovieClip>();
         showAds_btn.gameObject.SetActive(false);
-        popupCollider.enabled = true;
+        popupAdsCollider.enabled = true;
         uiMC.callEnter();
         panelSobreGemsona.SetActive(true);
 

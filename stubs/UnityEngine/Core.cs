@@ -160,8 +160,8 @@ namespace UnityEngine
 	{
 		public static bool isEditor { get { return false; } }
 
-		/// <summary>This stand-in has no network.</summary>
-		public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+		/// <summary>This stand-in has no network; a test may set it.</summary>
+		public static NetworkReachability internetReachability = NetworkReachability.NotReachable;
 		public static bool isPlaying { get { return true; } }
 
 		public static string persistentDataPath

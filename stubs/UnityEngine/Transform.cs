@@ -195,13 +195,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>This object and its descendants, depth first; inactive ones left out unless asked.</summary>
-		internal IEnumerable<GameObject> Descendants(bool includeInactive)
+		/// <summary>As Unity: the object searched from is included even when inactive; below it, inactive objects are skipped.</summary>
+		internal IEnumerable<GameObject> Descendants(bool includeInactive, bool from = true)
 		{
-			if(!includeInactive && !gameObject.activeInHierarchy)
+			if(!includeInactive && !from && !gameObject.activeSelf)
 				yield break;
 			yield return gameObject;
 			foreach(Transform child in children.ToArray())
-				foreach(GameObject go in child.Descendants(includeInactive))
+				foreach(GameObject go in child.Descendants(includeInactive, false))
 					yield return go;
 		}
 	}
