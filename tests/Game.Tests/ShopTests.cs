@@ -1,12 +1,16 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 public class ShopTests : GameTest
 {
+	static Persistence Save { get { return Persistence.Instance; } }
+
 	static ShopScrollScreenManager OpenShop()
 	{
+		Save.SetStringInSlot("customization_color", "1");
 		Load("Shop_SD");
 		ShopScrollScreenManager shop = Object.FindObjectOfType<ShopScrollScreenManager>();
 		RunUntil(() => shop.isScreenReady);
@@ -14,9 +18,98 @@ public class ShopTests : GameTest
 		return shop;
 	}
 
-	[Fact]
-	public void ShowsTheItemsOfEachTab()
+	static void Click(string name)
 	{
+		Assert.True(HostPlayer.Click(name), name);
+		HostPlayer.Frames(1);
+	}
+
+	/// <summary>The visible buttons of a tab as "id price state".</summary>
+	static string[] Items(string tab)
+	{
+		return GameObject.Find(tab).GetComponent<UIButtonGroup>().GroupItemButtons.Where(b => b.gameObject.activeInHierarchy)
+			.Select(b => b.Id + " " + b.GetComponentsInChildren<Text>().First(t => t.name == "precio_txt").text + " " + b.returnSequence()).ToArray();
+	}
+
+	static string Text(string name)
+	{
+		return GameObject.Find(name).GetComponent<Text>().text;
+	}
+
+	static void OwnAdPrizes()
+	{
+		foreach(string item in new[] { "uniform_3", "hair_3", "weapon_2", "earth_2" })
+			Save.SetIntInSlot("levelowned_" + item, 1);
+	}
+
+	static void BareMap()
+	{
+		SceneManager.AddScene("Map", () => new GameObject("Map"));
+	}
+
+	[Fact]
+	public void ShowsEachTabsItemsForTheBodyTypeWithPricesAndOwnedMarks()
+	{
+		Save.SetIntInSlot("levelowned_uniform_4", 1);
 		OpenShop();
+		Assert.Equal(new[] { "3 100 init_idle", "4 150 owned_idle", "6 200 init_idle", "7 250 init_idle" }, Items("uniform_bg"));
+		Assert.Equal("300", Text("money"));
+		Click("button_4_clip");
+		Assert.Null(GameObject.Find("uniform_bg"));
+		Assert.Equal(new[] { "2 80 init_idle", "3 160 init_idle" }, Items("earth_bg"));
+		Click("button_5_clip");
+		Assert.Equal(new[] { "1 100 Default", "1 250 Default", "2 150 Default", "3 200 Default" }, Items("powerup_bg"));
+	}
+
+	[Fact]
+	public void BuysAffordableRefusesUnaffordableAndEquipsOwnedForFree()
+	{
+		Save.SetFloatInSlot("money", 250);
+		Save.SetIntInSlot("levelowned_uniform_4", 1);
+		OpenShop();
+		Click("buttonShop_1_clip");
+		Assert.Equal("100", Text("precioPopUp_txt"));
+		Click("accept_btn_clip");
+		Assert.Equal(150f, Save.GetFloatInSlot("money"));
+		Assert.Equal(1, Save.GetIntInSlot("levelowned_uniform_3"));
+		Assert.Equal("3", Save.GetStringInSlot("customization_uniform"));
+		Assert.Equal(new[] { "3 100 owned_idle", "4 150 owned_idle", "6 200 notenoughmoney_idle", "7 250 notenoughmoney_idle" }, Items("uniform_bg"));
+		Assert.Equal("150", Text("money"));
+
+		Click("buttonShop_3_clip");
+		Assert.Null(GameObject.Find("accept_btn_clip"));
+		Assert.Equal(0, Save.GetIntInSlot("levelowned_uniform_6"));
+
+		Click("buttonShop_2_clip");
+		Assert.Equal("4", Save.GetStringInSlot("customization_uniform"));
+		Assert.Equal(150f, Save.GetFloatInSlot("money"));
+	}
+
+	[Fact]
+	public void PowerupPacksAddStockUpToTheMaxFillAnEmptySlotAndTheArrowsCycle()
+	{
+		Save.SetFloatInSlot("money", 1000);
+		Save.SetIntInSlot("levelowned_powerup_3", 2);
+		Save.SetIntInSlot("powerupSlot_1", 3);
+		OpenShop();
+		Click("button_5_clip");
+		Click("buttonShop_1_clip");
+		Click("accept_btn_clip");
+		Assert.Equal(3, Save.GetIntInSlot("levelowned_powerup_1"));
+		Assert.Equal(1, Save.GetIntInSlot("powerupSlot_2"));
+		Click("buttonShop_2_clip");
+		Click("accept_btn_clip");
+		Assert.Equal(9, Save.GetIntInSlot("levelowned_powerup_1"));
+		Click("buttonShop_3_clip");
+		Click("accept_btn_clip");
+		Assert.Equal(500f, Save.GetFloatInSlot("money"));
+		Assert.Equal(new[] { "1 100 owned_idle", "1 250 owned_idle", "2 150 init_idle" }, Items("powerup_bg").Take(3));
+		Assert.NotNull(GameObject.Find("prev1_clip"));
+
+		Click("next1_clip");
+		Assert.Equal(2, Save.GetIntInSlot("powerupSlot_1"));
+		Assert.Equal("powerup_2", GameObject.Find("slot_1_clip").GetComponentsInChildren<GAF.Core.GAFMovieClip>().First(c => c.name == "powerupIcon_clip").currentSequence.name);
+		Click("prev1_clip");
+		Assert.Equal(3, Save.GetIntInSlot("powerupSlot_1"));
 	}
 }
