@@ -44,7 +44,7 @@ public class ShopTests : GameTest
 
 	static void BareMap()
 	{
-		SceneManager.AddScene("Map", () => new GameObject("Map"));
+		SceneManager.AddScene("Map", () => Scenes.Add("Map").AddComponent<UIScreenManager>());
 	}
 
 	[Fact]
@@ -111,5 +111,114 @@ public class ShopTests : GameTest
 		Assert.Equal("powerup_2", GameObject.Find("slot_1_clip").GetComponentsInChildren<GAF.Core.GAFMovieClip>().First(c => c.name == "powerupIcon_clip").currentSequence.name);
 		Click("prev1_clip");
 		Assert.Equal(3, Save.GetIntInSlot("powerupSlot_1"));
+	}
+
+	static void OpenShopOnline()
+	{
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		AdsUtils.firstTime = true;
+	}
+
+	static void WatchAd()
+	{
+		HostPlayer.Wait(2.1f);
+		Click("showAds_btn");
+	}
+
+	/// <summary>The tutorial up to its purchase: continue, close the coins popup (which shows the earth tab), continue, buy.</summary>
+	static void TutorialUpToPurchase(string button)
+	{
+		Click("botoncontinuar_clip");
+		Assert.Equal(400f, Save.GetFloatInSlot("money"));
+		Click("acceptReward_btn_clip");
+		Click("botoncontinuar_clip");
+		Assert.NotNull(GameObject.Find("manoTutor"));
+		Click(button);
+		Click("accept_btn_clip");
+	}
+
+	[Fact]
+	public void AnAdGivesOneFreeItem()
+	{
+		OpenShopOnline();
+		OpenShop();
+		WatchAd();
+		string[] won = new[] { "uniform_3", "hair_3", "weapon_2", "earth_2" }.Where(i => Save.GetIntInSlot("levelowned_" + i) == 1).ToArray();
+		Assert.Single(won);
+		string[] item = won[0].Split('_');
+		Assert.Equal(item[1], Save.GetStringInSlot("customization_" + item[0]));
+		Assert.Equal(Texts.Instance.GetText("item_" + won[0] + "_generic_name"), Text("itemWonAds_txt"));
+		Assert.Equal("300", Text("money"));
+		Click("acceptReward_btn_clip");
+		Assert.Null(GameObject.Find("itemWonAds_txt"));
+	}
+
+	[Fact]
+	public void TheTutorialRunsOnceGivesItsCoinsAndContinueOrEscapeGoBackToMap()
+	{
+		BareMap();
+		Save.SetInt("tutorial_shop", 1);
+		OpenShop();
+		TutorialUpToPurchase("buttonShop_1_clip");
+		Assert.Equal(1, Save.GetIntInSlot("levelowned_earth_2"));
+		Click("botoncontinuar_clip");
+		RunUntil(() => GameObject.Find("tutorShop") == null);
+		Click("continue_btn");
+		RunUntil(() => ActiveScene == "Map");
+
+		Save.SetInt("tutorial_edit", 1);
+		OpenShop();
+		Assert.Null(GameObject.Find("tutorShop"));
+		Assert.Equal(320f, Save.GetFloatInSlot("money"));
+		Input.PressKey(KeyCode.Escape);
+		Engine.Step();
+		Input.ReleaseKey(KeyCode.Escape);
+		RunUntil(() => ActiveScene == "Map");
+	}
+
+	[Fact]
+	public void AnAdWithEveryPrizeOwnedGivesTheCoinsAndLeavesTheBuyPopupsColliderAlone()
+	{
+		OwnAdPrizes();
+		OpenShopOnline();
+		ShopScrollScreenManager shop = OpenShop();
+		WatchAd();
+		Assert.Equal(350f, Save.GetFloatInSlot("money"));
+		Assert.Equal("50 Crystal Coins!", Text("itemWonAds_txt"));
+		Click("acceptReward_btn_clip");
+		Assert.True(shop.shopPopUp.GetComponent<BoxCollider>().enabled);
+		Assert.False(shop.postAdsPopup.GetComponent<BoxCollider>().enabled);
+	}
+
+	[Fact]
+	public void AdCoinsAfterTheTutorialKeepItsTabShown()
+	{
+		OwnAdPrizes();
+		OpenShopOnline();
+		Save.SetInt("tutorial_shop", 1);
+		OpenShop();
+		TutorialUpToPurchase("buttonShop_2_clip");
+		WatchAd();
+		Assert.Equal(290f, Save.GetFloatInSlot("money"));
+		Assert.NotNull(GameObject.Find("uniform_bg"));
+	}
+
+	[Fact]
+	public void ClickingBesideTheBuyPopupClosesItAndItsPanel()
+	{
+		ShopScrollScreenManager shop = OpenShop();
+		Click("buttonShop_1_clip");
+		Click("panelPopUp");
+		Assert.Null(GameObject.Find("accept_btn_clip"));
+		Assert.False(shop.panelPopUp.activeSelf);
+	}
+
+	[Fact]
+	public void PowerupButtonsShowOwnedByTheirPowerupsStock()
+	{
+		Save.SetIntInSlot("levelowned_powerup_2", 9);
+		OpenShop();
+		Click("button_5_clip");
+		Assert.Equal(new[] { "1 100 Default", "1 250 Default", "2 150 owned_idle", "3 200 Default" }, Items("powerup_bg"));
 	}
 }
