@@ -80,11 +80,11 @@ public class CharacterCustomizationManager : MonoBehaviour
         var itensToLoad = new[] { "uniform", "hair", "weapon", "earth" };
         foreach (var lid in itensToLoad)
         {
-            var pathSymbol = getCustomizationValueFromPersistence(lid, slot);
+            var pathSymbol = getCustomizationValueFromPersistence(lid, slot, bodyType);
             mc.setSymbol(lid, pathSymbol, setSymbolPermanent);
         }
 
-        var colorName = getCustomizationValueFromPersistence("color", slot);
+        var colorName = getCustomizationValueFromPersistence("color", slot, bodyType);
         SetColorId(bodyType, colorName, mc, skipInvisibleObjects, onlyObjectsWithTheseRootInstances);
     }
 
@@ -103,16 +103,16 @@ public class CharacterCustomizationManager : MonoBehaviour
     }
 
     /// <summary>
-    /// An empty stored string falls back to the default for the current body type, which is not
-    /// necessarily the slot being read.
+    /// An empty stored string falls back to the default for the given body type, or else for the
+    /// current slot's.
     /// </summary>
-    public static string getCustomizationValueFromPersistence(string assetId, int slot = -1)
+    public static string getCustomizationValueFromPersistence(string assetId, int slot = -1, string bodyType = null)
     {
         var val = Persistence.Instance.GetStringInSlot("customization_" + assetId, slot);
 
         if (val == string.Empty)
         {
-            var bodyType = GetCurrentBodytype();
+            if (bodyType == null) bodyType = GetCurrentBodytype();
             val = Config.Instance.GetItem("default_customization", -1)[bodyType][assetId].ToString();
         }
 

@@ -1118,11 +1118,10 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 	int getItemsGuardados(string bgName) {
 		int y = 0;
-		// Ownership is counted by probing ids 1 through the group's item count. An owned id
-		// outside that range is not counted.
-		for(int i = 1; i <= Config.Instance.GetItem("items", -1)[getPositionInJson(bgName)][1].Count; i++) {
+		// Ownership is keyed by the item's id, as the shop writes it.
+		for(int i = 0; i < Config.Instance.GetItem("items", -1)[getPositionInJson(bgName)][1].Count; i++) {
 
-			if(Persistence.Instance.GetIntInSlot("levelowned_" + bgName + "_" + i) > 0) {
+			if(Persistence.Instance.GetIntInSlot("levelowned_" + bgName + "_" + Config.Instance.GetItem("items", -1)[getPositionInJson(bgName)][1][i]["id"]) > 0) {
 				y++;
 			}
 		}
@@ -1289,7 +1288,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 			if (boton != null) {
 				
-				boton.GetComponentInChildren<MovieClip> ().setSequence ("init_idle", false, true);
+				boton.GetComponentInChildren<MovieClip> (true).setSequence ("init_idle", false, true);
 
 				if (myItemId == boton.Id) {
 
@@ -2000,23 +1999,14 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 						}
 
 					} else {
-						if (Persistence.Instance.GetIntInSlot("levelowned_" + jsonBname + "_" + (j + 1)) >= 1) {
+						if (Persistence.Instance.GetIntInSlot("levelowned_" + jsonBname + "_" + Config.Instance.GetItem("items", -1)[i][1][j]["id"]) >= 1) {
 							cantBotonesLibres++;
-							// Owned items use their 1-based position as id, the same numbering
-							// probed by getItemsGuardados.
-							availableItemIds.Add(j + 1);
+							availableItemIds.Add(int.Parse(Config.Instance.GetItem("items", -1)[i][1][j]["id"] + ""));
 						}
 					}
 				}
 
 				int cantPossibleItems = availableItemIds.Count;
-
-				// For color the index is drawn from 0 to 9, because Random.Range's int upper bound
-				// is exclusive, rather than from the list length. These are the same ten slots
-				// left after HideStripedColors hides indices 10 and 11.
-				if(jsonBname == "color") {
-					cantPossibleItems = 10;
-				}
 
 				int nroRandom = Random.Range(0, cantPossibleItems);
 

@@ -1,4 +1,5 @@
-// Stand-in for Signalphire's AndroidBuddy permissions plugin: there is no Android device, so a permission is never granted and a request answers denied.
+// Stand-in for Signalphire's AndroidBuddy permissions plugin: there is no Android device; a permission can be requested, and the
+// request answers denied unless UserGrants says the user grants it (a test may set it).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -28,6 +29,8 @@ namespace Signalphire
 
 		public static event Action<List<AndroidPermissionRequestResult>> OnAndroidPermissionCallback;
 
+		public static bool UserGrants;
+
 		public static AndroidBuddy Instance
 		{
 			get
@@ -51,7 +54,7 @@ namespace Signalphire
 		{
 			List<AndroidPermissionRequestResult> results = new List<AndroidPermissionRequestResult>();
 			foreach(string permission in permissions)
-				results.Add(new AndroidPermissionRequestResult { Status = AndroidBuddyPermissions.StatusResponse.PERMISSION_DENIED });
+				results.Add(new AndroidPermissionRequestResult { Status = UserGrants ? AndroidBuddyPermissions.StatusResponse.PERMISSION_GRANTED : AndroidBuddyPermissions.StatusResponse.PERMISSION_DENIED });
 			if(OnAndroidPermissionCallback != null)
 				OnAndroidPermissionCallback(results);
 		}

@@ -670,6 +670,11 @@ namespace UnityEngine
 	{
 		static System.Random generator = new System.Random();
 
+		public static void InitState(int seed)
+		{
+			generator = new System.Random(seed);
+		}
+
 		public static float value { get { return (float)generator.NextDouble(); } }
 
 		public static int Range(int min, int max)
