@@ -15,9 +15,6 @@ public static partial class Scenes
 		SceneManager.AddScene("Shop_HD", Shop);
 		foreach(string bodyType in new[] { "Quartz", "Pearl", "Ruby" })
 		{
-			Resources.Register("CustomizationGemsona" + bodyType, () => Gemsona(bodyType));
-			Resources.Register("Icons/IconShopUHW" + bodyType, () => Add("IconShopUHW" + bodyType));
-			Resources.Register("Icons/IconShopEarth" + bodyType, () => Add("IconShopEarth" + bodyType));
 			Resources.Register("Icons/IconPopUp" + bodyType, () => Clip(Add("IconPopUp" + bodyType), Asset("IconPopUp", "coins")).gameObject);
 		}
 	}
@@ -31,15 +28,6 @@ public static partial class Scenes
 		GameObject go = Add(name, parent);
 		go.AddComponent<GAFMovieClip>().initialize(asset);
 		return go;
-	}
-
-	static GameObject Gemsona(string bodyType)
-	{
-		GameObject gemsona = Add("CustomizationGemsona" + bodyType);
-		gemsona.AddComponent<RectTransform>();
-		Clip(gemsona, Asset(gemsona.name, "1", "uniform", "hair", "weapon", "earth", "color", "screenshot"));
-		gemsona.AddComponent<UIMovieClip>();
-		return gemsona;
 	}
 
 	static void ShopButton(Transform holder, string name, bool powerup)
