@@ -338,9 +338,8 @@ public class LevelLostPopupManager : ResultPopupManager
 
     private string GetLevelSceneName(int world, int level)
     {
-        // Ten levels per world are assumed; world 2, level 3 gives index 12. The world comes from
-        // the field, not the world argument.
-        int index = (currentWorld - 1)  * 10 + level - 1;
+        // The world comes from the field, not the world argument.
+        int index = (currentWorld - 1)  * int.Parse(Config.Instance.GetItem("cantLevels", -1).ToString()) + level - 1;
 
         return Config.Instance.GetItem("levelsData")[index]["runnerSceneName"].ToString();
     }

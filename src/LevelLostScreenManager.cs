@@ -90,9 +90,9 @@ public class LevelLostScreenManager : UIScreenManager
 
     private string GetLevelSceneName(int world, int level)
     {
-        // Same layout as the popup: (world - 1) * 10 + level - 1 indexes levelsData, using the
+        // Same layout as the popup: (world - 1) * cantLevels + level - 1 indexes levelsData, using the
         // currentWorld field.
-        int index = (currentWorld - 1)  * 10 + level - 1;
+        int index = (currentWorld - 1)  * int.Parse(Config.Instance.GetItem("cantLevels", -1).ToString()) + level - 1;
 
         return Config.Instance.GetItem("levelsData")[index]["runnerSceneName"].ToString();
     }

@@ -214,7 +214,7 @@ public class LevelSelectionScreenManager : UIScreenManager
 
     private void setHeaderTexts()
     {        
-        string worldName = Texts.Instance.GetText("worldName_" + currentWorld.ToString());
+        string worldName = Texts.Instance.GetText("world_" + currentWorld.ToString() + "_name");
         worldNameTextScript.TextComponent.text = worldName;
 
         // Falls back to the configured starting money when nothing is stored, and is rounded for

@@ -225,9 +225,8 @@ public class LevelWonPopupManager : ResultPopupManager
 
     private string GetLevelSceneName(int world, int level)
     {
-        // This assumes 10 levels per world in "levelsData": world 2 level 3 gives index 12. The
-        // world is taken from currentWorld, not from the parameter.
-        int index = ((currentWorld - 1) * 10) + level - 1;
+        // The world is taken from currentWorld, not from the parameter.
+        int index = ((currentWorld - 1) * int.Parse(Config.Instance.GetItem("cantLevels", -1).ToString())) + level - 1;
         return Config.Instance.GetItem("levelsData", -1)[index]["runnerSceneName"].ToString();
     }
 

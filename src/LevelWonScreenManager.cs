@@ -137,9 +137,8 @@ public class LevelWonScreenManager : UIScreenManager
 
     private string GetLevelSceneName(int world, int level)
     {
-        // The index assumes 10 levels per world: world 3 level 1 gives 20. currentWorld is used
-        // rather than world.
-        int index = ((currentWorld - 1) * 10) + level - 1;
+        // currentWorld is used rather than world.
+        int index = ((currentWorld - 1) * int.Parse(Config.Instance.GetItem("cantLevels", -1).ToString())) + level - 1;
         return Config.Instance.GetItem("levelsData", -1)[index]["runnerSceneName"].ToString();
     }
 

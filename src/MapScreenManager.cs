@@ -662,9 +662,8 @@ public class MapScreenManager : UIScreenManager
 		int tempScreen = 0;
 		foreach (string s in sequences) {
 			if (!s.Contains ("Default")) {
-				// Sequence names follow "tutor_<tutorial>_<screen>"; the length term gives the
-				// tutorial number only while both numbers have one digit.
-				categoria = int.Parse (s.Substring (s.IndexOf ("_") + 1, s.Length - s.LastIndexOf ("_") - 1));
+				// Sequence names follow "tutor_<tutorial>_<screen>".
+				categoria = int.Parse (s.Substring (s.IndexOf ("_") + 1, s.LastIndexOf ("_") - s.IndexOf ("_") - 1));
 				screen = int.Parse (s.Substring (s.LastIndexOf ("_") + 1, s.Length - s.LastIndexOf ("_") - 1));
 				if (tempCategoria == 0) {
 					tempCategoria = categoria;

@@ -325,9 +325,7 @@ public class SelectSlotScreenManager : UIScreenManager {
 		soundManager.playSound(soundManager.selectCharacter);
 		// Button ids are 0-based and are set by setButtonsID.
 		int i = Int32.Parse(clickedButton.Id);
-        // In debug mode forzarSlot overrides the clicked slot. That slot is used for the slot
-        // switch, the started check and the last-slot record, but the writes below still use the
-        // clicked id.
+        // In debug mode forzarSlot overrides the clicked slot.
         if (Config.Instance.DebugMode && forzarSlot >= 0 && forzarSlot <= 3) {
             i = forzarSlot;
         }
@@ -339,7 +337,7 @@ public class SelectSlotScreenManager : UIScreenManager {
 
 		//guardar el nombre del personaje clickeado para poder usar su instancia en la proxima escena!!
 
-		Persistence.Instance.SetStringInSlot("bodyType", nameSlot, Int32.Parse(clickedButton.Id));
+		Persistence.Instance.SetStringInSlot("bodyType", nameSlot, i);
 
 		if (gameStarted == 0) {
 			//voy a la siguiente pantalla => pantalla de eleccion de personaje
@@ -347,10 +345,10 @@ public class SelectSlotScreenManager : UIScreenManager {
 			// ***cuando seleccione el mapa => al principio de nada selecciono el personaje y el slot
 			//luego paso por el mapa y ahi se guarda toda la persistencia basica y segun avanza de nivel se le resta dinero, etc etc
 
-			Persistence.Instance.SetIntInSlot(keyGameStarted, 1, Int32.Parse(clickedButton.Id)); //seteo el juego empezado = 1 en el slot para guardar cosas en este slot nuevo
+			Persistence.Instance.SetIntInSlot(keyGameStarted, 1, i); //seteo el juego empezado = 1 en el slot para guardar cosas en este slot nuevo
 			// A new game starts with moneyStart coins and 0 stars.
-			Persistence.Instance.SetFloatInSlot("money", float.Parse(Config.Instance.GetItem("moneyStart", -1).ToString()), Int32.Parse(clickedButton.Id)); //le doy la plata inicial
-			Persistence.Instance.SetIntInSlot("stars", 0, Int32.Parse(clickedButton.Id));
+			Persistence.Instance.SetFloatInSlot("money", float.Parse(Config.Instance.GetItem("moneyStart", -1).ToString()), i); //le doy la plata inicial
+			Persistence.Instance.SetIntInSlot("stars", 0, i);
 			firstTimePlaying = true;
 			LoadLevelAsync("SetUp");
 		} else {

@@ -5,6 +5,7 @@ using UnityEngine;
 /// </summary>
 public class SetUpScreenManager : UIScreenManager {
 	public MovieClip setupMC;
+	bool loading;
 	public override void Start () {
 		base.Start();
 		CharacterCustomizationManager.ResetPrevColorId();
@@ -12,9 +13,9 @@ public class SetUpScreenManager : UIScreenManager {
 
 	public override void Update () {
 		base.Update();
-		// Polled every frame. The creator scene is requested on each frame once the "enter"
-		// sequence has finished.
-		if (setupMC.isSequenceComplete("enter")) {
+		// Polled every frame. The creator scene is requested once the "enter" sequence has finished.
+		if (!loading && setupMC.isSequenceComplete("enter")) {
+			loading = true;
             LoadLevelAsyncSetupCreator("GemsonaCreator");
 		}
 	}

@@ -99,6 +99,9 @@ namespace UnityEngine
 		{
 			if(newParent == parentTransform)
 				return;
+			for(Transform t = newParent; t != null; t = t.parentTransform)
+				if(t == this)
+					return; // Unity refuses a parent inside the object itself
 			bool wasActive = gameObject.activeInHierarchy;
 			Vector3 worldPosition = position;
 			Quaternion worldRotation = rotation;
