@@ -117,7 +117,7 @@ public static partial class Scenes
 		manager.starsGObj = Add("stars", screen);
 		manager.starsTexts = Label("stars_txt", Clip("stars_mc", manager.starsGObj.transform, "enter", "idle").gameObject.AddComponent<UIMovieClip>().transform);
 		manager.tutorial = Add("tutorial", screen);
-		Clip("tutor_mc", manager.tutorial.transform, "tutor_1_1", "tutor_2_1", "tutor_3_1");
+		Clip("tutor_mc", manager.tutorial.transform, "tutor_1_1", "tutor_1_2", "tutor_2_1", "tutor_2_2", "tutor_3_1", "tutor_3_2");
 		Clip("botoncontinuar_clip", manager.tutorial.transform, "init_idle");
 		manager.tutorMano = Add("tutorMano", screen);
 		Clip("mano_mc", manager.tutorMano.transform, "tutor_shop", "tutor_edit");

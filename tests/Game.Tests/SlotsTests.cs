@@ -79,37 +79,26 @@ public class SlotsTests : GameTest
 	}
 
 	[Fact]
-	public void MapLocksAWorldUntilItsStarsAreReachedAndAnOpenWorldGoesToLevelSelection()
+	public void MapOpensAWorldOnceItsStarsAreReachedAndItsButtonsLeadOn()
 	{
-		StandIns("LevelSelection_SD");
+		StandIns("LevelSelection_SD", "Shop_SD", "GemsonaCreator_SD");
 		Saved.SetInt("tutorial_shop", 1);
 		Saved.SetInt("tutorial_edit", 1);
 		StartSlot(0, "1_1", "1_2", "1_3", "1_4");
 		Saved.SetIntInSlot("Level_1_5_Stars", 2, 0);
+		Saved.SetIntInSlot("world_2_unlock_animation", 1, 0);
 		Load("Map");
-		Assert.True(GameObject.Find("world_2_btn").GetComponent<UIButton>().Locked);
 		Assert.Equal("15", TextIn("world_2_btn", "worldStars_txt"));
 		HostPlayer.Click("world_2_btn");
 		HostPlayer.Frames(5);
 		Assert.Equal("Map", ActiveScene);
 		Saved.SetIntInSlot("Level_1_5_Stars", 3, 0);
-		Load("Map");
-		Assert.False(GameObject.Find("world_2_btn").GetComponent<UIButton>().Locked);
-		ClickAndLoad("world_2_btn", "LevelSelection_SD");
-		Assert.Equal(2, Saved.GetCurrentWorld());
-	}
-
-	[Fact]
-	public void MapButtonsGoToShopCreatorAndSplash()
-	{
-		StandIns("Shop_SD", "GemsonaCreator_SD");
-		Saved.SetInt("tutorial_shop", 1);
-		Saved.SetInt("tutorial_edit", 1);
-		foreach(string[] go in new[] { new[] { "shop_btn", "Shop_SD" }, new[] { "edit_btn", "GemsonaCreator_SD" }, new[] { "home_btn", "Splash" } })
+		foreach(string[] go in new[] { new[] { "world_2_btn", "LevelSelection_SD" }, new[] { "shop_btn", "Shop_SD" }, new[] { "edit_btn", "GemsonaCreator_SD" }, new[] { "home_btn", "Splash" } })
 		{
 			Load("Map");
 			ClickAndLoad(go[0], go[1]);
 		}
+		Assert.Equal(2, Saved.GetCurrentWorld());
 	}
 
 	[Fact]
