@@ -1,5 +1,5 @@
 // Stand-in for Unity's physics: rigidbodies integrate their velocity in the fixed step, colliders are axis-aligned
-// boxes, raycasts test those boxes by layer mask, and trigger overlaps send OnTriggerEnter/OnTriggerExit. No collision response.
+// boxes, raycasts test those boxes by layer mask, and trigger overlaps send OnTriggerEnter/OnTriggerExit. The only collision response: falling solid bodies land on static solid colliders.
 using System;
 using System.Collections.Generic;
 
@@ -282,6 +282,29 @@ namespace UnityEngine
 				velocity.z = 0f;
 			body.velocity = velocity;
 			body.transform.position += velocity * dt;
+			if(velocity.y < 0f)
+				Land(body, -velocity.y * dt);
+		}
+
+		// The one collision response: a body's solid colliders that fell onto the top of a static solid collider this step rest on it.
+		static void Land(Rigidbody body, float fall)
+		{
+			foreach(Collider own in body.GetComponentsInChildren<Collider>())
+			{
+				if(own.isTrigger || !Live(own) || own.attachedRigidbody != body)
+					continue;
+				foreach(Collider other in LiveColliders())
+				{
+					Bounds a = own.bounds, b = other.bounds;
+					float lift = b.max.y - a.min.y;
+					if(other.isTrigger || other.attachedRigidbody != null || ignoredLayers[own.gameObject.layer & 31, other.gameObject.layer & 31]
+						|| lift <= 0f || lift > fall + 1e-4f || a.max.x <= b.min.x || a.min.x >= b.max.x || a.max.z <= b.min.z || a.min.z >= b.max.z)
+						continue;
+					body.transform.position += new Vector3(0f, lift, 0f);
+					body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
+					return;
+				}
+			}
 		}
 
 		static void DetectTriggers()
