@@ -67,7 +67,7 @@ public static partial class Scenes
 		Trigger<CameraTrigger>("CameraTrigger", 20f).targetFieldOfView = 50f;
 		FlyingTrigger flying = Add("FlyingTrigger").AddComponent<FlyingTrigger>();
 		Trigger<SceneryTrigger>("FlyStart", 38f).OnReachedEvt.AddListener(t => flying.SetFlying(true));
-		Trigger<SceneryTrigger>("FlyEnd", 44f).OnReachedEvt.AddListener(t => flying.SetFlying(false));
+		Trigger<SceneryTrigger>("FlyEnd", 48f).OnReachedEvt.AddListener(t => flying.SetFlying(false));
 
 		GameObject coin = Clip("Coin", null, "idle", "grabbed").gameObject;
 		coin.transform.position = new Vector3(4f, 1f, 0f);

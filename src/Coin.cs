@@ -7,7 +7,7 @@ using UnityEngine;
 public class Coin : MonoBehaviour
 {
 	FiniteStateMachine<CoinState> stateMachine;
-    Transform startingTransform;
+    Vector3 startingPosition;
     Collider coinCollider;
     AudioSource soundOnGrabbed;
     MovieClip movieClip;
@@ -28,9 +28,7 @@ public class Coin : MonoBehaviour
         movieClip = GetComponentInChildren<MovieClip>();
         soundOnGrabbed = GetComponent<AudioSource>();
         coinCollider = GetComponent<Collider>();
-        // This stores the transform itself, not a copy, so Reset reads the current position and
-        // does not move the coin.
-        startingTransform = gameObject.transform;
+        startingPosition = gameObject.transform.position;
     }
 
     void Start()
@@ -54,7 +52,7 @@ public class Coin : MonoBehaviour
     public void Reset()
     {
         SetState<CoinStateIdle>();
-        transform.position = startingTransform.position;
+        transform.position = startingPosition;
         gameObject.SetActive(true);
     }
 

@@ -469,6 +469,8 @@ public class LevelController : MonoBehaviour {
                 }
             }
 
+            UpdateNearestActionData();
+
             // Stored before UpdatePosition so it holds last frame's x.
             playerPrevX = player.transform.position.x;
             player.UpdatePosition( currentAudioPositionMs );
@@ -622,11 +624,10 @@ public class LevelController : MonoBehaviour {
         if ( this.positionMarks != null && this.positionMarks.Count > 1 ) {
             for ( int i = 1; i < this.positionMarks.Count; i++ ) {
                 PositionMark positionMark = this.positionMarks[i];
-                // This compares mark times in ms with jumpToPosition, which is in seconds. Each
-                // matching mark calls OnPositionMarkReached, and the last matching index in the
-                // loop is the one that stays current.
-                if ( positionMark.timeMs > jumpToPosition ) {
+                // The first mark after the new position (in ms) ends the segment it falls in.
+                if ( positionMark.timeMs > jumpToPosition * 1000f ) {
                     OnPositionMarkReached( i - 1 );
+                    break;
                 }
             }
         }

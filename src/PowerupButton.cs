@@ -126,7 +126,7 @@ public class PowerupButton : MonoBehaviour {
 		if(p2 > 0 && p2qty <= 0){//em caso de quantidade invalida no slot 2
 			foreach(string powNumber in powNumbers){
 				int pNumInt = int.Parse(powNumber);
-				if(pNumInt != p1 && p1 != p2){
+				if(pNumInt != p1 && pNumInt != p2){
 
 					int powQty = Persistence.Instance.GetIntInSlot("levelowned_powerup_"+powNumber, -1, 0);
 
@@ -143,7 +143,7 @@ public class PowerupButton : MonoBehaviour {
 		if(p1 > 0 && p1qty <= 0){//em caso de quantidade invalida no slot 1
 			foreach(string powNumber in powNumbers){
 				int pNumInt = int.Parse(powNumber);
-				if(pNumInt != p1 && p1 != p2){
+				if(pNumInt != p1 && pNumInt != p2){
 
 					int powQty = Persistence.Instance.GetIntInSlot("levelowned_powerup_"+powNumber, -1, 0);
 					

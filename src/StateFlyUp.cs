@@ -23,8 +23,7 @@ public class StateFlyUp : PlayerState
     {
         if (inputController.JumpActionPressed )
         {
-            // Once set, nothing shown clears this until the next Enter, so only a "donotmoveup"
-            // entry can reach the FlyDown check below.
+            // Cleared at the next physics step, once the jump has been applied.
             hasJumped = true;
         }
         else if (inputController.AttackActionPressed)
@@ -73,5 +72,6 @@ public class StateFlyUp : PlayerState
             //override force of gravity
             rigidBody.AddForce(-player.gravity * (1 - gravityFactor));
         }
+        hasJumped = false;
     }
 }

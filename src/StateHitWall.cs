@@ -12,7 +12,7 @@ public class StateHitWall : PlayerState
 
     void Update()
     {
-        if(player.MovieClip.isSequenceComplete("slide"))
+        if(player.MovieClip.isSequenceComplete("hitWall"))
         {
             player.OnSlideComplete();
         }

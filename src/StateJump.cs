@@ -29,7 +29,13 @@ public class StateJump : PlayerState
 			// (keyboard) still ends through the fall.
 			var deltaJumpTime = Time.time - lastEnterTime;
 			if(deltaJumpTime > minTimeSinceLastJumpToAllowFall) {
-				player.SetState<StateFall>();
+				// A held jump, or a level's jump-glide action, glides down instead of falling.
+				LevelActionData action = levelController.CurrentActionData;
+				if(inputController.JumpActionDown || (levelController.AutoAction && action != null && action.type == LevelActionData.ActionType.JumpGlide)) {
+					player.SetState<StateGlide>();
+				} else {
+					player.SetState<StateFall>();
+				}
 			}
 		}
 

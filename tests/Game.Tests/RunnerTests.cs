@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -6,18 +9,243 @@ public class RunnerTests : GameTest
 	static LevelController Level { get { return LevelController.Instance; } }
 	static Player Player { get { return Level.Player; } }
 
+	static void StartLevel()
+	{
+		Load("RunnerLevel_1-1");
+		RunUntil(() => !Level.Paused, 6f);
+	}
+
+	static void Key(KeyCode key)
+	{
+		Input.PressKey(key);
+		Engine.Step();
+		Input.ReleaseKey(key);
+		Engine.Step();
+	}
+
+	/// <summary>The player's states, in order, as the level plays until done.</summary>
+	static List<string> States(Func<bool> done)
+	{
+		List<string> states = new List<string> { Player.CurrentState.GetType().Name };
+		RunUntil(() =>
+		{
+			if(Player.CurrentState.GetType().Name != states[states.Count - 1])
+				states.Add(Player.CurrentState.GetType().Name);
+			return done();
+		}, 20f);
+		return states;
+	}
+
 	[Fact]
 	public void StartsTheLevelAndRunsWithTheMusic()
 	{
 		Load("RunnerLevel_1-1");
-		Assert.True(Level.Paused);
+		HostPlayer.Wait(0.7f);
+		Assert.True(GameObject.Find("ReadyGo").activeSelf);
+		AudioSource music = Level.GetComponent<AudioSource>();
+		Assert.False(music.isPlaying);
 		RunUntil(() => !Level.Paused, 6f);
+		Assert.True(music.isPlaying);
 		Assert.IsType<StateRun>(Player.CurrentState);
-		Assert.True(Level.GetComponent<AudioSource>().isPlaying);
 		HostPlayer.Wait(1f);
 		float x = Level.GetWorldXAtAudioPosition(Level.CurrentAudioPositionMs);
 		Assert.InRange(Player.transform.position.x, x - 0.5f, x + 0.5f);
 		Assert.True(Player.Standing);
+		RunUntil(() => Level.CurrentAudioPositionMs > 4100f);
+		Assert.Equal(24f / 4f / Player.baseVelocity, Player.VelocityFactor, 3);
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void TheLevelsActionsJumpAttackGlideSlideAndFly()
+	{
+		StartLevel();
+		string states = string.Join(" ", States(() => Player.CurrentState is StateWarpOut));
+		Assert.Contains("StateRun StateJump StateFall StateLand StateAttack StateRun", states);
+		Assert.Contains("StateJump StateGlide StateLand", states);
+		Assert.Contains("StateSlide", states);
+		Assert.Contains("StateFlyDown StateFlyUp StateFlyDown StateFlyingAttack", states);
+	}
+
+	[Fact]
+	public void KeysJumpDoubleJumpAttackSlideAndGlide()
+	{
+		StartLevel();
+		Input.PressKey(KeyCode.UpArrow);
+		RunUntil(() => Player.CurrentState is StateGlide && Player.transform.position.y > 2f);
+		Input.ReleaseKey(KeyCode.UpArrow);
+		RunUntil(() => Player.CurrentState is StateRun);
+		Level.AutoAction = false;
+		Key(KeyCode.UpArrow);
+		Assert.IsType<StateJump>(Player.CurrentState);
+		Key(KeyCode.UpArrow);
+		Assert.IsType<StateDoubleJump>(Player.CurrentState);
+		Key(KeyCode.RightArrow);
+		Assert.IsType<StateJumpAttack>(Player.CurrentState);
+		RunUntil(() => Player.CurrentState is StateRun);
+		Key(KeyCode.DownArrow);
+		Assert.IsType<StateSlide>(Player.CurrentState);
+		Key(KeyCode.RightArrow);
+		Assert.IsType<StateAttack>(Player.CurrentState);
+		RunUntil(() => Player.CurrentState is StateRun);
+	}
+
+	[Fact]
+	public void GrabsTheCoinAndBreaksTheObstacle()
+	{
+		StartLevel();
+		GameObject coin = GameObject.Find("Coin");
+		GameObject obstacle = GameObject.Find("Obstacle");
+		RunUntil(() => !coin.activeSelf);
+		Assert.IsType<CoinStateGrabbed>(coin.GetComponent<Coin>().CurrentState);
+		RunUntil(() => !obstacle.activeSelf);
+		Assert.NotNull(GameObject.Find("ObstaclePieces(Clone)"));
+		Assert.IsType<StateAttack>(Player.CurrentState);
+	}
+
+	[Fact]
+	public void SceneryAndCameraTriggersFireAsThePlayerPasses()
+	{
+		StartLevel();
+		List<float> reachedAt = new List<float>();
+		GameObject.Find("SceneryTrigger").GetComponent<SceneryTrigger>().OnReachedEvt.AddListener(t => reachedAt.Add(Player.PositionInLevel.x));
+		Camera camera = Level.GameCamera.NativeCamera;
+		float fov = camera.fieldOfView;
+		RunUntil(() => Player.transform.position.x > 12f);
+		Assert.Single(reachedAt);
+		Assert.InRange(reachedAt[0], 10f, 10.2f);
+		Assert.Equal(fov, camera.fieldOfView);
+		RunUntil(() => Player.transform.position.x > 23f);
+		Assert.Equal(50f, camera.fieldOfView, 1);
+	}
+
+	[Fact]
+	public void PausesResumesGoesHomeAndPlaysAgain()
+	{
+		StartLevel();
+		HostPlayer.Click("pause");
+		Assert.True(Level.Paused);
+		Assert.Equal(0f, Time.timeScale);
+		float ms = Level.CurrentAudioPositionMs;
+		HostPlayer.Wait(1f);
+		Assert.Equal(ms, Level.CurrentAudioPositionMs);
+		HostPlayer.Click("resume");
+		Assert.False(Level.Paused);
+		Key(KeyCode.Escape);
+		Assert.True(GameObject.Find("pause_menu").activeSelf);
+		Key(KeyCode.Escape);
+		Assert.Null(GameObject.Find("pause_menu"));
+		Assert.Equal(1f, Time.timeScale);
+
+		HostPlayer.Click("pause");
+		HostPlayer.Click("play_again");
+		RunUntil(() => Level.Paused && Level.Player.CurrentState is StateRun && Time.timeScale == 1f);
+		Assert.Equal("RunnerLevel_1-1", ActiveScene);
+		HostPlayer.Click("pause");
+		HostPlayer.Click("home");
+		RunUntil(() => ActiveScene.StartsWith("LevelSelection"));
+	}
+
+	[Fact]
+	public void ReachingTheEndPortalWins()
+	{
+		StartLevel();
+		RunUntil(() => Level.LevelFinished, 20f);
+		Engine.Step();
+		Assert.True(Level.LevelWon);
+		Assert.IsType<StateWarpOut>(Player.CurrentState);
+		Assert.False(Player.MovieClip.Visible);
+		Assert.Equal(Level.RhythmGController.StarsWon, Persistence.Instance.GetIntInSlot("lastStars", -1, -1));
+	}
+
+	[Fact]
+	public void AnEmptyRhythmMeterKillsThePlayerAndLoses()
+	{
+		StartLevel();
+		Input.PressKey(KeyCode.A);
+		RunUntil(() => Level.RhythmGController.RhythmMeterPct == 0f);
+		Input.ReleaseKey(KeyCode.A);
+		RunUntil(() => Level.LevelFinished);
+		Assert.False(Level.LevelWon);
+		Assert.IsType<StateDie>(Player.CurrentState);
+		Assert.False(Level.GetComponent<AudioSource>().isPlaying);
+	}
+
+	[Fact]
+	public void PlaysALevelFromTheHost()
+	{
+		StringWriter output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Load("RunnerLevel_1-1");
+			foreach(string line in new[] { "wait 4.5", "key UpArrow", "wait 1.5", "key RightArrow", "wait 12", "scene" })
+				HostPlayer.Execute(line);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		string printed = output.ToString();
+		Assert.Contains("[scene] RunnerLevel_1-1", printed);
+		Assert.Contains("PrepareLevelFinish", printed);
+		Assert.Contains("levelController.LevelWon: True", printed);
+		Assert.Contains("scene: RunnerLevel_1-1", printed);
+	}
+
+	// Slips
+
+	[Fact]
+	public void TheNearestActionFollowsThePlayer()
+	{
+		StartLevel();
+		RunUntil(() => Level.CurrentActionData != null);
+		LevelActionData first = Level.CurrentActionData;
+		RunUntil(() => Player.transform.position.x > (first.xStart + Level.NextActionData.xStart) / 2f + 0.5f);
+		Assert.Same(Level.NextActionData, Level.NearestActionData);
+	}
+
+	[Fact]
+	public void SeekingSetsTheSpeedOfTheMarkBeforeThePosition()
+	{
+		StartLevel();
+		Level.SeekMusicMs(6000);
+		Assert.Equal(24f / 4f / Player.baseVelocity, Player.VelocityFactor, 3);
+		Level.SeekMusicMs(2000);
+		Assert.Equal(18f / 4f / Player.baseVelocity, Player.VelocityFactor, 3);
+	}
+
+	[Fact]
+	public void HittingAWallEndsOnceTheHitIsPlayed()
+	{
+		StartLevel();
+		Player.SetState<StateHitWall>();
+		RunUntil(() => !(Player.CurrentState is StateHitWall), 2f);
+	}
+
+	[Fact]
+	public void ACoinResetGoesBackToItsPlace()
+	{
+		StartLevel();
+		Coin coin = GameObject.Find("Coin").GetComponent<Coin>();
+		Vector3 start = coin.transform.position;
+		RunUntil(() => !coin.gameObject.activeSelf);
+		coin.transform.position += Vector3.up;
+		coin.Reset();
+		Assert.Equal(start, coin.transform.position);
+		Assert.IsType<CoinStateIdle>(coin.CurrentState);
+	}
+
+	[Fact]
+	public void AnEmptyFirstPowerupSlotTakesAnotherThanTheSecondSlots()
+	{
+		Persistence.Instance.SetIntInSlot("powerupSlot_1", 1, -1);
+		Persistence.Instance.SetIntInSlot("powerupSlot_2", 2, -1);
+		Persistence.Instance.SetIntInSlot("levelowned_powerup_2", 3, -1);
+		Persistence.Instance.SetIntInSlot("levelowned_powerup_3", 2, -1);
+		Load("RunnerLevel_1-1");
+		Assert.Equal(3, Persistence.Instance.GetIntInSlot("powerupSlot_1", -1, 0));
+		Assert.Equal(2, Persistence.Instance.GetIntInSlot("powerupSlot_2", -1, 0));
 	}
 }
