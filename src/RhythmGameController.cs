@@ -26,8 +26,7 @@ public class RhythmGameController {
 
 	public int Coins {
 		get {
-			// Debug
-			return 999999999;
+			return coins;
 		}
 	}	
 

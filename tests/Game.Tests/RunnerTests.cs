@@ -217,6 +217,18 @@ public class RunnerTests : GameTest
 	}
 
 	[Fact]
+	public void TheWinSavesTheCountedCoins()
+	{
+		StartLevel();
+		RunUntil(() => Level.CurrentAudioPositionMs > 2980f);
+		Key(KeyCode.X);
+		Assert.Equal(1, Level.RhythmGController.Coins);
+		RunUntil(() => Level.LevelFinished, 20f);
+		Engine.Step();
+		Assert.Equal(1, Persistence.Instance.GetIntInSlot("lastCoins", -1, -1));
+	}
+
+	[Fact]
 	public void HittingAWallEndsOnceTheHitIsPlayed()
 	{
 		StartLevel();
