@@ -995,7 +995,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		// deactivated only after every group has been built.
 		btn = buttonCustomizationContainer.GetComponentInChildren<MovieClip>().gameObject;
 
-		GAFObject[] gafObjs = uiBtnGroup.GetComponentsInChildren<GAFObject> (true);
+		GAFObject[] gafObjs = uiBtnGroup.GetComponentsInChildren<GAFObject> ();
 		foreach (GAFObject child in gafObjs) {
 
 			if (child.name.Contains(buttonName)) {
@@ -1035,7 +1035,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 				// are named _4 and _5 and placed at 3 and 4 spacings.
 				goBtn.transform.localPosition = new Vector3(uiBtnGroupDistance * (cantBotonesEnFlash + i), 0f, 0f);
 
-				GAFMovieClip[] clipChilds = goBtn.GetComponentsInChildren<GAFMovieClip>(true);
+				GAFMovieClip[] clipChilds = goBtn.GetComponentsInChildren<GAFMovieClip>();
 				foreach(GAFMovieClip movieClipChild in clipChilds) {					
 					if (movieClipChild.name == buttonMaskName + "_clip") {
 
@@ -1288,7 +1288,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 			if (boton != null) {
 				
-				boton.GetComponentInChildren<MovieClip> (true).setSequence ("init_idle", false, true);
+				boton.GetComponentInChildren<MovieClip> ().setSequence ("init_idle", false, true);
 
 				if (myItemId == boton.Id) {
 
@@ -1332,7 +1332,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 				UIButton items = buttonGroup.GroupItemButtons [k];
 
 				if (items != null) {
-					items.GetComponentInChildren<MovieClip> (true).setSequence ("init_idle", false, true);
+					items.GetComponentInChildren<MovieClip> ().setSequence ("init_idle", false, true);
 				}
 			}
 
@@ -1345,7 +1345,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 					buttonCust.playAutomatically = false;
 					buttonCust.Selected = true;
 					buttonGroup.nroButtonSelected = k;
-					buttonCust.GetComponentInChildren<GAFMovieClip> (true).setSequence ("selected_idle", true);
+					buttonCust.GetComponentInChildren<GAFMovieClip> ().setSequence ("selected_idle", true);
 
 				}
 			}
