@@ -49,11 +49,12 @@ public class MovieClip : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// True when the object's clip comes from an asset made for several resolutions; callers then
-	/// draw it at half scale. The assets here carry one scale only, so the answer is false.
+	/// True when the object's clip comes from an asset exported at several resolutions; callers then
+	/// draw it at half scale.
 	/// </summary>
 	public static bool IsMultiresFromObject(GameObject go) {
-		return false;
+		GAFBaseClip clip = go.GetComponentInChildren<GAFBaseClip>(true);
+		return clip != null && clip.asset != null && clip.asset.scales.Count > 1;
 	}
 
 	public void setSequence(string animationName, bool loop = false, bool allowRestart = true) {

@@ -9,6 +9,8 @@ namespace GAF.Assets
 	{
 		public string name;
 		public float fps = 30f;
+		/// <summary>The resolutions the art was exported at; more than one makes a multi-resolution asset.</summary>
+		public List<float> scales = new List<float> { 1f };
 		public List<GAFTimelineData> timelines = new List<GAFTimelineData>();
 		uint lastAtlasElementID;
 		Material sharedMaterial;
