@@ -31,6 +31,8 @@ public abstract class GameTest : IDisposable
 					f.SetValue(null, null);
 		UIScreenManager.prevScene = string.Empty;
 		TransicionScript.showingTransition = false;
+		AdsUtils.firstTime = true;
+		typeof(AdsUtils).GetField("timerStarted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 	}
 
 	/// <summary>Loads the scene as the build would and lets its objects start.</summary>

@@ -1,6 +1,6 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,8 +9,6 @@ public class ResultsTests : GameTest
 {
 	public ResultsTests()
 	{
-		AdsUtils.firstTime = true;
-		typeof(AdsUtils).GetField("timerStarted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		Persistence.Instance.SetInt("tutorial_shop", 1);
 	}
 
@@ -147,6 +145,96 @@ public class ResultsTests : GameTest
 		Assert.False(UnityEngine.Object.FindObjectOfType<LevelWonPopupManager>().fullScreenBlocker.gameObject.activeSelf);
 		Click("back_btn");
 		RunUntil(() => ActiveScene == "LevelSelection_SD");
+	}
+
+	static LevelController Level { get { return LevelController.Instance; } }
+
+	static void LoseRunnerLevel()
+	{
+		Load("RunnerLevel_1-1");
+		RunUntil(() => !Level.Paused, 6f);
+		Input.PressKey(KeyCode.A);
+		RunUntil(() => Level.RhythmGController.RhythmMeterPct == 0f);
+		Input.ReleaseKey(KeyCode.A);
+		RunUntil(() => Active("LevelLostPopup_mc"));
+	}
+
+	/// <summary>Plays level 1-1 to its end, grabbing the coin on the way, until the win popup shows.</summary>
+	static void WinRunnerLevel()
+	{
+		Load("RunnerLevel_1-1");
+		RunUntil(() => Level.CurrentAudioPositionMs > 2980f, 8f);
+		Input.PressKey(KeyCode.X);
+		Engine.Step();
+		Input.ReleaseKey(KeyCode.X);
+		RunUntil(() => Active("LevelWonPopup_mc"), 20f);
+	}
+
+	[Fact]
+	public void RunnerWinSavesStarsAndCoinsOnceAndContinueLoadsTheNextLevel()
+	{
+		Persistence.Instance.SetIntInSlot("Level_1_1_Stars", 3);
+		WinRunnerLevel();
+		int stars = Level.RhythmGController.StarsWon;
+		HostPlayer.Wait(4f);
+		Assert.Equal(3, Persistence.Instance.GetIntInSlot("Level_1_1_Stars", -1, 0));
+		Assert.Equal(stars, Persistence.Instance.GetIntInSlot("lastStars", -1, -1));
+		Assert.Equal("1", GameObject.Find("coins_txt").GetComponent<Text>().text);
+		Assert.Equal(301f, Persistence.Instance.GetFloatInSlot("money", -1, 0));
+		Click("continue_btn");
+		RunUntil(() => ActiveScene == "RunnerLevel_1-2" && UnityEngine.Object.FindObjectOfType<LevelWonPopupManager>() == null);
+		Assert.Equal(2, Persistence.Instance.GetCurrentLevel());
+		Assert.Equal(1, Persistence.Instance.GetIntInSlot("Level_1_2_played", -1, 0));
+		Assert.Equal(301f, Persistence.Instance.GetFloatInSlot("money", -1, 0));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void RunnerWinAdRewardsShopButtonOpensTheShop()
+	{
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		WinRunnerLevel();
+		new GameObject("ads").AddComponent<FreeWheelController>();
+		HostPlayer.Wait(4f);
+		Click("watchad_btn");
+		HostPlayer.Wait(4f);
+		Assert.Equal(303f, Persistence.Instance.GetFloatInSlot("money", -1, 0));
+		Click("adreward_shop_btn");
+		RunUntil(() => ActiveScene == "Shop_SD");
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void ReviveAfterTheAdResumesTheRunnerLevelWithTheMeterReset()
+	{
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		LoseRunnerLevel();
+		new GameObject("ads").AddComponent<FreeWheelController>();
+		HostPlayer.Wait(1f);
+		Click("watchad_btn");
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelLostPopupManager>() == null);
+		Assert.False(Level.LevelFinished);
+		Assert.False(Level.Paused);
+		Assert.Equal(50f, Level.RhythmGController.RhythmMeterPct);
+		Assert.IsType<StateRun>(Level.Player.CurrentState);
+		RunUntil(() => Active("LevelWonPopup_mc"), 20f);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void FromTheHostWinALevelAndContinueThenLoseOneAndReplay()
+	{
+		List<string> commands = new List<string> { "load RunnerLevel_1-1", "wait 20", "click continue_btn", "wait 3", "scene", "wait 5" };
+		for(int i = 0; i < 12; i++)
+			commands.AddRange(new[] { "key A", "wait 0.2" });
+		commands.AddRange(new[] { "wait 10", "click playagain_btn", "wait 3", "scene", "quit" });
+		string output = Run(commands.ToArray());
+		Assert.Contains("[scene] RunnerLevel_1-1", output);
+		Assert.Equal(2, output.Split("[scene] RunnerLevel_1-2").Length - 1);
+		Assert.Equal(2, output.Split("scene: RunnerLevel_1-2").Length - 1);
+		Assert.True(output.IndexOf("LoseLevel") < output.LastIndexOf("[scene] RunnerLevel_1-2"));
+		Assert.DoesNotContain("no visible object", output);
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	static string Logged(Action run)
