@@ -116,7 +116,6 @@ public class ShopTests : GameTest
 	static void OpenShopOnline()
 	{
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		AdsUtils.firstTime = true;
 	}
 
 	static void WatchAd()
