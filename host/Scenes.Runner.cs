@@ -38,6 +38,11 @@ public static partial class Scenes
 		ids.coinIds.Add("coin");
 		game.AddComponent<LevelController>().levelConfig = Resources.Load<TextAsset>("Levels/RunnerLevel");
 		game.AddComponent<GameController>().exitToLevelSelectorAfterComplete = true;
+		LevelDebug debug = game.AddComponent<LevelDebug>();
+		debug.enabled = Config.Instance.DebugMode;
+		debug.musicSeeker = Add("musicSeeker").AddComponent<Slider>();
+		Add("time", debug.musicSeeker.transform).AddComponent<Text>();
+		debug.musicSeeker.gameObject.SetActive(Config.Instance.DebugMode);
 
 		GameObject camera = Add("GameCamera");
 		camera.tag = "MainCamera";

@@ -599,12 +599,11 @@ public class LevelController : MonoBehaviour {
         // For a 120 s clip the factor is 1/120000, so a 0.5 percentage gives 0.5 / (1/120) = 60 s.
         float jumpToPosition = posPercentage / ( musicTimeToPercentageFactor * 1000 );
         Debug.Log( " =================== posPercentage: " + posPercentage + " - jumpToPosition: " + jumpToPosition + " - teleportPlayer: " + teleportPlayer + " =================== " );
-        levelAudioSource.time = jumpToPosition;
+        levelAudioSource.time = jumpToPosition + audioLatencyOffset / 1000f;
 
         // The clock is read back from the seek result in samples, which may be snapped, so the
-        // player and actions line up with what the audio source will actually play. No latency
-        // offset is subtracted here, unlike in Update.
-        currentAudioPositionMs = levelAudioSource.timeSamples * invFreqToMs;
+        // player and actions line up with what the audio source will actually play.
+        currentAudioPositionMs = levelAudioSource.timeSamples * invFreqToMs - audioLatencyOffset;
         player.UpdatePosition( currentAudioPositionMs );
 
         // Check next action
