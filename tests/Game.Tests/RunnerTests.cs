@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -174,20 +173,9 @@ public class RunnerTests : GameTest
 	[Fact]
 	public void PlaysALevelFromTheHost()
 	{
-		StringWriter output = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(output);
-		try
-		{
-			Load("RunnerLevel_1-1");
-			foreach(string line in new[] { "wait 4.5", "key UpArrow", "wait 1.5", "key RightArrow", "wait 12", "scene" })
-				HostPlayer.Execute(line);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		string printed = output.ToString();
+		Persistence.Instance.SetIntInSlot("gameStarted", 1, 0);
+		string printed = Run("click play", "wait 2", "click slot_1_clip", "wait 2", "click world_1_btn", "wait 2", "click level_1_clip",
+			"wait 5", "key UpArrow", "wait 1.5", "key RightArrow", "wait 12", "scene");
 		Assert.Contains("[scene] RunnerLevel_1-1", printed);
 		Assert.Contains("PrepareLevelFinish", printed);
 		Assert.Contains("levelController.LevelWon: True", printed);
