@@ -48,6 +48,7 @@ public static partial class Scenes
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0f, 2f, -10f);
 		camera.AddComponent<CameraController>();
+		camera.AddComponent<CameraControllerInEditor>();
 		Add("container", camera.transform).AddComponent<Camera>();
 
 		GameObject floor = Add("Floor");

@@ -28,6 +28,13 @@ public class PathsTests : GameTest
 		Assert.Equal(Mathf.RoundToInt(level.CurrentAudioPositionMs).ToString(), GameObject.Find("time").GetComponent<Text>().text);
 	}
 
+	[Fact]
+	public void TheLevelCameraSortsTransparencyOrthographically()
+	{
+		Load("RunnerLevel_1-1");
+		Assert.Equal(TransparencySortMode.Orthographic, LevelController.Instance.GameCamera.NativeCamera.transparencySortMode);
+	}
+
 	static void InOrder(string output, params string[] lines)
 	{
 		int at = 0;
