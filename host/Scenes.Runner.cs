@@ -90,6 +90,17 @@ public static partial class Scenes
 			return pieces;
 		});
 
+		GameObject feedbacks = Add("ActionsFeedback");
+		foreach(LevelActionData.ActionType type in new[] { LevelActionData.ActionType.Jump, LevelActionData.ActionType.JumpGlide, LevelActionData.ActionType.Attack, LevelActionData.ActionType.Slide, LevelActionData.ActionType.Miss, LevelActionData.ActionType.Wrong })
+		{
+			string id = type.ToString().ToLower();
+			GameObject feedback = Add(id + "_feedback", feedbacks.transform);
+			feedback.AddComponent<ActionFeedback>().actionType = type;
+			string[] sequences = type >= LevelActionData.ActionType.Wrong ? new[] { id } : new[] { id + "_perfect", id + "_good" };
+			Clip(id, feedback.transform, sequences).gameObject.AddComponent<ActionFeedbackAnimation>().animationId = id;
+		}
+		feedbacks.AddComponent<ActionsFeedbackManager>();
+
 		RunnerPortal("StartPortal", 0f, true);
 		RunnerPortal("EndPortal", 50f, false);
 	}
@@ -254,10 +265,13 @@ public static partial class Scenes
 		foreach(KeyValuePair<RhythmActionView.ActionViewType, string[]> view in views)
 			for(int i = 0; i < 4; i++)
 				Clip(view.Key + "_" + i, root, view.Value).gameObject.AddComponent<RhythmActionView_SingleMC>().type = view.Key;
-		GameObject holdLines = Add("HOLD_HOLD", root);
-		foreach(string line in new[] { "LineRendererIdle", "LineRendererHold", "LineRendererWrong" })
-			Add(line, holdLines.transform).AddComponent<LineRenderer>().positionCount = 30;
-		holdLines.AddComponent<RhythmActionView_HoldLines>().type = RhythmActionView.ActionViewType.HOLD_HOLD;
+		for(int i = 0; i < 2; i++)
+		{
+			GameObject holdLines = Add("HOLD_HOLD_" + i, root);
+			foreach(string line in new[] { "LineRendererIdle", "LineRendererHold", "LineRendererWrong" })
+				Add(line, holdLines.transform).AddComponent<LineRenderer>().positionCount = 30;
+			holdLines.AddComponent<RhythmActionView_HoldLines>().type = RhythmActionView.ActionViewType.HOLD_HOLD;
+		}
 
 		GameObject wrong = Add("wrong_sound", root);
 		wrong.tag = "AudioFeedback";

@@ -14,10 +14,9 @@ public class ActionsFeedbackManager : MonoBehaviour {
 
 	public void OnActionPerfect()
 	{
-		// Jump is the fallback when no next action exists; the check is on NextActionData but
-		// NearestActionData is read.
+		// Jump is the fallback when no action is near.
 		LevelActionData.ActionType actionType = LevelActionData.ActionType.Jump;
-		if (LevelController.Instance.NextActionData != null) {
+		if (LevelController.Instance.NearestActionData != null) {
 			actionType = LevelController.Instance.NearestActionData.type; 
 		}
 		foreach (ActionFeedback af in actionFeedbacks) {
@@ -30,7 +29,7 @@ public class ActionsFeedbackManager : MonoBehaviour {
 	public void OnActionGood()
 	{
 		LevelActionData.ActionType actionType = LevelActionData.ActionType.Jump;
-		if (LevelController.Instance.NextActionData != null) {
+		if (LevelController.Instance.NearestActionData != null) {
 			actionType = LevelController.Instance.NearestActionData.type; 
 		}
 		foreach (ActionFeedback af in actionFeedbacks) {

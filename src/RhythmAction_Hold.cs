@@ -356,13 +356,10 @@ public class RhythmAction_Hold : RhythmAction
 		}
 	}
 
-	/// <summary>
-	/// Sets the sequence on the start mark twice; the end mark is not changed.
-	/// </summary>
 	void SetActionMarksSequence(string animationName, bool loop = false, bool allowRestart = true)
 	{
 		startActionView.MC.setSequence(animationName, loop, allowRestart);
-		startActionView.MC.setSequence(animationName, loop, allowRestart);
+		endActionView.MC.setSequence(animationName, loop, allowRestart);
 	}
 
 	void SetActiveLineRenderer(LineRenderer lineRendererToActivate)

@@ -42,7 +42,7 @@ public class RhythmAction_Swipe : RhythmAction_SingleAction
 			} else {
 				directionView.Deactivate ();
 
-				lastResult = Result.Perfect;
+				lastResult = Result.Right;
 			}
 		} else if (touchAction.Active && touchAction.CurrentPhase == IndividualTouchAction.Phase.Up && IsValidSwipe (touchAction)) {
 			// Either end of the swipe landing in a window is enough, so a swipe that starts early

@@ -179,6 +179,7 @@ public class RhythmGameController {
 		playerAlive = true;
 
 		canvas = UnityEngine.Object.FindObjectOfType<RunnerCanvas>();
+		actionsFeedbackManager = UnityEngine.Object.FindObjectOfType<ActionsFeedbackManager>();
 	}
 
 	//

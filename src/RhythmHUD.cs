@@ -284,7 +284,6 @@ public class RhythmHUD : MonoBehaviour {
 		else {
 			// Starts the cancel animation; Update switches to nocombo once it completes.
 			comboContainerMc.setSequence("canceled", false, false);
-			comboContainerMc.setSequence("nocombo", false, true);
 		}
 	}
 
