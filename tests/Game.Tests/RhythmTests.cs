@@ -33,6 +33,20 @@ public class RhythmTests : GameTest
 		Engine.Step();
 	}
 
+	static void Key(KeyCode key)
+	{
+		Input.PressKey(key);
+		Engine.Step();
+		Input.ReleaseKey(key);
+	}
+
+	static void Swipe(float x, float dx)
+	{
+		Touch(x);
+		Touch(x + dx);
+		Release();
+	}
+
 	/// <summary>The sequences the shown notes of that type play on that side of the screen.</summary>
 	static string[] Notes(ViewType type, bool left)
 	{
@@ -55,5 +69,84 @@ public class RhythmTests : GameTest
 		Assert.Empty(Notes(ViewType.SWIPE_L, false));
 		RhythmActionView swipe = Object.FindObjectsOfType<RhythmActionView>().Single(v => v.type == ViewType.SWIPE_R);
 		Assert.InRange(swipe.transform.position.y, 1f, 2f);
+	}
+
+	[Fact]
+	public void TapsHoldsAndSwipesAreJudgedByTimeAndGesture()
+	{
+		StartLevel();
+		AudioSource wrongSound = GameObject.Find("wrong_sound").GetComponent<AudioSource>();
+		At(1500f);
+		Touch(Left);
+		Assert.Contains("perfect_nocoin", Notes(ViewType.TAP, true));
+		Release();
+		At(3200f);
+		Key(KeyCode.X);
+		Assert.Contains("right_coin", Notes(ViewType.TAP, false));
+
+		At(3600f);
+		Touch(Right);
+		Assert.Equal(new[] { "perfect_nocoin" }, Notes(ViewType.HOLD_START, false));
+		At(4400f);
+		Release();
+		Assert.Equal(new[] { "right_nocoin" }, Notes(ViewType.HOLD_START, false));
+		Assert.Equal(new[] { "right_nocoin" }, Notes(ViewType.HOLD_END, false));
+		At(5000f);
+		Input.PressKey(KeyCode.A);
+		At(6000f);
+		Input.ReleaseKey(KeyCode.A);
+		Assert.Contains("right_nocoin", Notes(ViewType.HOLD_START, true));
+
+		At(6850f);
+		Swipe(Right, 80f);
+		Swipe(Right, -20f);
+		Assert.Equal(new[] { "idle_nocoin" }, Notes(ViewType.SWIPE_R, false));
+		At(6950f);
+		Swipe(Right, -80f);
+		Assert.Equal(new[] { "perfect_nocoin" }, Notes(ViewType.SWIPE_R, false));
+
+		At(8010f);
+		Assert.Contains("missed_nocoin", Notes(ViewType.TAP, true));
+		Assert.False(wrongSound.isPlaying);
+		At(8600f);
+		Touch(Right);
+		Assert.Contains("missed_nocoin", Notes(ViewType.TAP, false));
+		Assert.True(wrongSound.isPlaying);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void TheMeterComboCoinsAndStarsFollowTheResults()
+	{
+		StartLevel();
+		MovieClip meter = GameObject.Find("rhythm_meter").GetComponent<MovieClip>();
+		MovieClip combo = GameObject.Find("combo").GetComponent<MovieClip>();
+		At(1500f);
+		Touch(Left);
+		Release();
+		Assert.Equal(60f, Rhythm.RhythmMeterPct);
+		Assert.Equal("60", meter.CurrentSequence);
+		At(3000f);
+		Key(KeyCode.X);
+		Engine.Step();
+		Assert.Equal(70f, Rhythm.RhythmMeterPct);
+		Assert.Equal(1, Rhythm.Coins);
+		Assert.Equal("1", GameObject.Find("current_coins_bitmaptxt").GetComponent<BitmapText>().text);
+		Assert.Equal("2", GameObject.Find("combo_value_bitmaptxt").GetComponent<BitmapText>().text);
+		Assert.Equal("newvalue", combo.CurrentSequence);
+
+		RunUntil(() => Rhythm.Combo == 0);
+		Engine.Step();
+		Assert.Equal(65f, Rhythm.RhythmMeterPct);
+		Assert.Equal("canceled", combo.CurrentSequence);
+		RunUntil(() => combo.CurrentSequence == "nocombo", 1f);
+
+		At(7700f);
+		Key(KeyCode.Z);
+		RunUntil(() => Level.LevelFinished, 5f);
+		Engine.Step();
+		Assert.InRange(Rhythm.RhythmMeterPct, 50f, 98f);
+		Assert.Equal(2, Persistence.Instance.GetIntInSlot("lastStars", -1, -1));
+		Assert.Equal(1, Persistence.Instance.GetIntInSlot("lastCoins", -1, -1));
 	}
 }
