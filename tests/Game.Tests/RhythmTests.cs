@@ -47,6 +47,17 @@ public class RhythmTests : GameTest
 		Release();
 	}
 
+	static int Owned(int powerup)
+	{
+		return Persistence.Instance.GetIntInSlot("levelowned_powerup_" + powerup, -1, -1);
+	}
+
+	static void Use(string slot)
+	{
+		GameObject.Find(slot).transform.Find("hit_area").SendMessage("OnMouseDown");
+		Engine.Step();
+	}
+
 	/// <summary>The sequences the shown notes of that type play on that side of the screen.</summary>
 	static string[] Notes(ViewType type, bool left)
 	{
@@ -148,5 +159,82 @@ public class RhythmTests : GameTest
 		Assert.InRange(Rhythm.RhythmMeterPct, 50f, 98f);
 		Assert.Equal(2, Persistence.Instance.GetIntInSlot("lastStars", -1, -1));
 		Assert.Equal(1, Persistence.Instance.GetIntInSlot("lastCoins", -1, -1));
+	}
+
+	[Fact]
+	public void ExtraMeterGainDoublesTheGainAndShieldCancelsMissAndWrong()
+	{
+		Persistence.Instance.SetIntInSlot("powerupSlot_1", 2, -1);
+		Persistence.Instance.SetIntInSlot("powerupSlot_2", 3, -1);
+		Persistence.Instance.SetIntInSlot("levelowned_powerup_2", 2, -1);
+		Persistence.Instance.SetIntInSlot("levelowned_powerup_3", 2, -1);
+		StartLevel();
+		Use("PowerupRight");
+		Assert.Equal(1, Owned(3));
+		At(1500f);
+		Touch(Left);
+		Release();
+		Assert.Equal(70f, Rhythm.RhythmMeterPct);
+
+		Use("PowerupLeft");
+		Assert.Equal(1, Owned(2));
+		Key(KeyCode.Z);
+		At(3400f);
+		Assert.Equal(70f, Rhythm.RhythmMeterPct);
+		Assert.Equal(1, Rhythm.Combo);
+	}
+
+	[Fact]
+	public void AnExtraLifeRevivesOnce()
+	{
+		Persistence.Instance.SetIntInSlot("powerupSlot_1", 1, -1);
+		Persistence.Instance.SetIntInSlot("levelowned_powerup_1", 1, -1);
+		StartLevel();
+		Input.PressKey(KeyCode.A);
+		RunUntil(() => Level.Paused);
+		Input.ReleaseKey(KeyCode.A);
+		RunUntil(() => !Level.Paused);
+		Assert.Equal(50f, Rhythm.RhythmMeterPct);
+		Assert.IsType<StateRun>(Level.Player.CurrentState);
+		Assert.Equal(0, Owned(1));
+		Input.PressKey(KeyCode.A);
+		RunUntil(() => Level.LevelFinished);
+		Assert.False(Level.LevelWon);
+	}
+
+	[Fact]
+	public void PlaysALevelWithTypedTouchesFromTheHost()
+	{
+		string output = Run("load RunnerLevel_1-1", "wait 5.33", "touch 300 200", "release", "wait 0.95", "touch 980 200", "release",
+			"wait 1.05", "touch 980 200", "wait 0.6", "release", "wait 7", "scene");
+		Assert.Contains("[scene] RunnerLevel_1-1", output);
+		Assert.Contains("Level complete! Stars earned: 2", output);
+		Assert.Contains("scene: RunnerLevel_1-1", output);
+	}
+
+	// Slips
+
+	[Fact]
+	public void AHitShowsTheFeedbackOfTheNearestRunnerAction()
+	{
+		StartLevel();
+		RunUntil(() => Level.NextActionData == null, 12f);
+		Key(KeyCode.X);
+		Assert.True(GameObject.Find("attack_feedback").activeSelf);
+		Assert.Null(GameObject.Find("jump_feedback"));
+	}
+
+	[Fact]
+	public void ASwipeLateAfterItsHoldIsRight()
+	{
+		StartLevel();
+		At(5000f);
+		Touch(Left);
+		At(5900f);
+		Touch(Left + 80f);
+		At(6200f);
+		Release();
+		RunUntil(() => !Notes(ViewType.SWIPE_L, true).Contains("idle_nocoin"), 1f);
+		Assert.Equal(new[] { "right_nocoin" }, Notes(ViewType.SWIPE_L, true));
 	}
 }
