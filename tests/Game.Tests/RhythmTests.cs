@@ -21,9 +21,9 @@ public class RhythmTests : GameTest
 		RunUntil(() => Level.CurrentAudioPositionMs >= ms);
 	}
 
-	static void Touch(float x, float y = Low)
+	static void Touch(float x)
 	{
-		Input.SetTouch(x, y);
+		Input.SetTouch(x, Low);
 		Engine.Step();
 	}
 
