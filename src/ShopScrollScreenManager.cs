@@ -1096,70 +1096,7 @@ public class ShopScrollScreenManager : UIScreenManager {
                         print ("You already own this item");
                     }
                 } else {
-                    string strPersistence = "levelowned_" + assetIdCompra + "_" + strNumeroCompra;
-                    Debug.Log("strPersistencePowerup: " + strPersistence);
-                    int nroValue = Persistence.Instance.GetIntInSlot(strPersistence, -1, 0);
-                    int maxValuePowerup = int.Parse(Config.Instance.GetItem("powerup_max_amount", -1).ToString());
-                    if (nroValue < maxValuePowerup) {
-                        int nroValueToSet = 0;
-                        // Powerup stock is capped at powerup_max_amount. Holding 8 and buying a
-                        // pack of 5 with a max of 10 stores 10. The deducted price is the pack
-                        // price in every case.
-                        if ((nroValue + cantPowerUpCompra) > maxValuePowerup) {
-                            nroValueToSet = maxValuePowerup;
-                        } else {
-                            nroValueToSet = nroValue + cantPowerUpCompra;
-                        }
-                        Persistence.Instance.SetIntInSlot(strPersistence, nroValueToSet, -1);
-
-                        userMoney -= precioCompra;
-                        Persistence.Instance.SetFloatInSlot("money", userMoney, -1);
-                        getUserMoney();
-
-                        deselectButton();
-
-                        // At the cap, every button with this powerup's Id shows as owned, which
-                        // covers all of its packs.
-                        if (nroValueToSet == maxValuePowerup) {
-                            checkOwnedPowerup(uiBtnCompra.GetComponentInParent<UIButtonGroup>());
-                        }
-
-                        bool nuevoPowerup = true;
-                        foreach(string s in powerupOwned) {
-                            if (s == strPersistence) {
-                                nuevoPowerup = false;
-                            }
-                        }
-                        if (nuevoPowerup) {
-                            // A newly owned powerup fills a slot only while fewer than two are
-                            // owned. The owned count before adding is the slot index, so the first
-                            // goes to slot 1 and the second to slot 2.
-                            if (powerupOwned.Count <= 1) {
-                                placeInSlot(powerupOwned.Count, strNumeroCompra, nroValueToSet);
-                            }
-                            powerupOwned.Add(strPersistence);
-                        }
-
-                        refreshPowerupPrices();
-
-                        checkBotonesNavegacionSlotsPowerup();
-                        checkEnoughMoneyPowerup(uiBtnCompra.GetComponentInParent<UIButtonGroup>());
-
-                        Text[] tarr = shopPopUpMC.GetComponentsInChildren<Text>();
-                        foreach (var t in tarr) {
-                            if (t.name.Contains("cantPopUp_txt")) {
-                                t.text = nroValueToSet.ToString();
-                            }
-                        }
-
-                        buyFeedbackAnimationMC.gameObject.SetActive(true);
-                        buyFeedbackAnimationMC.setSequence("enter", false, true);
-
-                        soundManager.playSound(soundManager.equipPowerUp);
-                    } else {
-                        print("powerup maxed out");
-                        deselectButton();
-                    }
+                    comprarPowerup();
                 }
             } else {
                 print ("no te alcanza");
@@ -1226,6 +1163,76 @@ public class ShopScrollScreenManager : UIScreenManager {
             if (nroPowerup != 0) {
                 powerupSlotText.GetComponent<Text>().text = nroPowerup.ToString();
             }
+        }
+    }
+
+    /// <summary>
+    /// Adds a pack of cantPowerUpCompra to the powerup's stock, charging precioCompra.
+    /// </summary>
+    private void comprarPowerup() {
+        string strPersistence = "levelowned_" + assetIdCompra + "_" + strNumeroCompra;
+        Debug.Log("strPersistencePowerup: " + strPersistence);
+        int nroValue = Persistence.Instance.GetIntInSlot(strPersistence, -1, 0);
+        int maxValuePowerup = int.Parse(Config.Instance.GetItem("powerup_max_amount", -1).ToString());
+        if (nroValue < maxValuePowerup) {
+            int nroValueToSet = 0;
+            // Powerup stock is capped at powerup_max_amount. Holding 8 and buying a
+            // pack of 5 with a max of 10 stores 10. The deducted price is the pack
+            // price in every case.
+            if ((nroValue + cantPowerUpCompra) > maxValuePowerup) {
+                nroValueToSet = maxValuePowerup;
+            } else {
+                nroValueToSet = nroValue + cantPowerUpCompra;
+            }
+            Persistence.Instance.SetIntInSlot(strPersistence, nroValueToSet, -1);
+
+            userMoney -= precioCompra;
+            Persistence.Instance.SetFloatInSlot("money", userMoney, -1);
+            getUserMoney();
+
+            deselectButton();
+
+            // At the cap, every button with this powerup's Id shows as owned, which
+            // covers all of its packs.
+            if (nroValueToSet == maxValuePowerup) {
+                checkOwnedPowerup(uiBtnCompra.GetComponentInParent<UIButtonGroup>());
+            }
+
+            bool nuevoPowerup = true;
+            foreach(string s in powerupOwned) {
+                if (s == strPersistence) {
+                    nuevoPowerup = false;
+                }
+            }
+            if (nuevoPowerup) {
+                // A newly owned powerup fills a slot only while fewer than two are
+                // owned. The owned count before adding is the slot index, so the first
+                // goes to slot 1 and the second to slot 2.
+                if (powerupOwned.Count <= 1) {
+                    placeInSlot(powerupOwned.Count, strNumeroCompra, nroValueToSet);
+                }
+                powerupOwned.Add(strPersistence);
+            }
+
+            refreshPowerupPrices();
+
+            checkBotonesNavegacionSlotsPowerup();
+            checkEnoughMoneyPowerup(uiBtnCompra.GetComponentInParent<UIButtonGroup>());
+
+            Text[] tarr = shopPopUpMC.GetComponentsInChildren<Text>();
+            foreach (var t in tarr) {
+                if (t.name.Contains("cantPopUp_txt")) {
+                    t.text = nroValueToSet.ToString();
+                }
+            }
+
+            buyFeedbackAnimationMC.gameObject.SetActive(true);
+            buyFeedbackAnimationMC.setSequence("enter", false, true);
+
+            soundManager.playSound(soundManager.equipPowerUp);
+        } else {
+            print("powerup maxed out");
+            deselectButton();
         }
     }
 
@@ -1942,7 +1949,7 @@ public class ShopScrollScreenManager : UIScreenManager {
         string nroInJson = getTextFromJson(j, groupName, "probabilityAdPrize");
 
         if (nroInJson != "not_found" && int.Parse(Config.Instance.GetItem("items", -1)[i][1][j]["probabilityAdPrize"].ToString()) > 0) {
-            ItemToWinData item = new ItemToWinData(groupName, id, float.Parse(Config.Instance.GetItem("items", -1)[i][1][j]["probabilityAdPrize"].ToString()), int.Parse(Config.Instance.GetItem("items", -1)[i][1][j]["cost"].ToString()));
+            ItemToWinData item = new ItemToWinData(groupName, id, float.Parse(Config.Instance.GetItem("items", -1)[i][1][j]["probabilityAdPrize"].ToString()), groupName == "powerup" ? 0 : int.Parse(Config.Instance.GetItem("items", -1)[i][1][j]["cost"].ToString()));
 
             if (Persistence.Instance.GetIntInSlot("levelowned_" + groupName + "_" + id, -1, 0) == 0) {
                 itemsToWin.Add(item);
@@ -3131,49 +3138,55 @@ public class ShopScrollScreenManager : UIScreenManager {
         }
 
         if (wonItem) {
-            if (assetIdCompra != "powerup") {
-                if (Persistence.Instance.GetIntInSlot("levelowned_" + assetIdCompra + "_" + strNumeroCompra, -1, 0) == 0) {
+            if (assetIdCompra == "powerup" || Persistence.Instance.GetIntInSlot("levelowned_" + assetIdCompra + "_" + strNumeroCompra, -1, 0) == 0) {
+                if (assetIdCompra != "powerup") {
                     comprarItem();
-
-                    int itemWonTabNbr = 0;
-
-                    switch (assetIdCompra)
-                    {
-                        case "uniform":
-                            itemWonTabNbr = 1;
-                            break;
-                        case "hair":
-                            itemWonTabNbr = 2;
-                            break;
-                        case "weapon":
-                            itemWonTabNbr = 3;
-                            break;
-                        case "earth":
-                            itemWonTabNbr = 4;
-                            break;
-                        default:
-                            itemWonTabNbr = 5;
-                            break;
-                    }
-                    Debug.Log("WON " + assetIdCompra + " - itemWonTabNbr: " + itemWonTabNbr);
-
-                    // Tabs follow the order uniform, hair, weapon, earth, powerup, so tab number n
-                    // is button n-1.
-                    UIButton uiBtn = tabButtonGroup.GroupItemButtons[itemWonTabNbr-1];
-                    if (tabButtonGroup.isTabController) {
-                        currentTab = itemWonTabNbr;
-                        tabEnter(int.Parse(uiBtn.Id));
-                        setExtraButtonsMask(int.Parse(uiBtn.Id) - 1, 0);
-
-                        // Para asegurarnos de que comience el loop de selected
-                        tabButtonGroup.deselectButton();
-
-                        tabButtonGroup.nroButtonSelected = int.Parse(uiBtn.Id);
-                        tabButtonGroup.setSelectedButton();
-                    }
-                } else {
-                    print("You already own this item");
                 }
+
+                int itemWonTabNbr = 0;
+
+                switch (assetIdCompra)
+                {
+                    case "uniform":
+                        itemWonTabNbr = 1;
+                        break;
+                    case "hair":
+                        itemWonTabNbr = 2;
+                        break;
+                    case "weapon":
+                        itemWonTabNbr = 3;
+                        break;
+                    case "earth":
+                        itemWonTabNbr = 4;
+                        break;
+                    default:
+                        itemWonTabNbr = 5;
+                        break;
+                }
+                Debug.Log("WON " + assetIdCompra + " - itemWonTabNbr: " + itemWonTabNbr);
+
+                // Tabs follow the order uniform, hair, weapon, earth, powerup, so tab number n
+                // is button n-1.
+                UIButton uiBtn = tabButtonGroup.GroupItemButtons[itemWonTabNbr-1];
+                if (tabButtonGroup.isTabController) {
+                    currentTab = itemWonTabNbr;
+                    tabEnter(int.Parse(uiBtn.Id));
+                    setExtraButtonsMask(int.Parse(uiBtn.Id) - 1, 0);
+
+                    // Para asegurarnos de que comience el loop de selected
+                    tabButtonGroup.deselectButton();
+
+                    tabButtonGroup.nroButtonSelected = int.Parse(uiBtn.Id);
+                    tabButtonGroup.setSelectedButton();
+                }
+                if (assetIdCompra == "powerup") {
+                    // A won powerup is given as its first pack, free (its cost here is 0).
+                    uiBtnCompra = getButtonGroupFromName("powerup").GroupItemButtons.Find(b => b.Id == strNumeroCompra);
+                    cantPowerUpCompra = int.Parse(getTextInChildren("packCant", uiBtnCompra.gameObject).text);
+                    comprarPowerup();
+                }
+            } else {
+                print("You already own this item");
             }
         } else {
             int coinsReward = int.Parse((Config.Instance.GetItem("coins_rewarded_on_shop_after_ads", -1)).ToString());

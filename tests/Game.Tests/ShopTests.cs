@@ -38,7 +38,7 @@ public class ShopTests : GameTest
 
 	static void OwnAdPrizes()
 	{
-		foreach(string item in new[] { "uniform_3", "hair_3", "weapon_2", "earth_2" })
+		foreach(string item in new[] { "uniform_3", "hair_3", "weapon_2", "earth_2", "powerup_2" })
 			Save.SetIntInSlot("levelowned_" + item, 1);
 	}
 
@@ -118,9 +118,11 @@ public class ShopTests : GameTest
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 	}
 
-	static void WatchAd()
+	/// <summary>Watches the ad with a seeded roll: the default seed wins an item, not the powerup.</summary>
+	static void WatchAd(int seed = 1)
 	{
 		HostPlayer.Wait(2.1f);
+		UnityEngine.Random.InitState(seed);
 		Click("showAds_btn");
 	}
 
@@ -150,6 +152,17 @@ public class ShopTests : GameTest
 		Assert.Equal("300", Text("money"));
 		Click("acceptReward_btn_clip");
 		Assert.Null(GameObject.Find("itemWonAds_txt"));
+	}
+
+	[Fact]
+	public void AnAdThatRollsThePowerupGivesItsFirstPackAndFillsASlot()
+	{
+		OpenShopOnline();
+		OpenShop();
+		WatchAd(10);
+		Assert.Equal(3, Save.GetIntInSlot("levelowned_powerup_2"));
+		Assert.Equal(2, Save.GetIntInSlot("powerupSlot_1"));
+		Assert.Equal(300f, Save.GetFloatInSlot("money"));
 	}
 
 	[Fact]
