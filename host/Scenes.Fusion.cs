@@ -109,6 +109,10 @@ public static partial class Scenes
 		manager.fusionGameConfig = config;
 		manager.exitToLevelSelectorAfterComplete = false;
 		manager.readyGo = Clip("readyGo", canvas.transform, "default").gameObject;
+		ScreenshotCapture screenshot = managerGo.AddComponent<ScreenshotCapture>();
+		screenshot.cameraScreenshot = camera;
+		screenshot.targetGameObject = Add("screenshot", canvas.transform);
+		screenshot.targetGameObject.AddComponent<Image>().enabled = false;
 
 		FusionGameManager game = Add("FusionGameManager").AddComponent<FusionGameManager>();
 		manager.fgMgr = game;

@@ -457,6 +457,6 @@ public class FusionGameManager
 		yield return new WaitForSeconds(timeInSeconds);
 		
 		string runnerLevelSceneName = LevelsDataUtils.GetRunnerLevelSceneName();
-		LoadLevelAsync(runnerLevelSceneName);
+		LoadLevelAsyncSinFondo(runnerLevelSceneName);
 	}
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GAF.Core;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class FusionTests : GameTest
@@ -144,7 +145,12 @@ public class FusionTests : GameTest
 		Assert.Null(GameObject.Find("FusionDancingPearl(Clone)"));
 		Assert.Equal("FusionQuartzPearl", GameObject.Find("FusionDancingQuartz(Clone)").GetComponent<MovieClip>().CurrentSequence);
 		Assert.Null(GameObject.FindWithTag("RhythmMeter"));
+		RunUntil(() => GameObject.Find("LoaderResultadoFusion(Clone)") != null, 5);
+		Image shot = GameObject.Find("screenshot").GetComponent<Image>();
 		RunUntil(() => ActiveScene == "RunnerLevel_1-1");
+		Assert.True(shot && shot.enabled && shot.sprite != null);
+		Assert.Equal("LoaderResultadoFusion(Clone)", shot.transform.root.name);
+		Assert.Equal(LayerMask.NameToLayer("transition"), shot.gameObject.layer);
 	}
 
 	[Fact]
