@@ -197,8 +197,7 @@ namespace UnityEngine
 			destroyed = true;
 		}
 
-		/// <summary>This object and its descendants, depth first; inactive ones left out unless asked.</summary>
-		/// <summary>As Unity: the object searched from is included even when inactive; below it, inactive objects are skipped.</summary>
+		/// <summary>This object and its descendants, depth first. As Unity: the object searched from is included even when inactive; below it, inactive objects are skipped.</summary>
 		internal IEnumerable<GameObject> Descendants(bool includeInactive, bool from = true)
 		{
 			if(!includeInactive && !from && !gameObject.activeSelf)
