@@ -2008,6 +2008,12 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 				int cantPossibleItems = availableItemIds.Count;
 
+				// For color the index is drawn from at most the first ten offered, because
+				// HideStripedColors hides indices 10 and 11.
+				if(jsonBname == "color") {
+					cantPossibleItems = Mathf.Min(10, availableItemIds.Count);
+				}
+
 				int nroRandom = Random.Range(0, cantPossibleItems);
 
 				cantBotonesLibres = 0;

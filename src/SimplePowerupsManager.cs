@@ -11,7 +11,6 @@ public class SimplePowerupsManager {
 	private const int EXTRA_METER_GAIN = 3;
 
 	private SortedDictionary<int, SimplePowerup> powerups;
-	private MovieClip rhythmMeterMC;
 
 	public SimplePowerupsManager() {
 		powerups = new SortedDictionary<int, SimplePowerup>();
@@ -19,7 +18,7 @@ public class SimplePowerupsManager {
 
 	/// <summary>
 	/// Creates the power-up numbered as in the shop (1 extra life, 2 shield, 3 extra meter gain)
-	/// for the slot, with its stock from the save slot. Any other number (0 = empty slot) gives
+	/// for the slot; its button then reads its stock. Any other number (0 = empty slot) gives
 	/// null and leaves the slot empty.
 	/// </summary>
 	public SimplePowerup AddPowerup(int slotNumber, int powerupNumber) {
@@ -41,17 +40,14 @@ public class SimplePowerupsManager {
 			return null;
 		}
 
-		powerup.Qty = Persistence.Instance.GetIntInSlot("levelowned_powerup_" + powerupNumber, -1, 0);
-		powerup.InitialQty = powerup.Qty;
 		powerups[slotNumber] = powerup;
 		return powerup;
 	}
 
 	/// <summary>
-	/// Keeps the rhythm meter clip of the HUD.
+	/// Hands over the HUD's rhythm meter clip; none of these power-ups draws on it.
 	/// </summary>
 	public void InitializeHUD(MovieClip rhythmMeterMC) {
-		this.rhythmMeterMC = rhythmMeterMC;
 	}
 
 	public void Update() {

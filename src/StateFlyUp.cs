@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Rising state. A jump press counts as a jump, attack and slide switch to air attacks, and it
-/// falls only after entering without a jump.
+/// Rising state. A jump press counts as a jump, attack and slide switch to air attacks, and a
+/// jump press holds off the fall until the next physics step.
 /// </summary>
 public class StateFlyUp : PlayerState 
 {

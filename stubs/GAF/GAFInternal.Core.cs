@@ -32,8 +32,6 @@ namespace GAFInternal.Core
 		bool playing;
 		bool controlled;
 		float frameTimer;
-		Color tintColor = Color.white;
-		Vector4 tintOffset = Vector4.zero;
 
 		public GAFSequenceData currentSequence { get { return sequence; } }
 
@@ -116,10 +114,9 @@ namespace GAFInternal.Core
 			goTo(frameNumber, false);
 		}
 
+		/// <summary>Tints the clip when drawn; nothing is drawn here.</summary>
 		public void setColorAndOffset(Color color, Vector4 offset)
 		{
-			tintColor = color;
-			tintOffset = offset;
 		}
 
 		public bool isVisibleInHierarchy()

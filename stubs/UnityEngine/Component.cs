@@ -36,11 +36,6 @@ namespace UnityEngine
 		{
 			gameObject.SendMessage(methodName, value, options);
 		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			gameObject.BroadcastMessage(methodName, value, options);
-		}
 	}
 
 	public class Behaviour : Component
@@ -118,11 +113,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			invokes.RemoveAll(i => i.Key == methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return invokes.Exists(i => i.Key == methodName);
 		}
 
 		public static void print(object message)

@@ -222,8 +222,6 @@ namespace UnityEngine
 			Console.WriteLine("Exception: " + exception);
 		}
 
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

@@ -206,12 +206,6 @@ namespace UnityEngine
 			SendMessage(methodName, null, options);
 		}
 
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach(GameObject go in ownTransform.Descendants(false))
-				go.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
 		public static GameObject Find(string name)
 		{
 			if(name.Contains("/"))

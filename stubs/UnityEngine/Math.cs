@@ -193,7 +193,6 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 	}
 
 	[Serializable]
@@ -374,7 +373,6 @@ namespace UnityEngine
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 
 		public static float Clamp(float value, float min, float max)
 		{
@@ -501,11 +499,6 @@ namespace UnityEngine
 		{
 			this.origin = origin;
 			this.direction = direction.normalized;
-		}
-
-		public Vector3 GetPoint(float distance)
-		{
-			return origin + direction * distance;
 		}
 	}
 

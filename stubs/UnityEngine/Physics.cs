@@ -150,23 +150,6 @@ namespace UnityEngine
 		{
 			return Array.IndexOf(names, layerName);
 		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 && names[layer] != null ? names[layer] : "";
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach(string layerName in layerNames)
-			{
-				int layer = NameToLayer(layerName);
-				if(layer >= 0)
-					mask |= 1 << layer;
-			}
-			return mask;
-		}
 	}
 
 	public static class Physics
@@ -187,11 +170,6 @@ namespace UnityEngine
 			}
 			ignoredLayers[layer1, layer2] = ignore;
 			ignoredLayers[layer2, layer1] = ignore;
-		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			return ignoredLayers[layer1, layer2];
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)

@@ -43,7 +43,7 @@ namespace UnityEngine
 		public Quaternion rotation
 		{
 			get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
-			set { localRotation = parentTransform == null ? value : Inverse(parentTransform.rotation) * value; }
+			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
 		public Vector3 position
@@ -68,11 +68,6 @@ namespace UnityEngine
 		public Vector3 up { get { return rotation * new Vector3(0f, 1f, 0f); } }
 		public Vector3 forward { get { return rotation * new Vector3(0f, 0f, 1f); } }
 
-		static Quaternion Inverse(Quaternion q)
-		{
-			return new Quaternion(-q.x, -q.y, -q.z, q.w);
-		}
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			return position + rotation * Vector3.Scale(lossyScale, p);
@@ -80,14 +75,9 @@ namespace UnityEngine
 
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
-			Vector3 local = Inverse(rotation) * (p - position);
+			Vector3 local = Quaternion.Inverse(rotation) * (p - position);
 			Vector3 s = lossyScale;
 			return new Vector3(s.x == 0f ? 0f : local.x / s.x, s.y == 0f ? 0f : local.y / s.y, s.z == 0f ? 0f : local.z / s.z);
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			position = position + rotation * translation;
 		}
 
 		public void SetParent(Transform newParent)
@@ -140,29 +130,6 @@ namespace UnityEngine
 				current = next;
 			}
 			return current;
-		}
-
-		public int GetSiblingIndex()
-		{
-			return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if(parentTransform == null)
-				return;
-			parentTransform.children.Remove(this);
-			parentTransform.children.Insert(System.Math.Max(0, System.Math.Min(index, parentTransform.children.Count)), this);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
 		}
 
 		internal void CopyLocal(Transform from)
