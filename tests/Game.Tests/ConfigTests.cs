@@ -27,7 +27,7 @@ public class ConfigTests : GameTest
 	[Fact]
 	public void TextsAnswerAnIdAndLeaveUnknownOnesEmpty()
 	{
-		Assert.Equal("Sunny Beach", Texts.Instance.GetText("worldName_1"));
+		Assert.Equal("Sunny Beach", Texts.Instance.GetText("world_1_name"));
 		Assert.Equal("", Texts.Instance.GetText("no_such_text"));
 	}
 }

@@ -19,10 +19,9 @@ public class CreatorTests : GameTest
 		public override void Start() { base.Start(); LoadLevelAsyncSetupCreator("GemsonaCreator"); }
 	}
 
-	static void StandIns()
+	static void AroundTheCreator()
 	{
-		foreach(string name in new[] { "Map", "StoryContinue" })
-			SceneManager.AddScene(name, () => Scenes.Add(name).AddComponent<UIScreenManager>());
+		StandIns("Map", "StoryContinue");
 		SceneManager.AddScene("SelectSlot", () =>
 		{
 			UIScreenManager manager = Scenes.Add("SelectSlot").AddComponent<UIScreenManager>();
@@ -35,7 +34,7 @@ public class CreatorTests : GameTest
 
 	void Open(string from, int slot = 0, string bodyType = "Quartz")
 	{
-		StandIns();
+		AroundTheCreator();
 		UIScreenManager.prevScene = from;
 		Persistence.Instance.SetSlot(slot);
 		Persistence.Instance.SetStringInSlot("bodyType", bodyType);
@@ -188,7 +187,7 @@ public class CreatorTests : GameTest
 	[Fact]
 	public void NewUserMakesACharacterFromTheHost()
 	{
-		StandIns();
+		AroundTheCreator();
 		string output = Run("click play", "wait 3", "click slot_1_clip", "wait 4", "scene", "click buttonCustomization_3_clip",
 			"click nextTab_btn", "click nextTab_btn", "click buttonCustomization_2_clip", "click nextTab_btn", "click nextTab_btn",
 			"click continue_btn", "wait 3", "quit");

@@ -54,6 +54,30 @@ public abstract class GameTest : IDisposable
 
 	protected static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
 
+	/// <summary>Bare screens under the names of scenes that the test doesn't need built, so that the loader can land there.</summary>
+	protected static void StandIns(params string[] names)
+	{
+		foreach(string name in names)
+			SceneManager.AddScene(name, () => Scenes.Add(name).AddComponent<UIScreenManager>());
+	}
+
+	protected static LevelController Level { get { return LevelController.Instance; } }
+
+	/// <summary>Loads the first runner level and waits until its ReadyGo is over.</summary>
+	protected static void StartLevel()
+	{
+		Load("RunnerLevel_1-1");
+		RunUntil(() => !Level.Paused, 6f);
+	}
+
+	/// <summary>The key goes down for one frame.</summary>
+	protected static void Key(KeyCode key)
+	{
+		Input.PressKey(key);
+		Engine.Step();
+		Input.ReleaseKey(key);
+	}
+
 	/// <summary>Runs the program with the typed commands and returns what it printed.</summary>
 	protected static string Run(params string[] commands)
 	{

@@ -147,12 +147,9 @@ public class ResultsTests : GameTest
 		RunUntil(() => ActiveScene == "LevelSelection_SD");
 	}
 
-	static LevelController Level { get { return LevelController.Instance; } }
-
 	static void LoseRunnerLevel()
 	{
-		Load("RunnerLevel_1-1");
-		RunUntil(() => !Level.Paused, 6f);
+		StartLevel();
 		Input.PressKey(KeyCode.A);
 		RunUntil(() => Level.RhythmGController.RhythmMeterPct == 0f);
 		Input.ReleaseKey(KeyCode.A);

@@ -7,14 +7,7 @@ public class RhythmTests : GameTest
 {
 	const float Left = 300f, Right = 980f, Low = 200f;
 
-	static LevelController Level { get { return LevelController.Instance; } }
 	static RhythmGameController Rhythm { get { return Level.RhythmGController; } }
-
-	static void StartLevel()
-	{
-		Load("RunnerLevel_1-1");
-		RunUntil(() => !Level.Paused, 6f);
-	}
 
 	static void At(float ms)
 	{
@@ -31,13 +24,6 @@ public class RhythmTests : GameTest
 	{
 		Input.ReleaseTouch();
 		Engine.Step();
-	}
-
-	static void Key(KeyCode key)
-	{
-		Input.PressKey(key);
-		Engine.Step();
-		Input.ReleaseKey(key);
 	}
 
 	static void Swipe(float x, float dx)

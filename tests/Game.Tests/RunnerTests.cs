@@ -5,22 +5,7 @@ using Xunit;
 
 public class RunnerTests : GameTest
 {
-	static LevelController Level { get { return LevelController.Instance; } }
 	static Player Player { get { return Level.Player; } }
-
-	static void StartLevel()
-	{
-		Load("RunnerLevel_1-1");
-		RunUntil(() => !Level.Paused, 6f);
-	}
-
-	static void Key(KeyCode key)
-	{
-		Input.PressKey(key);
-		Engine.Step();
-		Input.ReleaseKey(key);
-		Engine.Step();
-	}
 
 	/// <summary>The player's states, in order, as the level plays until done.</summary>
 	static List<string> States(Func<bool> done)

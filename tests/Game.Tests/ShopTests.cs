@@ -42,11 +42,6 @@ public class ShopTests : GameTest
 			Save.SetIntInSlot("levelowned_" + item, 1);
 	}
 
-	static void BareMap()
-	{
-		SceneManager.AddScene("Map", () => Scenes.Add("Map").AddComponent<UIScreenManager>());
-	}
-
 	[Fact]
 	public void ShowsEachTabsItemsForTheBodyTypeWithPricesAndOwnedMarks()
 	{
@@ -168,7 +163,7 @@ public class ShopTests : GameTest
 	[Fact]
 	public void TheTutorialRunsOnceGivesItsCoinsAndContinueOrEscapeGoBackToMap()
 	{
-		BareMap();
+		StandIns("Map");
 		Save.SetInt("tutorial_shop", 1);
 		OpenShop();
 		TutorialUpToPurchase("buttonShop_1_clip");

@@ -9,13 +9,6 @@ public class SlotsTests : GameTest
 {
 	static Persistence Saved { get { return Persistence.Instance; } }
 
-	/// <summary>Bare screens under the names of scenes that other parts build, so that the loader can land there.</summary>
-	static void StandIns(params string[] names)
-	{
-		foreach(string name in names)
-			SceneManager.AddScene(name, () => Scenes.Add(name).AddComponent<UIScreenManager>());
-	}
-
 	static void ClickAndLoad(string button, string scene)
 	{
 		Assert.True(HostPlayer.Click(button));
