@@ -33,8 +33,7 @@ public static partial class Scenes
 	static int Timeline(GAFAnimationAsset asset, string linkage, params string[] sequences)
 	{
 		int id = asset.AddTimeline(linkage, (uint)(10 * sequences.Length));
-		for(int i = 0; i < sequences.Length; i++)
-			asset.getTimeline(id).AddSequence(sequences[i], (uint)(10 * i + 1), (uint)(10 * i + 10));
+		AddSequences(asset, id, sequences);
 		return id;
 	}
 

@@ -47,9 +47,15 @@ public static partial class Scenes
 	public static GAFAnimationAsset Asset(string name, params string[] sequences)
 	{
 		GAFAnimationAsset asset = GAFAnimationAsset.Create(name, (uint)(10 * sequences.Length));
-		for(int i = 0; i < sequences.Length; i++)
-			asset.getTimeline(0).AddSequence(sequences[i], (uint)(10 * i + 1), (uint)(10 * i + 10));
+		AddSequences(asset, 0, sequences);
 		return asset;
+	}
+
+	/// <summary>The named sequences on a timeline of the asset, 10 frames each, one after the other.</summary>
+	public static void AddSequences(GAFAnimationAsset asset, int timelineID, string[] sequences)
+	{
+		for(int i = 0; i < sequences.Length; i++)
+			asset.getTimeline(timelineID).AddSequence(sequences[i], (uint)(10 * i + 1), (uint)(10 * i + 10));
 	}
 
 	/// <summary>Puts the clip on go, as the GAF importer does, with the game's MovieClip over it.</summary>
