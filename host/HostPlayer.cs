@@ -73,6 +73,14 @@ public static class HostPlayer
 				Input.ReleaseTouch();
 				Frames(1);
 				break;
+			case "slide":
+				GameObject slider = GameObject.Find(words[1]);
+				if(slider == null || slider.GetComponent<Slider>() == null)
+					Console.WriteLine("no visible slider named " + words[1]);
+				else
+					slider.GetComponent<Slider>().value = float.Parse(words[2], CultureInfo.InvariantCulture);
+				Frames(1);
+				break;
 			case "wait":
 				Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
 				break;

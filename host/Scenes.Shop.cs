@@ -37,11 +37,13 @@ public static partial class Scenes
 			Gaf("powerup_level_clip", clip.transform, new string[0]);
 	}
 
-	/// <summary>A tab's group: the row of three authored buttons, 300 apart.</summary>
+	/// <summary>A tab's group: the row of three authored buttons, 300 apart, and its page arrows.</summary>
 	static GameObject ShopGroup(string name, Transform main, bool powerup)
 	{
 		GameObject group = Gaf(name, main, new[] { "buttonsGroup" }, "idle");
-		GameObject row = Gaf("buttonsGroup_clip", group.transform.Find("buttonsGroup"), new[] { "buttonShop_1", "buttonShop_2", "buttonShop_3" });
+		GameObject row = Gaf("buttonsGroup_clip", group.transform.Find("buttonsGroup"), new[] { "buttonShop_1", "buttonShop_2", "buttonShop_3", "prevPage", "nextPage" });
+		Gaf("prev_clip", row.transform.Find("prevPage"), new string[0], "idle");
+		Gaf("next_clip", row.transform.Find("nextPage"), new string[0], "idle");
 		for(int i = 1; i <= 3; i++)
 		{
 			Transform holder = row.transform.Find("buttonShop_" + i);

@@ -15,8 +15,8 @@ public class PathsTests : GameTest
 		HostPlayer.Wait(1f);
 		Slider seeker = GameObject.Find("musicSeeker").GetComponent<Slider>();
 		Assert.Equal(level.GetPercentage(), seeker.value, 2);
-		seeker.value = 0.5f;
-		Assert.InRange(level.CurrentAudioPositionMs, 5990f, 6010f);
+		HostPlayer.Execute("slide musicSeeker 0.5");
+		Assert.InRange(level.CurrentAudioPositionMs, 5990f, 6030f);
 		LevelDebug debug = level.GetComponent<LevelDebug>();
 		debug.loopFromMs = 2000;
 		debug.loopToMs = 3000;

@@ -84,28 +84,33 @@ public class ShopTests : GameTest
 	public void PowerupPacksAddStockUpToTheMaxFillAnEmptySlotAndTheArrowsCycle()
 	{
 		Save.SetFloatInSlot("money", 1000);
-		Save.SetIntInSlot("levelowned_powerup_3", 2);
-		Save.SetIntInSlot("powerupSlot_1", 3);
 		OpenShop();
 		Click("button_5_clip");
 		Click("buttonShop_1_clip");
 		Click("accept_btn_clip");
 		Assert.Equal(3, Save.GetIntInSlot("levelowned_powerup_1"));
-		Assert.Equal(1, Save.GetIntInSlot("powerupSlot_2"));
+		Assert.Equal(1, Save.GetIntInSlot("powerupSlot_1"));
 		Click("buttonShop_2_clip");
 		Click("accept_btn_clip");
 		Assert.Equal(9, Save.GetIntInSlot("levelowned_powerup_1"));
 		Click("buttonShop_3_clip");
 		Click("accept_btn_clip");
-		Assert.Equal(500f, Save.GetFloatInSlot("money"));
+		Assert.Equal(2, Save.GetIntInSlot("powerupSlot_2"));
 		Assert.Equal(new[] { "1 100 owned_idle", "1 250 owned_idle", "2 150 init_idle" }, Items("powerup_bg").Take(3));
+		Assert.Null(GameObject.Find("prev1_clip"));
+		Click("buttonShop_4_clip");
+		Assert.Null(GameObject.Find("accept_btn_clip"));
+		Click("next_clip");
+		Click("buttonShop_4_clip");
+		Click("accept_btn_clip");
+		Assert.Equal(300f, Save.GetFloatInSlot("money"));
 		Assert.NotNull(GameObject.Find("prev1_clip"));
 
 		Click("next1_clip");
-		Assert.Equal(2, Save.GetIntInSlot("powerupSlot_1"));
-		Assert.Equal("powerup_2", GameObject.Find("slot_1_clip").GetComponentsInChildren<GAF.Core.GAFMovieClip>().First(c => c.name == "powerupIcon_clip").currentSequence.name);
-		Click("prev1_clip");
 		Assert.Equal(3, Save.GetIntInSlot("powerupSlot_1"));
+		Assert.Equal("powerup_3", GameObject.Find("slot_1_clip").GetComponentsInChildren<GAF.Core.GAFMovieClip>().First(c => c.name == "powerupIcon_clip").currentSequence.name);
+		Click("prev1_clip");
+		Assert.Equal(1, Save.GetIntInSlot("powerupSlot_1"));
 	}
 
 	static void OpenShopOnline()
