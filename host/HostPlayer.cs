@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using GAF.Objects;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -27,11 +28,12 @@ public static class HostPlayer
 		Frames(Mathf.CeilToInt(seconds / Time.frameStep));
 	}
 
-	/// <summary>Gives the visible object of that name its click: EventTrigger entries, Button.onClick and OnMouseDown.</summary>
+	/// <summary>Gives the visible object of that name (shown by its placeholder art) its click: EventTrigger entries, Button.onClick and OnMouseDown.</summary>
 	public static bool Click(string name)
 	{
 		GameObject target = GameObject.Find(name);
-		if(target == null)
+		GAFObject art = target == null ? null : target.GetComponentInParent<GAFObject>();
+		if(target == null || art != null && !art.isVisibleOnCurrentFrame())
 		{
 			Console.WriteLine("no visible object named " + name);
 			return false;
@@ -49,8 +51,21 @@ public static class HostPlayer
 		return true;
 	}
 
-	/// <summary>Runs one command line; false once the program should end.</summary>
+	/// <summary>Runs one command line; false once the program should end. A missing or bad argument is reported.</summary>
 	public static bool Execute(string line)
+	{
+		try
+		{
+			return Command(line);
+		}
+		catch(Exception e) when(e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is OverflowException)
+		{
+			Console.WriteLine("bad command: " + line.Trim());
+			return true;
+		}
+	}
+
+	static bool Command(string line)
 	{
 		string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if(words.Length == 0 || words[0].StartsWith("#"))

@@ -29,7 +29,7 @@ public static partial class Scenes
 		Add("credits_btn", screen.transform).AddComponent<Button>().onClick.AddListener(() => { root.SetActive(true); credits.Show(); });
 	}
 
-	/// <summary>Scenery and editor helpers that a level holds, each on the bare components it reads.</summary>
+	/// <summary>Scenery and editor helpers that a level holds, each on the bare components it reads, and the customization debugger on a character.</summary>
 	static void Helpers()
 	{
 		SpriteSheet sheet = Sheet("sprite_sheet").AddComponent<SpriteSheet>();
@@ -52,6 +52,9 @@ public static partial class Scenes
 		verts.AddComponent<VertHandler>();
 
 		Add("animated").AddComponent<Animated>();
+
+		GameObject gemsona = Gemsona("CustomizationGemsonaQuartz");
+		gemsona.AddComponent<CustomizationDebugger>().movieClipContainer = gemsona;
 	}
 
 	/// <summary>A quad's renderer with its own placeholder material, for a flip-book of 4x2 tiles.</summary>

@@ -60,9 +60,13 @@ public static partial class Scenes
 			Label("gemTypeTitle_txt", slot);
 			Button("erase_" + n + "_clip", Add("erase_" + n, slot).transform);
 		}
-		manager.confirmPopup = Clip("confirmPopup", screen, "enter", "exit").gameObject;
-		Button("accept_btn", manager.confirmPopup.transform);
-		Button("cancel_btn", manager.confirmPopup.transform);
+		// The popup's buttons show on its "enter" frames, not once "exit" plays.
+		GAFAnimationAsset popup = Asset("confirmPopup", "enter", "exit");
+		foreach(string button in new[] { "accept", "cancel" })
+			popup.getTimeline(0).AddObject(button, new Rect(0, 0, 0, 0), Frames(1, 10));
+		manager.confirmPopup = Clip(Add("confirmPopup", screen), popup).gameObject;
+		Button("accept_btn", manager.confirmPopup.transform.Find("accept"));
+		Button("cancel_btn", manager.confirmPopup.transform.Find("cancel"));
 	}
 
 	static void SetUp()
@@ -72,7 +76,7 @@ public static partial class Scenes
 		manager.setupMC.gameObject.AddComponent<UIMovieClip>();
 	}
 
-	/// <summary>A story plays its clip; when it leaves "enter" the inspector's OnFinish goes on to Map.</summary>
+	/// <summary>A story plays its clip; when it leaves "enter" the inspector's OnFinish goes on to Map through the transition.</summary>
 	static void Story(string name)
 	{
 		UIScreenManager manager = Add(name).AddComponent<UIScreenManager>();
@@ -80,7 +84,7 @@ public static partial class Scenes
 		story.gameObject.AddComponent<UIMovieClip>();
 		OnSequenceFinish finish = story.gameObject.AddComponent<OnSequenceFinish>();
 		finish.sequenceName = "enter";
-		finish.OnFinish.AddListener(() => manager.LoadLevelAsync("Map"));
+		finish.OnFinish.AddListener(() => manager.GoToScene("Map"));
 	}
 
 	static void Map()

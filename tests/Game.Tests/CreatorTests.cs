@@ -171,15 +171,9 @@ public class CreatorTests : GameTest
 	[Fact]
 	public void TheDebuggerCyclesThePartsFromTheKeyboard()
 	{
-		CustomizationDebugger debugger = Scenes.Add("debugger").AddComponent<CustomizationDebugger>();
-		debugger.movieClipContainer = Object.Instantiate((GameObject)Resources.Load("CustomizationGemsonaQuartz"));
-		HostPlayer.Frames(1);
+		Load("Helpers");
 		foreach(KeyCode key in new[] { KeyCode.Alpha2, KeyCode.Alpha2, KeyCode.Alpha1 })
-		{
-			Input.PressKey(key);
-			HostPlayer.Frames(1);
-			Input.ReleaseKey(key);
-		}
+			Key(key);
 		Assert.Equal("3", Shown("hair"));
 		Assert.Equal("2", Shown("uniform"));
 	}

@@ -57,6 +57,7 @@ public class SlotsTests : GameTest
 	[Fact]
 	public void ErasingASlotAsksFirstAndClearsItsProgressOnlyWhenAccepted()
 	{
+		StartSlot(0);
 		StartSlot(2, "1_1");
 		Load("SelectSlot");
 		HostPlayer.Click("erase_3_clip");
@@ -69,6 +70,8 @@ public class SlotsTests : GameTest
 		Assert.Null(GameObject.Find("erase_3_clip"));
 		HostPlayer.Frames(1);
 		Assert.Null(GameObject.Find("slot_3_clip").FindChild("GemsonasContainer"));
+		Assert.False(HostPlayer.Click("accept_btn"));
+		Assert.Equal(1, Saved.GetIntInSlot("gameStarted", 0));
 	}
 
 	[Fact]
@@ -164,6 +167,8 @@ public class SlotsTests : GameTest
 		{
 			Load(story);
 			RunUntil(() => ActiveScene == "Map");
+			Assert.NotNull(Object.FindObjectOfType<TransicionScript>());
+			RunUntil(() => !TransicionScript.showingTransition);
 		}
 	}
 
