@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using GAF.Objects;
 using UnityEngine;
@@ -58,11 +59,23 @@ public static class HostPlayer
 		{
 			return Command(line);
 		}
-		catch(Exception e) when(e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is OverflowException)
+		catch(Exception e) when((e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is OverflowException) && !FromGame(e))
 		{
 			Console.WriteLine("bad command: " + line.Trim());
 			return true;
 		}
+	}
+
+	/// <summary>True when the exception rose in the game's or the engine's code rather than in reading the command; those go on as before.</summary>
+	static bool FromGame(Exception e)
+	{
+		foreach(StackFrame frame in new StackTrace(e).GetFrames())
+		{
+			Type type = frame.GetMethod() == null ? null : frame.GetMethod().DeclaringType;
+			if(type != null && type.Assembly != typeof(HostPlayer).Assembly && type.Assembly != typeof(object).Assembly)
+				return true;
+		}
+		return false;
 	}
 
 	static bool Command(string line)
