@@ -157,8 +157,8 @@ public class IngamePauseButtons : MonoBehaviour {
 
     void Update()
     {
-        // Escape ignores pauseButtonBlocked; only focus and app pause respect the block.
-        if (Input.GetKeyDown(KeyCode.Escape))
+        // Escape, as focus and app pause, respects pauseButtonBlocked.
+        if (!pauseButtonBlocked && Input.GetKeyDown(KeyCode.Escape))
         {
             if (pauseMenu.activeSelf)
             {

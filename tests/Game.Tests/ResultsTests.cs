@@ -178,6 +178,8 @@ public class ResultsTests : GameTest
 		Assert.Equal(stars, Persistence.Instance.GetIntInSlot("lastStars", -1, -1));
 		Assert.Equal("1", GameObject.Find("coins_txt").GetComponent<Text>().text);
 		Assert.Equal(301f, Persistence.Instance.GetFloatInSlot("money", -1, 0));
+		Key(KeyCode.Escape);
+		Assert.Equal(1f, Time.timeScale);
 		Click("continue_btn");
 		RunUntil(() => ActiveScene == "RunnerLevel_1-2" && UnityEngine.Object.FindObjectOfType<LevelWonPopupManager>() == null);
 		Assert.Equal(2, Persistence.Instance.GetCurrentLevel());
