@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Lose popup: tints both cameras with a lookup texture, offers replay and back, and offers a
+/// Lose popup: tints both cameras with a lookup texture, offers continue, replay and back, and offers a
 /// rewarded ad that sends Revive.
 /// </summary>
 public class LevelLostPopupManager : ResultPopupManager
@@ -117,6 +117,9 @@ public class LevelLostPopupManager : ResultPopupManager
     private void InitializeButtons()
     {
         // Set UI buttons
+        UIButton btnContinue = UIButton.Create(GameObjectUtils.FindChild(mainScreenGObj, "continue_btn"));
+        btnContinue.AddOnClickCallback(OnContinueBtnClicked);
+
         UIButton btnPlayAgain = UIButton.Create(GameObjectUtils.FindChild(mainScreenGObj, "playagain_btn"));
         btnPlayAgain.AddOnClickCallback(OnPlayAgainBtnClicked);
 

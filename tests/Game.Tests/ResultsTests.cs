@@ -71,7 +71,8 @@ public class ResultsTests : GameTest
 	[Theory]
 	[InlineData("playagain_btn", "Gameplay")]
 	[InlineData("back_btn", "LevelSelection_SD")]
-	public void LosePopupShowsAndReplayOrBackLeaves(string button, string scene)
+	[InlineData("continue_btn", "Gameplay")]
+	public void LosePopupShowsAndReplayBackOrContinueLeaves(string button, string scene)
 	{
 		PlayLevel(2, 3).Lose();
 		HostPlayer.Wait(1f);
