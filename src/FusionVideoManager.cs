@@ -640,8 +640,8 @@ public class FusionVideoManager : MonoBehaviour
 				}
 			}
 		}
-		// A mouse click is treated as an instant tap and replaces the whole touch list.
-		if(Input.GetMouseButtonDown(0) )//=== MOUSE ===
+		// With no finger down, a mouse click is treated as an instant tap and replaces the whole touch list.
+		if(Input.GetMouseButtonDown(0) && Input.touchCount == 0)//=== MOUSE ===
 		{
 			print("CLICK EN " + Input.mousePosition);
 			touchesList = new List<TouchClass>();

@@ -80,7 +80,6 @@ public class FusionTests : GameTest
 	[Fact]
 	public void TapsSwipesAndHoldsAreJudgedByFrame()
 	{
-		Input.simulateMouseWithTouches = false;
 		StartFusion(50);
 		RunToFrame(40);
 		Tap();
@@ -98,6 +97,7 @@ public class FusionTests : GameTest
 		RunToFrame(117);
 		Vector2 ss1 = Camera.main.WorldToScreenPoint(Cue("ss1").PosicionWorld);
 		Swipe(ss1, new Vector2(100, 0));
+		Assert.True(Shown("wrong"));
 		Assert.True(Cue("ss1").CheckingTolerance);
 		Assert.Equal(53, Manager.RhythmMeterPct);
 		Swipe(ss1, new Vector2(0, 100));
