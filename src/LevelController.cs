@@ -726,6 +726,7 @@ public class LevelController : MonoBehaviour {
     }
 
     public void OnPlayerHitByObstacle( Obstacle obstacle ) {
+        player.Trip();
     }
 
     public void OnPlayerHitByEnemy( Enemy enemy ) {

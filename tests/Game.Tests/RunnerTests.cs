@@ -58,6 +58,7 @@ public class RunnerTests : GameTest
 		Input.PressKey(KeyCode.UpArrow);
 		RunUntil(() => Player.CurrentState is StateGlide && Player.transform.position.y > 2f);
 		Input.ReleaseKey(KeyCode.UpArrow);
+		RunUntil(() => Player.CurrentState is StateTrip);
 		RunUntil(() => Player.CurrentState is StateRun);
 		Level.AutoAction = false;
 		Key(KeyCode.UpArrow);
