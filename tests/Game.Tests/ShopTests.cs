@@ -155,6 +155,7 @@ public class ShopTests : GameTest
 		OpenShopOnline();
 		OpenShop();
 		WatchAd(10);
+		Assert.Equal("Shield", Text("itemWonAds_txt"));
 		Assert.Equal(3, Save.GetIntInSlot("levelowned_powerup_2"));
 		Assert.Equal(2, Save.GetIntInSlot("powerupSlot_1"));
 		Assert.Equal(300f, Save.GetFloatInSlot("money"));
