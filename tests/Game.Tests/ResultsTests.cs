@@ -71,7 +71,8 @@ public class ResultsTests : GameTest
 	[Theory]
 	[InlineData("playagain_btn", "Gameplay")]
 	[InlineData("back_btn", "LevelSelection_SD")]
-	public void LosePopupShowsAndReplayOrBackLeaves(string button, string scene)
+	[InlineData("continue_btn", "Gameplay")]
+	public void LosePopupShowsAndReplayBackOrContinueLeaves(string button, string scene)
 	{
 		PlayLevel(2, 3).Lose();
 		HostPlayer.Wait(1f);
@@ -178,6 +179,8 @@ public class ResultsTests : GameTest
 		Assert.Equal(stars, Persistence.Instance.GetIntInSlot("lastStars", -1, -1));
 		Assert.Equal("1", GameObject.Find("coins_txt").GetComponent<Text>().text);
 		Assert.Equal(301f, Persistence.Instance.GetFloatInSlot("money", -1, 0));
+		Key(KeyCode.Escape);
+		Assert.Equal(1f, Time.timeScale);
 		Click("continue_btn");
 		RunUntil(() => ActiveScene == "RunnerLevel_1-2" && UnityEngine.Object.FindObjectOfType<LevelWonPopupManager>() == null);
 		Assert.Equal(2, Persistence.Instance.GetCurrentLevel());
