@@ -78,6 +78,8 @@ public static partial class Scenes
 		screen.AddComponent<SplashAudioManager>();
 		UIScreenManager manager = screen.AddComponent<UIScreenManager>();
 		Add("play", screen.transform).AddComponent<Button>().onClick.AddListener(() => manager.LoadLevelAsync("SelectSlot"));
+		if(FreeWheelController.instance == null)
+			Object.DontDestroyOnLoad(Add("FreeWheelController").AddComponent<FreeWheelController>().gameObject);
 		SplashOthers(screen);
 	}
 

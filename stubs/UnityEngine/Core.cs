@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.NetworkInformation;
 
 namespace UnityEngine
 {
@@ -163,9 +164,14 @@ namespace UnityEngine
 	{
 		public static bool isEditor { get { return false; } }
 
-		/// <summary>This stand-in has no network; a test may set it.</summary>
-		public static NetworkReachability internetReachability = NetworkReachability.NotReachable;
+		/// <summary>Answers from this machine's network, as a device reports its own; a test may set it.</summary>
+		public static NetworkReachability internetReachability = MachineReachability();
 		public static bool isPlaying { get { return true; } }
+
+		internal static NetworkReachability MachineReachability()
+		{
+			return NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+		}
 
 		public static string persistentDataPath
 		{

@@ -48,7 +48,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			SceneManager.Reset();
-			Application.internetReachability = NetworkReachability.NotReachable;
+			Application.internetReachability = Application.MachineReachability();
 		}
 
 		/// <summary>Runs the objects created by build as a scene would: their Awake and OnEnable run once all of them exist.</summary>

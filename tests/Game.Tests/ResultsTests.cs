@@ -73,6 +73,7 @@ public class ResultsTests : GameTest
 	[InlineData("back_btn", "LevelSelection_SD")]
 	public void LosePopupShowsAndReplayOrBackLeaves(string button, string scene)
 	{
+		Application.internetReachability = NetworkReachability.NotReachable;
 		PlayLevel(2, 3).Lose();
 		HostPlayer.Wait(1f);
 		Assert.Equal("Crystal Canyon · level 3", GameObject.Find("levelName_txt").GetComponent<Text>().text);
@@ -205,10 +206,12 @@ public class ResultsTests : GameTest
 	public void ReviveAfterTheAdResumesTheRunnerLevelWithTheMeterReset()
 	{
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Load("Splash");
 		LoseRunnerLevel();
-		new GameObject("ads").AddComponent<FreeWheelController>();
 		HostPlayer.Wait(1f);
 		Click("watchad_btn");
+		HostPlayer.Wait(2f);
+		Assert.True(Active("LevelLostPopup_mc"));
 		RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelLostPopupManager>() == null);
 		Assert.False(Level.LevelFinished);
 		Assert.False(Level.Paused);
