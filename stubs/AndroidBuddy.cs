@@ -1,5 +1,5 @@
 // Stand-in for Signalphire's AndroidBuddy permissions plugin: there is no Android device; a permission can be requested, and the
-// request answers denied unless UserGrants says the user grants it (a test may set it).
+// request answers granted, as a user who says yes to the system's dialog; a test may clear UserGrants to have it refused.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -29,7 +29,7 @@ namespace Signalphire
 
 		public static event Action<List<AndroidPermissionRequestResult>> OnAndroidPermissionCallback;
 
-		public static bool UserGrants;
+		public static bool UserGrants = true;
 
 		public static AndroidBuddy Instance
 		{

@@ -1,5 +1,6 @@
 // Stand-in for Unity's device odds and ends: SystemInfo, SleepTimeout, the Android Java bridge (no Android device here:
-// calls do nothing and return default), and the UnityEngine.Assertions / UnityEditor namespaces that src imports.
+// calls do nothing and return default, or a blank AndroidJavaObject where one is asked for), and the UnityEngine.Assertions /
+// UnityEditor namespaces that src imports.
 using System;
 
 namespace UnityEngine
@@ -27,7 +28,7 @@ namespace UnityEngine
 
 		public T Call<T>(string methodName, params object[] args)
 		{
-			return default(T);
+			return Blank<T>();
 		}
 
 		public void CallStatic(string methodName, params object[] args)
@@ -36,12 +37,17 @@ namespace UnityEngine
 
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
-			return default(T);
+			return Blank<T>();
 		}
 
 		public T GetStatic<T>(string fieldName)
 		{
-			return default(T);
+			return Blank<T>();
+		}
+
+		static T Blank<T>()
+		{
+			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default(T);
 		}
 	}
 

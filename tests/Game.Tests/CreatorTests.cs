@@ -160,8 +160,11 @@ public class CreatorTests : GameTest
 		finally
 		{
 			Console.SetOut(console);
-			Signalphire.AndroidBuddy.UserGrants = false;
+			Signalphire.AndroidBuddy.UserGrants = true;
 		}
+		Assert.Equal("exit", GameObject.Find("screenshotFeedbackAnimation").GetComponent<MovieClip>().CurrentSequence);
+		Assert.Null(GameObject.Find("ScreenshotPrefab"));
+		Assert.Empty(Engine.Exceptions);
 		string[] moved = log.ToString().Split('\n').Where(l => l.Contains(" MOVER A: ")).Select(l => l.Substring(l.IndexOf(" MOVER A: ") + 10).Trim()).ToArray();
 		Assert.Equal(2, moved.Length);
 		Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(moved[1]).Take(4).ToArray());
