@@ -111,14 +111,15 @@ public class ShopTests : GameTest
 	static void OpenShopOnline()
 	{
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Load("Splash");
 	}
 
-	/// <summary>Watches the ad with a seeded roll: the default seed wins an item, not the powerup.</summary>
+	/// <summary>Watches the blank ad with a seeded roll: the default seed wins an item, not the powerup.</summary>
 	static void WatchAd(int seed = 1)
 	{
-		HostPlayer.Wait(2.1f);
 		UnityEngine.Random.InitState(seed);
 		Click("showAds_btn");
+		HostPlayer.Wait(3.1f);
 	}
 
 	/// <summary>The tutorial up to its purchase: continue, close the coins popup (which shows the earth tab), continue, buy.</summary>
