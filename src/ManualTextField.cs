@@ -54,7 +54,7 @@ public class ManualTextfield : MonoBehaviour {
 			if (saveZPosition) {
 				// Keeps the Text's own local z so it can stay in front of the animation layers
 				// while x and y follow the source.
-				utext.transform.position = new Vector3 (textTransform.transform.position.x, textTransform.transform.position.y, utext.transform.localPosition.z);
+				utext.transform.localPosition = new Vector3 (textTransform.transform.localPosition.x, textTransform.transform.localPosition.y, utext.transform.localPosition.z);
 			} else {
 				utext.transform.position = textTransform.transform.position;
 			}
@@ -124,7 +124,7 @@ public class ManualTextfield : MonoBehaviour {
 			utext.transform.localScale = new Vector3 (1, 1, 1);
 			utext.rectTransform.pivot = new Vector2 (0, 1);
 			if (saveZPosition) {
-				utext.transform.position = new Vector3 (textTransform.transform.position.x, textTransform.transform.position.y, utext.transform.localPosition.z);
+				utext.transform.localPosition = new Vector3 (textTransform.transform.localPosition.x, textTransform.transform.localPosition.y, utext.transform.localPosition.z);
 			} else {
 				utext.transform.position = textTransform.transform.position;
 			}

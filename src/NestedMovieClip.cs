@@ -185,17 +185,18 @@ public class NestedMovieClip : IMovieClipInternal {
 
                     Rect textureRectInAtlas = gafObject.serializedProperties.atlasTextureRect;
 
-                    // Both bounds are inclusive, so a rect from 0 to 10 covers 11 pixels per row
-                    // and 11 rows.
-                    for (int y = Mathf.RoundToInt( textureRectInAtlas.yMin ); y <= Mathf.RoundToInt(textureRectInAtlas.yMax); y++) {
-                        for (int x = Mathf.RoundToInt(textureRectInAtlas.xMin); x <= Mathf.RoundToInt(textureRectInAtlas.xMax); x++) {
+                    // The upper bounds are exclusive, so a rect from 0 to 10 covers 10 pixels per row
+                    // and 10 rows.
+                    for (int y = Mathf.RoundToInt( textureRectInAtlas.yMin ); y < Mathf.RoundToInt(textureRectInAtlas.yMax); y++) {
+                        for (int x = Mathf.RoundToInt(textureRectInAtlas.xMin); x < Mathf.RoundToInt(textureRectInAtlas.xMax); x++) {
 
                             // Rows are flipped against the tinted texture's height: with height
-                            // 1024, rect y 10 reads and writes row 1014.
-                            int yInAtlas = tintedMaterial.Texture.height - y;
+                            // 1024, rect y 10 reads and writes row 1013.
+                            int yInAtlas = tintedMaterial.Texture.height - 1 - y;
 
-                            // GetPixel and SetPixel need both textures to be readable on the CPU.
-                            Color colorInAtlas = (gafObject.currentMaterial.mainTexture as Texture2D).GetPixel(x, yInAtlas);
+                            // Pixels are read from the untinted source, so a new adjustment replaces
+                            // the earlier one. GetPixel and SetPixel need both textures to be readable on the CPU.
+                            Color colorInAtlas = tintedMaterial.OriginalTexture.GetPixel(x, yInAtlas);
 
                             Color colorComputed = UtilsColor.AdjustColor(colorInAtlas, hueOffset, saturationAdjustment, brightnessAdjustment);
 

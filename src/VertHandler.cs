@@ -18,6 +18,8 @@ public class VertHandler : MonoBehaviour
         // shared asset.
         mesh = GetComponent<MeshFilter>().mesh;
         verts = mesh.vertices;
+        handles = new GameObject[verts.Length];
+        int i = 0;
 
         foreach (Vector3 vertex in verts)
         {
@@ -27,6 +29,7 @@ public class VertHandler : MonoBehaviour
             handle.transform.position = vertPos;
             handle.transform.parent = transform;
             handle.tag = "handle";
+            handles[i++] = handle;
 
             print(vertPos);
         }
@@ -34,18 +37,16 @@ public class VertHandler : MonoBehaviour
 
     private void OnDisable()
     {
-        var previousHandles = GameObject.FindGameObjectsWithTag("handle");
-        foreach (var handle in previousHandles)
+        foreach (var handle in handles)
             DestroyImmediate(handle);
     }
 
     private void Update()
     {
-        handles = GameObject.FindGameObjectsWithTag("handle");
-
-        //Set mesh vert positions af their corresponding handles' positions
+        //Set mesh vert positions af their corresponding handles' positions; a deleted handle leaves its vert where it is
         for (int i = 0; i < verts.Length; i++)
-            verts[i] = handles[i].transform.localPosition;
+            if (handles[i] != null)
+                verts[i] = handles[i].transform.localPosition;
 
         mesh.vertices = verts;
 

@@ -79,6 +79,10 @@ public class CreatorTests : GameTest
 		HostPlayer.Frames(1);
 		Assert.Equal("2", Saved("color"));
 		Assert.True(before.r > before.g && HairPixel().g > HairPixel().r, "colour 2 turns the hair's hue by 120 degrees");
+
+		HostPlayer.Click("buttonCustomization_3_clip");
+		HostPlayer.Frames(1);
+		Assert.True(HairPixel().b > HairPixel().r && HairPixel().b > HairPixel().g, "colour 3 turns the source's hue by 240 degrees, not colour 2's");
 	}
 
 	[Fact]

@@ -97,6 +97,32 @@ public class OthersTests : GameTest
 	}
 
 	[Fact]
+	public void TwoVertHandlersEachFollowTheirOwnHandles()
+	{
+		Load("Helpers");
+		GameObject other = new GameObject("vert_handler_2");
+		other.AddComponent<MeshFilter>().mesh.vertices = new[] { new Vector3(5f, 5f, 0f), new Vector3(6f, 5f, 0f), new Vector3(5f, 6f, 0f) };
+		other.AddComponent<VertHandler>();
+		Mesh mesh = GameObject.Find("vert_handler").GetComponent<MeshFilter>().mesh;
+		Mesh otherMesh = other.GetComponent<MeshFilter>().mesh;
+		HostPlayer.Frames(1);
+		Assert.Equal(new Vector3(5f, 6f, 0f), otherMesh.vertices[2]);
+		Assert.Equal(new Vector3(1f, 1f, 0f), mesh.vertices[3]);
+
+		other.GetComponent<VertHandler>().enabled = false;
+		Transform handle = GameObject.Find("vert_handler").transform.GetChild(3);
+		handle.localPosition = new Vector3(2f, 3f, 0f);
+		HostPlayer.Frames(1);
+		Assert.Equal(new Vector3(2f, 3f, 0f), mesh.vertices[3]);
+
+		Object.DestroyImmediate(GameObject.Find("vert_handler").transform.GetChild(0).gameObject);
+		handle.localPosition = new Vector3(4f, 3f, 0f);
+		HostPlayer.Frames(1);
+		Assert.Equal(new Vector3(4f, 3f, 0f), mesh.vertices[3]);
+		Assert.Equal(new Vector3(0f, 0f, 0f), mesh.vertices[0]);
+	}
+
+	[Fact]
 	public void TheBuildLeavesNoFileOut()
 	{
 		string dir = AppContext.BaseDirectory;
