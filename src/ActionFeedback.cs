@@ -36,5 +36,9 @@ public class ActionFeedback : MonoBehaviour {
 				done = false;
 			}
 		}
+
+		if (done) {
+			gameObject.SetActive (false);
+		}
 	}
 }
