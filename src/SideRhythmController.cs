@@ -226,9 +226,9 @@ public class SideRhythmController {
 						RhythmAction rhythmActionData = rhythmActionsData[i];
 
 						rhythmActionData.Update(currentAudioPositionMs, rhythmGameConfig, this);
-						// Actions are kept 2000 ms past their end, then destroyed, and the window
-						// skips them from then on.
-						if(currentAudioPositionMs >= (rhythmActionData.endTime + 2000)){
+						// Actions are kept 2000 ms past their end, and until every action before
+						// them is gone, then destroyed, and the window skips them from then on.
+						if(i == firstActionToConsiderIdx && currentAudioPositionMs >= (rhythmActionData.endTime + 2000)){
 							rhythmActionData.Destroy();
 							firstActionToConsiderIdx = i+1;
 						}

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using ViewType = RhythmActionView.ActionViewType;
 
@@ -208,6 +209,33 @@ public class RhythmTests : GameTest
 		Key(KeyCode.X);
 		Assert.True(GameObject.Find("attack_feedback").activeSelf);
 		Assert.Null(GameObject.Find("jump_feedback"));
+	}
+
+	[Fact]
+	public void TheHitFeedbackHidesWhenItsAnimationEnds()
+	{
+		StartLevel();
+		RunUntil(() => Level.NextActionData == null, 12f);
+		Key(KeyCode.X);
+		GameObject feedback = GameObject.Find("attack_feedback");
+		Assert.True(feedback.activeSelf);
+		RunUntil(() => !feedback.activeSelf, 2f);
+	}
+
+	[Fact]
+	public void AHoldOutlastingALaterNoteOnItsLaneStillGoes()
+	{
+		SceneManager.LoadScene("RunnerLevel_1-1");
+		Engine.Step();
+		Level.levelConfig = new TextAsset("<level><actions><action name=\"hold_left\" start=\"1000\" end=\"4500\"/>" +
+			"<action name=\"tap_left\" start=\"1500\" end=\"1500\"/></actions></level>");
+		Engine.Step();
+		RunUntil(() => !Level.Paused, 6f);
+		At(4000f);
+		Assert.NotEmpty(Notes(ViewType.HOLD_START, true));
+		At(6600f);
+		Assert.Empty(Notes(ViewType.HOLD_START, true));
+		Assert.Empty(Notes(ViewType.HOLD_END, true));
 	}
 
 	[Fact]
