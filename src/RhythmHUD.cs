@@ -102,6 +102,7 @@ public class RhythmHUD : MonoBehaviour {
 
 		// Prev rhythm meter pct is based on the controller's value
 		prevPct = (uint)Mathf.Round(rhythmGameController.RhythmMeterPct);
+		prevPctFloat = rhythmGameController.RhythmMeterPct;
 
 		// Rhythm
 		numRhythmMeters = 1;
