@@ -14,6 +14,9 @@ public class StateHitWall : PlayerState
     {
         if(player.MovieClip.isSequenceComplete("hitWall"))
         {
+            // The hit is over: the run goes on with the music.
+            player.Unfreeze();
+            player.FollowMusic = true;
             player.OnSlideComplete();
         }
 

@@ -208,6 +208,9 @@ public class RunnerTests : GameTest
 		StartLevel();
 		Player.SetState<StateHitWall>();
 		RunUntil(() => !(Player.CurrentState is StateHitWall), 2f);
+		float x = Player.transform.position.x;
+		HostPlayer.Wait(0.5f);
+		Assert.True(Player.transform.position.x > x + 1f, "the run goes on after the hit");
 	}
 
 	[Fact]
