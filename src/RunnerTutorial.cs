@@ -91,7 +91,7 @@ public class RunnerTutorial : MonoBehaviour
 
 	void PlayNextSequence(){
 		currentSequenceIdx++;
-		if (currentSequenceIdx < sequences.Length-1) {
+		if (currentSequenceIdx < sequences.Length) {
 			string sequenceName = sequences [currentSequenceIdx];
 			isCurrentSequenceAuto = sequenceName.ToLower ().Contains ("auto");
 			bool loop = sequenceName.ToLower ().Contains ("loop");

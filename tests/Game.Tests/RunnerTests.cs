@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class RunnerTests : GameTest
@@ -211,6 +213,29 @@ public class RunnerTests : GameTest
 		float x = Player.transform.position.x;
 		HostPlayer.Wait(0.5f);
 		Assert.True(Player.transform.position.x > x + 1f, "the run goes on after the hit");
+	}
+
+	[Fact]
+	public void TheTutorialPlaysItsLastSequenceAndTheLevelStarts()
+	{
+		MethodInfo level = typeof(Scenes).GetMethod("RunnerLevel", BindingFlags.NonPublic | BindingFlags.Static);
+		SceneManager.AddScene("RunnerLevel_1-1", () =>
+		{
+			level.Invoke(null, null);
+			GameObject tutorial = Scenes.Add("RunnerTutorial");
+			Scenes.Clip(tutorial, Scenes.Asset("tutorial", "paso1_loop", "paso2"));
+			Scenes.Clip("botoncontinuar", tutorial.transform, "init_idle", "init_down");
+			tutorial.AddComponent<AudioSource>();
+			tutorial.AddComponent<TutorAudioManager>();
+			tutorial.AddComponent<RunnerTutorial>();
+		});
+		Load("RunnerLevel_1-1");
+		MovieClip steps = UnityEngine.Object.FindObjectOfType<RunnerTutorial>().Mc;
+		HostPlayer.Click("botoncontinuar");
+		Assert.Equal("paso1_loop", steps.CurrentSequence);
+		HostPlayer.Click("botoncontinuar");
+		Assert.Equal("paso2", steps.CurrentSequence);
+		RunUntil(() => !Level.Paused, 8f);
 	}
 
 	[Fact]
