@@ -78,9 +78,8 @@ public class LevelFromFlash : MonoBehaviour {
 				if (gMC.name.Contains ("ft2")) {
 					print ("instanciar una copia de: " + aft2.name);
 					instanciar(aft2, localPositionMC);
-					// Trigger frame is 29 frames before the beat; a startFrame below 29 wraps
-					// around as uint.
-					startFramesAFT2.Add (startFrame - 29);
+					// Trigger frame is 29 frames before the beat, or the first frame for an earlier beat.
+					startFramesAFT2.Add (startFrame > 29 ? startFrame - 29 : 0);
 
 					//ACA TAMBIEN ESCONDER la animacion
 					gMC.gameObject.SetActive (false);
@@ -108,11 +107,14 @@ public class LevelFromFlash : MonoBehaviour {
 
 			for (int i = 0; i < startFramesAFT2.Count; i++) {
 
-				// Enables only the first passed trigger, then stops checking entirely.
+				// Enables one passed trigger a frame; a started clip leaves the lists, and checking
+				// stops once none is left.
 				if (gafMC.currentFrameNumber > startFramesAFT2 [i]) {
 					print (aft2UIMovieClips [i].gameObject.name);
 					aft2UIMovieClips [i].enableMovieClip();
-					startFusionVideo = false;
+					startFramesAFT2.RemoveAt (i);
+					aft2UIMovieClips.RemoveAt (i);
+					startFusionVideo = startFramesAFT2.Count > 0;
 					break;
 				}
 						

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using GAF.Assets;
+using GAF.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -236,6 +239,32 @@ public class RunnerTests : GameTest
 		HostPlayer.Click("botoncontinuar");
 		Assert.Equal("paso2", steps.CurrentSequence);
 		RunUntil(() => !Level.Paused, 8f);
+	}
+
+	[Fact]
+	public void EachFt2SequenceOfTheVideoStartsItsCopyOnItsFrame()
+	{
+		GAFAnimationAsset asset = GAFAnimationAsset.Create("video", 90);
+		foreach(string clip in new[] { "ft2a", "ft2b" })
+			asset.getTimeline(0).AddClip("holder_" + clip, asset.AddTimeline("clip_" + clip, 10));
+		asset.getTimeline(0).AddSequence("_ft2a", 35, 40).AddSequence("_ft2b", 45, 50);
+		GameObject video = Scenes.Add("video");
+		Scenes.Clip(video, asset).gameObject.AddComponent<UIMovieClip>();
+		LevelFromFlash level = Scenes.Add("level").AddComponent<LevelFromFlash>();
+		level.fusionVideo = video;
+		level.aft2 = Engine.BuildPrefab(() =>
+		{
+			GameObject copy = Scenes.Add("aft2");
+			copy.AddComponent<RectTransform>();
+			Scenes.Clip(copy, Scenes.Asset("aft2", "beat")).gameObject.AddComponent<UIMovieClip>();
+			copy.GetComponent<GAFMovieClip>().settings.playAutomatically = false;
+			return copy;
+		});
+		HostPlayer.Frames(2);
+		GAFMovieClip[] copies = video.GetComponentsInChildren<GAFMovieClip>().Where(c => c.name.StartsWith("aft2")).ToArray();
+		Assert.Equal(2, copies.Length);
+		HostPlayer.Wait(1f);
+		Assert.All(copies, c => Assert.Equal(10u, c.currentFrameNumber));
 	}
 
 	[Fact]
