@@ -343,8 +343,8 @@ public class CameraController : MonoBehaviour
                         float deltaX = this.widthOnScreen * (normalizedScreenLevelController.x - this.playerScreenXNormalized);
                         x = x + deltaX;
 
-                        // The vertical extent reuses the half height computed for the width.
-                        float maxY = deltaZ; //MOST NEW RESOLUTIONS HAS THE SAME ASPECT RATIO
+                        // The full height on screen: twice the half height computed for the width.
+                        float maxY = 2 * deltaZ; //MOST NEW RESOLUTIONS HAS THE SAME ASPECT RATIO
                         float deltaY = maxY * (normalizedScreenPlayer.y - this.playerScreenYNormalized);
                         y = y + deltaY;
 

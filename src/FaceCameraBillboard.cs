@@ -30,7 +30,7 @@ public class FaceCameraBillboard : MonoBehaviour {
 		}
 
 		Vector3 fromPoint = transform.position;
-		Vector3 toPoint = mainCamera.transform.position;
+		Vector3 toPoint = (cameraToUse != null ? cameraToUse : mainCamera).transform.position;
 		Vector3 lookVector = toPoint - fromPoint;
 		transform.rotation = Quaternion.LookRotation(lookVector) * Quaternion.Euler(xRotation, yRotation, zRotation);
 	}

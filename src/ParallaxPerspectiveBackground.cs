@@ -57,9 +57,9 @@ public class ParallaxPerspectiveBackground : MonoBehaviour
         // of 20 units shifts the offset by 1.0, one full texture repeat.
         velocityToOffsetFactor = 1.0f / transform.localScale.x;
 
-        // sharedMaterial is the material asset itself, so offset changes reach every renderer
-        // using it.
-        scrollingMaterial = GetComponent<Renderer>().sharedMaterial;
+        // The renderer's own copy of the material, so offset changes reach no other renderer
+        // and leave the asset as it was.
+        scrollingMaterial = GetComponent<Renderer>().material;
         initialOffset = scrollingMaterial.GetTextureOffset("_MainTex");
 
         backgroundPosition = transform.position;
