@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GAF.Assets;
+using GAF.Core;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class RunnerTests : GameTest
@@ -208,6 +213,58 @@ public class RunnerTests : GameTest
 		StartLevel();
 		Player.SetState<StateHitWall>();
 		RunUntil(() => !(Player.CurrentState is StateHitWall), 2f);
+		float x = Player.transform.position.x;
+		HostPlayer.Wait(0.5f);
+		Assert.True(Player.transform.position.x > x + 1f, "the run goes on after the hit");
+	}
+
+	[Fact]
+	public void TheTutorialPlaysItsLastSequenceAndTheLevelStarts()
+	{
+		MethodInfo level = typeof(Scenes).GetMethod("RunnerLevel", BindingFlags.NonPublic | BindingFlags.Static);
+		SceneManager.AddScene("RunnerLevel_1-1", () =>
+		{
+			level.Invoke(null, null);
+			GameObject tutorial = Scenes.Add("RunnerTutorial");
+			Scenes.Clip(tutorial, Scenes.Asset("tutorial", "paso1_loop", "paso2"));
+			Scenes.Clip("botoncontinuar", tutorial.transform, "init_idle", "init_down");
+			tutorial.AddComponent<AudioSource>();
+			tutorial.AddComponent<TutorAudioManager>();
+			tutorial.AddComponent<RunnerTutorial>();
+		});
+		Load("RunnerLevel_1-1");
+		MovieClip steps = UnityEngine.Object.FindObjectOfType<RunnerTutorial>().Mc;
+		HostPlayer.Click("botoncontinuar");
+		Assert.Equal("paso1_loop", steps.CurrentSequence);
+		HostPlayer.Click("botoncontinuar");
+		Assert.Equal("paso2", steps.CurrentSequence);
+		RunUntil(() => !Level.Paused, 8f);
+	}
+
+	[Fact]
+	public void EachFt2SequenceOfTheVideoStartsItsCopyOnItsFrame()
+	{
+		GAFAnimationAsset asset = GAFAnimationAsset.Create("video", 90);
+		foreach(string clip in new[] { "ft2a", "ft2b" })
+			asset.getTimeline(0).AddClip("holder_" + clip, asset.AddTimeline("clip_" + clip, 10));
+		asset.getTimeline(0).AddSequence("_ft2a", 35, 40).AddSequence("_ft2b", 45, 50);
+		GameObject video = Scenes.Add("video");
+		Scenes.Clip(video, asset).gameObject.AddComponent<UIMovieClip>();
+		LevelFromFlash level = Scenes.Add("level").AddComponent<LevelFromFlash>();
+		level.fusionVideo = video;
+		level.aft2 = Engine.BuildPrefab(() =>
+		{
+			GameObject copy = Scenes.Add("aft2");
+			copy.AddComponent<RectTransform>();
+			Scenes.Clip(copy, Scenes.Asset("aft2", "beat")).gameObject.AddComponent<UIMovieClip>();
+			copy.GetComponent<GAFMovieClip>().settings.playAutomatically = false;
+			return copy;
+		});
+		HostPlayer.Frames(2);
+		GAFMovieClip[] copies = video.GetComponentsInChildren<GAFMovieClip>().Where(c => c.name.StartsWith("aft2")).ToArray();
+		Assert.Equal(2, copies.Length);
+		HostPlayer.Wait(1f);
+		Assert.All(copies, c => Assert.Equal(10u, c.currentFrameNumber));
 	}
 
 	[Fact]
