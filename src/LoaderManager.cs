@@ -131,9 +131,7 @@ public class LoaderManager : MonoBehaviour
 		AsyncOperation ao = SceneManager.LoadSceneAsync (scene, LoadSceneMode.Single);
 		ao.allowSceneActivation = true;
 
-		// currentScreenManager is dereferenced here, so this line needs a screen manager in the
-		// outgoing scene.
-		float progress_load_init = float.Parse(Config.Instance.GetItem("porcentaje_carga_escenas",-1)[currentScreenManager.GetSceneBaseName(scene)].ToString());
+		float progress_load_init = float.Parse(Config.Instance.GetItem("porcentaje_carga_escenas",-1)[UIScreenManager.GetSceneBaseName(scene)].ToString());
 
 		UIScreenManager nextScreenManager = null;
 		float progressPorcentaje = 0f;

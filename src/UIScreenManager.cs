@@ -103,7 +103,7 @@ public class UIScreenManager : MonoBehaviour
 		loaderInstance.AddComponent<LoaderManager>().sceneTarget = scene;
 	}
 
-	public string GetSceneBaseName( string sceneName )
+	public static string GetSceneBaseName( string sceneName )
 	{
 		string baseName = sceneName;
 		// Cuts at the first underscore, so a base name must not contain one; with no underscore
@@ -147,10 +147,11 @@ public class UIScreenManager : MonoBehaviour
 	{		
 		if (gameObjectsToDestroyOnDestroy != null)
 		{
-			// A null entry in the array throws on go.name and stops the loop, leaving the
-			// remaining objects alive.
+			// Entries left unassigned or already destroyed elsewhere are skipped.
 			foreach (GameObject go in gameObjectsToDestroyOnDestroy)
 			{
+				if (go == null)
+					continue;
 				Debug.Log(" -- Destroying Game Object " + go.name);
 				Destroy(go);
 			}

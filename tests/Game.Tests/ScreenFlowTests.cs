@@ -36,6 +36,19 @@ public class ScreenFlowTests : GameTest
 	}
 
 	[Fact]
+	public void ALoaderStartedWhereNoScreenManagerIsStillLoadsTheScene()
+	{
+		UIScreenManager next = null;
+		SceneManager.AddScene("Shop_SD", () => next = Scenes.Add("Shop").AddComponent<UIScreenManager>());
+		Load("Helpers");
+		Assert.Null(Object.FindObjectOfType<UIScreenManager>());
+		GameObject loader = (GameObject)Object.Instantiate(Resources.Load("Loader", typeof(GameObject)));
+		loader.AddComponent<LoaderManager>().sceneTarget = "Shop_SD";
+		RunUntil(() => ActiveScene == "Shop_SD" && !loader);
+		Assert.True(next);
+	}
+
+	[Fact]
 	public void GoToScenePlaysTheTransitionAroundTheLoad()
 	{
 		SceneManager.AddScene("Map", () => Scenes.Add("Map"));
