@@ -212,6 +212,7 @@ public class SelectSlotScreenManager : UIScreenManager {
                     if (slotToErase != -1) {
                         GameObject gemsonaContainer = GameObjectUtils.FindChild(child.gameObject, "GemsonasContainer");
                         if (gemsonaContainer != null) {
+                            gemsonasMCs.RemoveAll(gemsona => gemsona.transform.IsChildOf(gemsonaContainer.transform));
                             Destroy(gemsonaContainer);
                         }
                     }
@@ -219,7 +220,7 @@ public class SelectSlotScreenManager : UIScreenManager {
 
 				GameObject slotback = GameObjectUtils.FindChild(child.parent.gameObject, "slotback_clip");
 				if (slotback != null) {
-	   				MovieClip slotbackMc = slotback.AddComponent<MovieClip>();
+	   				MovieClip slotbackMc = MovieClip.Create(slotback);
 					slotbackMc.setSequence("slotback_" + seqName, false, true);
 				}
             }
@@ -326,7 +327,7 @@ public class SelectSlotScreenManager : UIScreenManager {
 		// Button ids are 0-based and are set by setButtonsID.
 		int i = Int32.Parse(clickedButton.Id);
         // In debug mode forzarSlot overrides the clicked slot.
-        if (Config.Instance.DebugMode && forzarSlot >= 0 && forzarSlot <= 3) {
+        if (Config.Instance.DebugMode && forzarSlot >= 0 && forzarSlot < cantSlots) {
             i = forzarSlot;
         }
 

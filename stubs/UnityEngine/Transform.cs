@@ -30,6 +30,15 @@ namespace UnityEngine
 			return children[index];
 		}
 
+		/// <summary>True when this is parent or lies anywhere below it.</summary>
+		public bool IsChildOf(Transform parent)
+		{
+			for(Transform t = this; t != null; t = t.parentTransform)
+				if(t == parent)
+					return true;
+			return false;
+		}
+
 		public IEnumerator GetEnumerator()
 		{
 			return children.ToArray().GetEnumerator();

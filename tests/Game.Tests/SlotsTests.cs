@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using GAF.Core;
 using UnityEngine;
@@ -72,6 +73,37 @@ public class SlotsTests : GameTest
 		Assert.Null(GameObject.Find("slot_3_clip").FindChild("GemsonasContainer"));
 		Assert.False(HostPlayer.Click("accept_btn"));
 		Assert.Equal(1, Saved.GetIntInSlot("gameStarted", 0));
+	}
+
+	[Fact]
+	public void ErasingASlotLetsGoOfItsCharacter()
+	{
+		StartSlot(0);
+		StartSlot(2);
+		Load("SelectSlot");
+		HostPlayer.Click("erase_3_clip");
+		HostPlayer.Click("accept_btn");
+		HostPlayer.Frames(2);
+		List<MovieClip> gemsonas = (List<MovieClip>)typeof(SelectSlotScreenManager).GetField("gemsonasMCs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<SelectSlotScreenManager>());
+		MovieClip gemsona = Assert.Single(gemsonas);
+		Assert.True(gemsona);
+		Assert.True(gemsona.transform.IsChildOf(GameObject.Find("slot_1_clip").transform));
+	}
+
+	[Fact]
+	public void TwoWorldsUnlockedAtOnceAnimateOneAVisitAndBothAreSaved()
+	{
+		typeof(Config).GetField("debugMode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Config.Instance, true);
+		Saved.SetInt("tutorial_shop", 1);
+		Saved.SetInt("tutorial_edit", 1);
+		StartSlot(0, "1_1", "1_2");
+		Load("Map");
+		RunUntil(() => GameObject.Find("shop_btn") != null);
+		Assert.Equal(1, Saved.GetIntInSlot("world_2_unlock_animation", 0));
+		Assert.Equal(0, Saved.GetIntInSlot("world_3_unlock_animation", 0));
+		Load("Map");
+		RunUntil(() => GameObject.Find("shop_btn") != null);
+		Assert.Equal(1, Saved.GetIntInSlot("world_3_unlock_animation", 0));
 	}
 
 	[Fact]
