@@ -458,7 +458,6 @@ public class MapScreenManager : UIScreenManager
 				initButton = i;
 				if (i != 0) {
 					btns [i].MC.setSequence ("locked_idle");
-					playLocked = true;
 					shopBtnGObj.SetActive(false);
 					editBtnGObj.SetActive(false);
 					homeBtn.gameObject.SetActive(false);
@@ -466,7 +465,10 @@ public class MapScreenManager : UIScreenManager
                     coinsGObj.gameObject.SetActive(false);
                     starsGObj.gameObject.SetActive(false);
 
-					StartCoroutine(ShowUnlockAnimation(i));
+					// The unlock clip serves one world a visit; a further world plays on the next visit.
+					if (!playLocked)
+						StartCoroutine(ShowUnlockAnimation(i));
+					playLocked = true;
 				}
 			}
 		}
@@ -497,10 +499,11 @@ public class MapScreenManager : UIScreenManager
 			yield return null;
 		}
 		
-		shopBtnGObj.SetActive(true);
-		editBtnGObj.SetActive(true);
-		homeBtn.gameObject.SetActive(true);
-		soundBtnGObj.gameObject.SetActive(true);
+		// Buttons that a running tutorial hides stay hidden.
+		shopBtnGObj.SetActive(currentSequenceTutorial != 3);
+		editBtnGObj.SetActive(currentSequenceTutorial != 2);
+		homeBtn.gameObject.SetActive(currentSequenceTutorial == 0);
+		soundBtnGObj.gameObject.SetActive(currentSequenceTutorial == 0);
 		coinsGObj.gameObject.SetActive(true);
 		starsGObj.gameObject.SetActive(true);
 
@@ -627,7 +630,8 @@ public class MapScreenManager : UIScreenManager
 		if (currentSequenceTutorial > 0)
 			tutorial.SetActive (true);
 
-		tutorActionMC = tutorial.GetComponentInChildren<MovieClip> ();
+		// The tutorial stays inactive when none is pending, so inactive children are searched too.
+		tutorActionMC = tutorial.GetComponentInChildren<MovieClip> (true);
 
 		getTutorSequences ();
 
@@ -720,7 +724,7 @@ public class MapScreenManager : UIScreenManager
 			} else if (currentSequenceTutorial == 3) {
 				// el tutorMano ya tiene su [ositión con los transforms correspondiento]
                 screenBlock.size -= new Vector3(280, 0, 0);
-                screenBlock.center -= new Vector3(140, 0, 0);
+                screenBlock.center = new Vector3(-140, 0, 0);
 
 				tutorMano.gameObject.SetActive (true);
                 tutorMano.transform.SetParent(buttonGemsonaCustomization.transform);
