@@ -132,14 +132,11 @@ public class Persistence {
 		return PlayerPrefs.GetString(keySlot, defaultValue);
     }
 
-	/// <summary>
-	/// The result of HasKey is dropped and nothing is returned.
-	/// </summary>
-	public void HasKeyInSlot(string key, int slot = -1 )
+	public bool HasKeyInSlot(string key, int slot = -1 )
     {
 		int auxSlot = (slot >= 0) ? slot : currentSlot;
 		string keySlot = "slot_" + auxSlot.ToString () + "_" + key;
-		PlayerPrefs.HasKey(keySlot);
+		return PlayerPrefs.HasKey(keySlot);
     }
 
 	/// <summary>

@@ -34,8 +34,8 @@ public class TransicionScript : MonoBehaviour {
 
 	public void CallMethods()
 	{
-		// Throws if OnFinish was never assigned, which is the case on instances added by
-		// LoadLevelTransition.
+		// On instances added by LoadLevelTransition, OnFinish is the empty event that the
+		// serializer creates.
 		OnFinish.Invoke();
 	}
 }
