@@ -90,13 +90,14 @@ public class SelectSlotScreenManager : UIScreenManager {
 	void OnConfirmEraseClicked (UIButton clickedButton) {
         onBackButtonPressed = GoToSplash;
 		soundManager.playSound(soundManager.eraseSave);
-		// The slot is cleared before the visuals are refreshed, so setInfo and setIcons read it as
-		// not started.
+		// The slot is cleared before the visuals are refreshed, so setInfo, setIcons and
+		// setUnityTextfields read it as not started.
 		PersistenceUtils.ClearProgress(slotToErase);
 		setInfo();
 		// Passing the slot makes setIcons destroy the gemsona it had added. The loop runs over
 		// every slot, so any slot that is not started loses its gemsona.
 		setIcons(slotToErase);
+		setUnityTextfields();
 		confirmPopupMC.setSequence("exit", false, false);
         //desactivar slot de borrar culit
         buttonToDisable.SetActive(false);

@@ -76,11 +76,13 @@ public class SlotsTests : GameTest
 	}
 
 	[Fact]
-	public void ErasingASlotLetsGoOfItsCharacter()
+	public void ErasingASlotLetsGoOfItsCharacterAndClearsItsTexts()
 	{
 		StartSlot(0);
-		StartSlot(2);
+		StartSlot(2, "1_1");
+		Saved.SetFloatInSlot("money", 120f, 2);
 		Load("SelectSlot");
+		Assert.Equal("120", TextIn("slot_3_clip", "coinsSlot_txt"));
 		HostPlayer.Click("erase_3_clip");
 		HostPlayer.Click("accept_btn");
 		HostPlayer.Frames(2);
@@ -88,6 +90,8 @@ public class SlotsTests : GameTest
 		MovieClip gemsona = Assert.Single(gemsonas);
 		Assert.True(gemsona);
 		Assert.True(gemsona.transform.IsChildOf(GameObject.Find("slot_1_clip").transform));
+		Assert.Equal("", TextIn("slot_3_clip", "coinsSlot_txt"));
+		Assert.Equal("", TextIn("slot_3_clip", "starsSlot_txt"));
 	}
 
 	[Fact]
