@@ -90,13 +90,14 @@ public class SelectSlotScreenManager : UIScreenManager {
 	void OnConfirmEraseClicked (UIButton clickedButton) {
         onBackButtonPressed = GoToSplash;
 		soundManager.playSound(soundManager.eraseSave);
-		// The slot is cleared before the visuals are refreshed, so setInfo and setIcons read it as
-		// not started.
+		// The slot is cleared before the visuals are refreshed, so setInfo, setIcons and
+		// setUnityTextfields read it as not started.
 		PersistenceUtils.ClearProgress(slotToErase);
 		setInfo();
 		// Passing the slot makes setIcons destroy the gemsona it had added. The loop runs over
 		// every slot, so any slot that is not started loses its gemsona.
 		setIcons(slotToErase);
+		setUnityTextfields();
 		confirmPopupMC.setSequence("exit", false, false);
         //desactivar slot de borrar culit
         buttonToDisable.SetActive(false);
@@ -212,6 +213,7 @@ public class SelectSlotScreenManager : UIScreenManager {
                     if (slotToErase != -1) {
                         GameObject gemsonaContainer = GameObjectUtils.FindChild(child.gameObject, "GemsonasContainer");
                         if (gemsonaContainer != null) {
+                            gemsonasMCs.RemoveAll(gemsona => gemsona.transform.IsChildOf(gemsonaContainer.transform));
                             Destroy(gemsonaContainer);
                         }
                     }
@@ -219,7 +221,7 @@ public class SelectSlotScreenManager : UIScreenManager {
 
 				GameObject slotback = GameObjectUtils.FindChild(child.parent.gameObject, "slotback_clip");
 				if (slotback != null) {
-	   				MovieClip slotbackMc = slotback.AddComponent<MovieClip>();
+	   				MovieClip slotbackMc = MovieClip.Create(slotback);
 					slotbackMc.setSequence("slotback_" + seqName, false, true);
 				}
             }
@@ -326,7 +328,7 @@ public class SelectSlotScreenManager : UIScreenManager {
 		// Button ids are 0-based and are set by setButtonsID.
 		int i = Int32.Parse(clickedButton.Id);
         // In debug mode forzarSlot overrides the clicked slot.
-        if (Config.Instance.DebugMode && forzarSlot >= 0 && forzarSlot <= 3) {
+        if (Config.Instance.DebugMode && forzarSlot >= 0 && forzarSlot < cantSlots) {
             i = forzarSlot;
         }
 
