@@ -324,6 +324,7 @@ public class ActionMC : MonoBehaviour {
 	private bool checkingRightEnd;
 	private bool checkingTouch;
 	private bool perfectRelease;
+	private uint releaseFrame;
 	private bool goToExit = true;
 	/// <summary>
 	/// Hold cues and tap cues take separate branches, chosen by isHoldAction.
@@ -389,12 +390,12 @@ public class ActionMC : MonoBehaviour {
 
                             // The perfect window is tested first so it wins over the wider right
                             // window.
-                            if (FusionVideoManager.frameActual >= tolerance_perfect_a && FusionVideoManager.frameActual <= (hold_end + tolerance_perfect_a))
+                            if (FusionVideoManager.frameActual >= tolerance_perfect_a && FusionVideoManager.frameActual <= (hold_end + toleranciaPerfectAfter))
                             {
                                 perfectRelease = true;
                                 clicked = true;
                             }
-                            else if (FusionVideoManager.frameActual >= tolerance_a && FusionVideoManager.frameActual <= (hold_end + tolerance_a))
+                            else if (FusionVideoManager.frameActual >= tolerance_a && FusionVideoManager.frameActual <= (hold_end + toleranciaAfter))
                             {
                                 perfectRelease = false;
                                 clicked = true;
@@ -405,6 +406,7 @@ public class ActionMC : MonoBehaviour {
                                 clicked = false;
                             }
 
+                            releaseFrame = FusionVideoManager.frameActual;
                             checkingTouch = false;
                             mc.setSequence("exit", false, false);
                         }
@@ -413,8 +415,9 @@ public class ActionMC : MonoBehaviour {
                     }
 
                     // If the idle clip runs out while still held, the cue leaves without a release
-                    // judgement, keeping whatever clicked already holds.
+                    // judgement, keeping whatever clicked already holds; it is judged at this frame.
                     if (mc.isCurrentSequenceComplete) {
+						releaseFrame = FusionVideoManager.frameActual;
 						checkingTouch = false;
 						mc.setSequence("exit", false, false);
 					}
@@ -428,8 +431,8 @@ public class ActionMC : MonoBehaviour {
 					mc.setSequence("exit", false, false);
 				}
 
-				// Final judgement for a hold happens once, at the last exit frame, and the cue's
-				// object is then destroyed.
+				// Final judgement for a hold happens once, at the last exit frame, by the frame it was
+				// released on, and the cue's object is then destroyed.
 				if (mc.CurrentSequence == "exit" && mc.currentFrame() >= exitFrameEnd ) {
                     print("end exit");
 					if (!clicked) {
@@ -446,7 +449,7 @@ public class ActionMC : MonoBehaviour {
                             print("perfect a");
                         }
 						
-						else if (FusionVideoManager.frameActual >= holdStart + (holdEnd - holdStart) - toleranciaAfter && FusionVideoManager.frameActual < holdStart + (holdEnd - holdStart) + toleranciaAfter) {
+						else if (releaseFrame >= holdStart + (holdEnd - holdStart) - toleranciaAfter && releaseFrame < holdStart + (holdEnd - holdStart) + toleranciaAfter) {
                             FeedbackCreator.Instance.CreateFeedback("right", transform.localPosition, transform.parent);
             		        changeRhythmMeter(1);
                             print("right a");

@@ -117,6 +117,22 @@ public class FusionTests : GameTest
 		Assert.Equal(100, Manager.RhythmMeterPct);
 	}
 
+	[Theory]
+	[InlineData(186, "perfect")]
+	[InlineData(194, "right")]
+	[InlineData(200, "wrong")]
+	public void AHoldIsJudgedByTheFrameOfItsRelease(uint release, string judgement)
+	{
+		StartFusion(50);
+		RunToFrame(147);
+		Input.SetTouch(640, 360);
+		Engine.Step();
+		RunToFrame(release);
+		Input.ReleaseTouch();
+		RunUntil(() => !Object.FindObjectsOfType<ActionMC>().Any(a => a.name == "fh1" && a.gameObject.activeInHierarchy));
+		Assert.Equal(new[] { judgement }, new[] { "perfect", "right", "wrong" }.Where(Shown));
+	}
+
 	[Fact]
 	public void AnEmptyMeterFreezesTheGameAndReloadsTheScene()
 	{
