@@ -746,8 +746,8 @@ public class FusionVideoManager : MonoBehaviour
 					if(distanciaActionTouch < distancia)
 					{
 						// Hit window in frames around BeatFrame. The perfect window inside it is
-						// checked next.
-						if(frameActual >= actions[i].BeatFrame - actions[i].toleranciaBefore && frameActual <= actions[i].BeatFrame + actions[i].toleranciaAfter)
+						// checked next. A tap does not hit a swipe cue.
+						if(!actions[i].IsSwipe && frameActual >= actions[i].BeatFrame - actions[i].toleranciaBefore && frameActual <= actions[i].BeatFrame + actions[i].toleranciaAfter)
 						{
 							currentAction = actions[i];
 							if(!currentAction.IsSwipe)

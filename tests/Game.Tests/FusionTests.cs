@@ -117,6 +117,21 @@ public class FusionTests : GameTest
 		Assert.Equal(100, Manager.RhythmMeterPct);
 	}
 
+	[Fact]
+	public void ATapOnASwipeCueIsWrongAndTheSwipeStillScores()
+	{
+		StartFusion(50);
+		RunToFrame(116);
+		float meter = Manager.RhythmMeterPct;
+		Tap();
+		Assert.True(Shown("wrong"));
+		Assert.Equal(meter - 3, Manager.RhythmMeterPct);
+		Assert.True(Cue("ss1").CheckingTolerance);
+		Swipe(Camera.main.WorldToScreenPoint(Cue("ss1").PosicionWorld), new Vector2(0, 100));
+		Assert.True(Shown("perfect"));
+		Assert.Equal(meter + 3, Manager.RhythmMeterPct);
+	}
+
 	[Theory]
 	[InlineData(186, "perfect")]
 	[InlineData(194, "right")]
