@@ -494,24 +494,30 @@ public class FusionVideoManager : MonoBehaviour
 	#region evaluateInput
 	void evaluateInput()
 	{
-		// With no touches left the list is cleared. Entries are indexed by touch index i.
+		// With no touches left the list is cleared. Entries are kept by finger (nroTouch is the
+		// fingerId), as a finger's touch index changes when an earlier finger lifts.
 		if(Input.touchCount == 0 && touchesList.Count > 0)
 		{
 			touchesList = new List<TouchClass>();
 		}
-		for(int i=0 ; i<Input.touchCount ; i++)
+		for(int n=0 ; n<Input.touchCount ; n++)
 		{
-			Touch touch = Input.GetTouch(i);
+			Touch touch = Input.GetTouch(n);
+			int i = touchesList.FindIndex(e => e.nroTouch == touch.fingerId);
 			// A finger already down when the game started gets an entry too.
-			if(touchesList.Count <= i)
+			if(i < 0)
+			{
 				touchesList.Add(new TouchClass());
+				i = touchesList.Count - 1;
+				touchesList[i].nroTouch = touch.fingerId;
+			}
 			switch(touch.phase)
 			{
 				case TouchPhase.Began:
 				{
 					TouchClass t = new TouchClass();
 					touchesList[i] = t;
-					touchesList[i].nroTouch = i;
+					touchesList[i].nroTouch = touch.fingerId;
 					touchesList[i].touchActive = true;
 					touchesList[i].couldBeSwipe = true;
 					touchesList[i].isSwipe = touchesList[i].isPress = touchesList[i].swipeRight = touchesList[i].swipeDown = touchesList[i].swipeLeft = touchesList[i].swipeUp = false;

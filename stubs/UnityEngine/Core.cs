@@ -97,18 +97,26 @@ namespace UnityEngine
 		/// <summary>A finger (and the mouse) goes down at, or moves to, the screen point in the next frame.</summary>
 		public static void SetTouch(float x, float y)
 		{
+			SetTouch(0, x, y);
+		}
+
+		/// <summary>As SetTouch, for the finger of that id: a new finger comes after those already down, as on a device.</summary>
+		public static void SetTouch(int fingerId, float x, float y)
+		{
 			Vector2 p = new Vector2(x, y);
-			Touch t = new Touch { position = p, phase = TouchPhase.Began, tapCount = 1 };
-			if(touchList.Count > 0)
+			Touch t = new Touch { fingerId = fingerId, position = p, phase = TouchPhase.Began, tapCount = 1 };
+			int i = touchList.FindIndex(o => o.fingerId == fingerId);
+			if(i >= 0)
 			{
-				t.deltaPosition = p - touchList[0].position;
+				t.deltaPosition = p - touchList[i].position;
 				t.phase = t.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
-				touchList[0] = t;
+				touchList[i] = t;
 			}
 			else
 			{
+				if(touchList.Count == 0)
+					mouseDown = simulateMouseWithTouches;
 				touchList.Add(t);
-				mouseDown = simulateMouseWithTouches;
 			}
 			mouseHeld = simulateMouseWithTouches;
 			mousePosition = new Vector3(x, y, 0f);
@@ -117,9 +125,16 @@ namespace UnityEngine
 		/// <summary>The finger lifts in the next frame.</summary>
 		public static void ReleaseTouch()
 		{
+			ReleaseTouch(0);
+		}
+
+		/// <summary>The finger of that id lifts in the next frame.</summary>
+		public static void ReleaseTouch(int fingerId)
+		{
 			mouseHeld = false;
-			if(touchList.Count > 0)
-				touchList[0] = new Touch { position = touchList[0].position, phase = TouchPhase.Ended, tapCount = 1 };
+			int i = touchList.FindIndex(o => o.fingerId == fingerId);
+			if(i >= 0)
+				touchList[i] = new Touch { fingerId = fingerId, position = touchList[i].position, phase = TouchPhase.Ended, tapCount = 1 };
 		}
 
 		internal static void EndFrame()

@@ -233,6 +233,31 @@ public class FusionTests : GameTest
 	}
 
 	[Fact]
+	public void AFingerLeftDownAfterTheFirstLiftsTapsTheNextCue()
+	{
+		StartFusion(50);
+		RunToFrame(55);
+		Input.SetTouch(0, 640, 360);
+		Engine.Step();
+		Input.SetTouch(1, 700, 360);
+		Engine.Step();
+		Input.ReleaseTouch(0);
+		Engine.Step();
+		Assert.True(Cue("ft1").Clicked);
+		RunToFrame(88);
+		Input.ReleaseTouch(1);
+		Engine.Step();
+		Assert.True(Cue("ft2").Clicked);
+		Assert.True(Shown("perfect"));
+		Input.SetTouch(0, 640, 360);
+		Engine.Step();
+		Input.ReleaseTouch(0);
+		Engine.Step();
+		Assert.True(Shown("wrong"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void FromTheHostANewUserPlaysTheFusionToTheEnd()
 	{
 		string output = Run("load MainMenu", "click fusion_btn", "wait 7.7", "touch 640 360", "release", "wait 0.9", "touch 640 360", "release",
