@@ -77,8 +77,7 @@ public class CustomizationInfo
 		else if (body1Female.bodyType == "Pearl")
 		{
 			fusionInfo.color = body1Female.color;
-			// A Pearl female puts the male's colour into the hair field, not a hair value.
-			fusionInfo.hair = body1Male.color;
+			fusionInfo.hair = body1Female.hair;
 		}
 
         // "0" means nothing is equipped.

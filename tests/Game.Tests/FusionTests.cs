@@ -149,6 +149,25 @@ public class FusionTests : GameTest
 	}
 
 	[Fact]
+	public void TheQuartzAndPearlFusionWearsThePearlsHairNotAColour()
+	{
+		Persistence.Instance.SetStringInSlot("customization_color", "8");
+		Config.Instance.GetItem("default_customization", -1)["Pearl"]["hair"] = "2";
+		System.IO.StringWriter output = new System.IO.StringWriter();
+		System.IO.TextWriter console = System.Console.Out;
+		System.Console.SetOut(output);
+		try
+		{
+			Load("Fusion");
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		Assert.Contains("FUSION RESULT -> CustomizationInfo: {bodyType: FusionQuartzPearl, uniform: 1, hair: 2, earth: 0, weapon: 0, color: 1}", output.ToString());
+	}
+
+	[Fact]
 	public void AnEmptyMeterFreezesTheGameAndReloadsTheScene()
 	{
 		StartFusion(5);
