@@ -984,10 +984,11 @@ public class FusionVideoManager : MonoBehaviour
 	
 			// The clip is driven by the audio, not the other way round. Any drift makes the clip
 			// jump to the audio frame, and the action marks follow from frameActual.
-			// In the first 300 ms the audio position is negative; the clip then plays on by itself.
-			if(audioPositionInFrames >= 0 && frameActual != audioPositionInFrames)
+			// In the first 300 ms the audio position is negative; the clip then waits on its first
+			// frame.
+			if(frameActual != audioPositionInFrames)
 			{
-				uint index = (uint)audioPositionInFrames;
+				uint index = (uint)Mathf.Max(audioPositionInFrames, 0);
 				fusionVideo.gotoAndPlay(index);
 				if(caminosAcciones != null)
 				{

@@ -78,6 +78,21 @@ public class FusionTests : GameTest
 	}
 
 	[Fact]
+	public void TheVideoWaitsOnItsFirstFrameUntilTheMusicIsPastTheLatency()
+	{
+		StartFusion(50);
+		uint highest = 0;
+		RunUntil(() =>
+		{
+			highest = System.Math.Max(highest, FusionVideoManager.frameActual);
+			return Music.time >= 0.3f;
+		});
+		Assert.Equal(1u, highest);
+		RunUntil(() => Music.time >= 1.3f);
+		Assert.InRange(FusionVideoManager.frameActual, 28u, 31u);
+	}
+
+	[Fact]
 	public void TapsSwipesAndHoldsAreJudgedByFrame()
 	{
 		StartFusion(50);
