@@ -32,6 +32,13 @@ public class ScreenshotCapture : MonoBehaviour {
 		RenderTexture rt = new RenderTexture (anchoScreen, altoScreen, 24);
 		cameraScreenshot.targetTexture = rt;
 
+		// A previous shot on the target is replaced below, so its texture and sprite are freed; one
+		// put on an object of its own stays shown there.
+		if (tempSprite != null && targetGameObject != null) {
+			Destroy (tempSprite);
+			Destroy (screenShot);
+		}
+
 		print ("PRE new Texture2D");
 		screenShot = new Texture2D (anchoScreen, altoScreen, TextureFormat.ARGB32, true);
 		

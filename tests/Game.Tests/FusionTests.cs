@@ -219,6 +219,22 @@ public class FusionTests : GameTest
 	}
 
 	[Fact]
+	public void ASecondScreenshotOnTheTargetFreesTheFirst()
+	{
+		Load("Fusion");
+		ScreenshotCapture capture = Manager.GetComponent<ScreenshotCapture>();
+		Image shot = capture.targetGameObject.GetComponent<Image>();
+		capture.CallScreenShot();
+		HostPlayer.Frames(2);
+		Sprite first = shot.sprite;
+		Texture2D texture = first.texture;
+		capture.CallScreenShot();
+		HostPlayer.Frames(2);
+		Assert.True(shot.sprite != null && shot.sprite != first && shot.sprite.texture != null);
+		Assert.True(first == null && texture == null);
+	}
+
+	[Fact]
 	public void TheTutorialStepsWithContinueThenReadyGoStartsTheGame()
 	{
 		Load("Fusion");
