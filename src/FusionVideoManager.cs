@@ -494,24 +494,30 @@ public class FusionVideoManager : MonoBehaviour
 	#region evaluateInput
 	void evaluateInput()
 	{
-		// With no touches left the list is cleared. Entries are indexed by touch index i.
+		// With no touches left the list is cleared. Entries are kept by finger (nroTouch is the
+		// fingerId), as a finger's touch index changes when an earlier finger lifts.
 		if(Input.touchCount == 0 && touchesList.Count > 0)
 		{
 			touchesList = new List<TouchClass>();
 		}
-		for(int i=0 ; i<Input.touchCount ; i++)
+		for(int n=0 ; n<Input.touchCount ; n++)
 		{
-			Touch touch = Input.GetTouch(i);
+			Touch touch = Input.GetTouch(n);
+			int i = touchesList.FindIndex(e => e.nroTouch == touch.fingerId);
 			// A finger already down when the game started gets an entry too.
-			if(touchesList.Count <= i)
+			if(i < 0)
+			{
 				touchesList.Add(new TouchClass());
+				i = touchesList.Count - 1;
+				touchesList[i].nroTouch = touch.fingerId;
+			}
 			switch(touch.phase)
 			{
 				case TouchPhase.Began:
 				{
 					TouchClass t = new TouchClass();
 					touchesList[i] = t;
-					touchesList[i].nroTouch = i;
+					touchesList[i].nroTouch = touch.fingerId;
 					touchesList[i].touchActive = true;
 					touchesList[i].couldBeSwipe = true;
 					touchesList[i].isSwipe = touchesList[i].isPress = touchesList[i].swipeRight = touchesList[i].swipeDown = touchesList[i].swipeLeft = touchesList[i].swipeUp = false;
@@ -746,8 +752,8 @@ public class FusionVideoManager : MonoBehaviour
 					if(distanciaActionTouch < distancia)
 					{
 						// Hit window in frames around BeatFrame. The perfect window inside it is
-						// checked next.
-						if(frameActual >= actions[i].BeatFrame - actions[i].toleranciaBefore && frameActual <= actions[i].BeatFrame + actions[i].toleranciaAfter)
+						// checked next. A tap does not hit a swipe cue.
+						if(!actions[i].IsSwipe && frameActual >= actions[i].BeatFrame - actions[i].toleranciaBefore && frameActual <= actions[i].BeatFrame + actions[i].toleranciaAfter)
 						{
 							currentAction = actions[i];
 							if(!currentAction.IsSwipe)
@@ -978,10 +984,11 @@ public class FusionVideoManager : MonoBehaviour
 	
 			// The clip is driven by the audio, not the other way round. Any drift makes the clip
 			// jump to the audio frame, and the action marks follow from frameActual.
-			// In the first 300 ms the audio position is negative; the clip then plays on by itself.
-			if(audioPositionInFrames >= 0 && frameActual != audioPositionInFrames)
+			// In the first 300 ms the audio position is negative; the clip then waits on its first
+			// frame.
+			if(frameActual != audioPositionInFrames)
 			{
-				uint index = (uint)audioPositionInFrames;
+				uint index = (uint)Mathf.Max(audioPositionInFrames, 0);
 				fusionVideo.gotoAndPlay(index);
 				if(caminosAcciones != null)
 				{

@@ -78,6 +78,21 @@ public class FusionTests : GameTest
 	}
 
 	[Fact]
+	public void TheVideoWaitsOnItsFirstFrameUntilTheMusicIsPastTheLatency()
+	{
+		StartFusion(50);
+		uint highest = 0;
+		RunUntil(() =>
+		{
+			highest = System.Math.Max(highest, FusionVideoManager.frameActual);
+			return Music.time >= 0.3f;
+		});
+		Assert.Equal(1u, highest);
+		RunUntil(() => Music.time >= 1.3f);
+		Assert.InRange(FusionVideoManager.frameActual, 28u, 31u);
+	}
+
+	[Fact]
 	public void TapsSwipesAndHoldsAreJudgedByFrame()
 	{
 		StartFusion(50);
@@ -118,6 +133,56 @@ public class FusionTests : GameTest
 	}
 
 	[Fact]
+	public void ATapOnASwipeCueIsWrongAndTheSwipeStillScores()
+	{
+		StartFusion(50);
+		RunToFrame(116);
+		float meter = Manager.RhythmMeterPct;
+		Tap();
+		Assert.True(Shown("wrong"));
+		Assert.Equal(meter - 3, Manager.RhythmMeterPct);
+		Assert.True(Cue("ss1").CheckingTolerance);
+		Swipe(Camera.main.WorldToScreenPoint(Cue("ss1").PosicionWorld), new Vector2(0, 100));
+		Assert.True(Shown("perfect"));
+		Assert.Equal(meter + 3, Manager.RhythmMeterPct);
+	}
+
+	[Theory]
+	[InlineData(186, "perfect")]
+	[InlineData(194, "right")]
+	[InlineData(200, "wrong")]
+	public void AHoldIsJudgedByTheFrameOfItsRelease(uint release, string judgement)
+	{
+		StartFusion(50);
+		RunToFrame(147);
+		Input.SetTouch(640, 360);
+		Engine.Step();
+		RunToFrame(release);
+		Input.ReleaseTouch();
+		RunUntil(() => !Object.FindObjectsOfType<ActionMC>().Any(a => a.name == "fh1" && a.gameObject.activeInHierarchy));
+		Assert.Equal(new[] { judgement }, new[] { "perfect", "right", "wrong" }.Where(Shown));
+	}
+
+	[Fact]
+	public void TheQuartzAndPearlFusionWearsThePearlsHairNotAColour()
+	{
+		Persistence.Instance.SetStringInSlot("customization_color", "8");
+		Config.Instance.GetItem("default_customization", -1)["Pearl"]["hair"] = "2";
+		System.IO.StringWriter output = new System.IO.StringWriter();
+		System.IO.TextWriter console = System.Console.Out;
+		System.Console.SetOut(output);
+		try
+		{
+			Load("Fusion");
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		Assert.Contains("FUSION RESULT -> CustomizationInfo: {bodyType: FusionQuartzPearl, uniform: 1, hair: 2, earth: 0, weapon: 0, color: 1}", output.ToString());
+	}
+
+	[Fact]
 	public void AnEmptyMeterFreezesTheGameAndReloadsTheScene()
 	{
 		StartFusion(5);
@@ -151,6 +216,22 @@ public class FusionTests : GameTest
 		Assert.True(shot && shot.enabled && shot.sprite != null);
 		Assert.Equal("LoaderResultadoFusion(Clone)", shot.transform.root.name);
 		Assert.Equal(LayerMask.NameToLayer("transition"), shot.gameObject.layer);
+	}
+
+	[Fact]
+	public void ASecondScreenshotOnTheTargetFreesTheFirst()
+	{
+		Load("Fusion");
+		ScreenshotCapture capture = Manager.GetComponent<ScreenshotCapture>();
+		Image shot = capture.targetGameObject.GetComponent<Image>();
+		capture.CallScreenShot();
+		HostPlayer.Frames(2);
+		Sprite first = shot.sprite;
+		Texture2D texture = first.texture;
+		capture.CallScreenShot();
+		HostPlayer.Frames(2);
+		Assert.True(shot.sprite != null && shot.sprite != first && shot.sprite.texture != null);
+		Assert.True(first == null && texture == null);
 	}
 
 	[Fact]
@@ -198,6 +279,31 @@ public class FusionTests : GameTest
 		RunUntil(() => Music.isPlaying);
 		RunToFrame(20);
 		Assert.True(Cue("ft1").gameObject.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void AFingerLeftDownAfterTheFirstLiftsTapsTheNextCue()
+	{
+		StartFusion(50);
+		RunToFrame(55);
+		Input.SetTouch(0, 640, 360);
+		Engine.Step();
+		Input.SetTouch(1, 700, 360);
+		Engine.Step();
+		Input.ReleaseTouch(0);
+		Engine.Step();
+		Assert.True(Cue("ft1").Clicked);
+		RunToFrame(88);
+		Input.ReleaseTouch(1);
+		Engine.Step();
+		Assert.True(Cue("ft2").Clicked);
+		Assert.True(Shown("perfect"));
+		Input.SetTouch(0, 640, 360);
+		Engine.Step();
+		Input.ReleaseTouch(0);
+		Engine.Step();
+		Assert.True(Shown("wrong"));
 		Assert.Empty(Engine.Exceptions);
 	}
 
