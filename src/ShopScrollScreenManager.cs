@@ -1243,6 +1243,13 @@ public class ShopScrollScreenManager : UIScreenManager {
         Persistence.Instance.SetStringInSlot("customization_" + assetIdCompra, strNumeroCompra, -1);
         Persistence.Instance.SetIntInSlot("levelowned_" + assetIdCompra + "_" + strNumeroCompra, 1, -1);
 
+        // An owned item can no longer be won from an ad.
+        foreach (ItemToWinData item in itemsToWin) {
+            if (item.groupName == assetIdCompra && item.id.ToString() == strNumeroCompra) {
+                item.probability = 0;
+            }
+        }
+
         updateGemsonaView("customization");
 
         buyFeedbackAnimationMC.gameObject.SetActive(true);
@@ -1943,7 +1950,7 @@ public class ShopScrollScreenManager : UIScreenManager {
 
     /// <summary>
     /// Only items with a positive probabilityAdPrize that are not owned when the screen starts can
-    /// be won from an ad.
+    /// be won from an ad; comprarItem takes out one bought later.
     /// </summary>
     private void addToItemsToWin(int j, int i, string groupName, int id) {
         string nroInJson = getTextFromJson(j, groupName, "probabilityAdPrize");
@@ -2179,7 +2186,8 @@ public class ShopScrollScreenManager : UIScreenManager {
     }
 
     /// <summary>
-    /// Powerup prices are read from each button's precio_txt. Owned buttons keep their owned look.
+    /// Powerup prices are read from each button's precio_txt. Owned buttons keep their owned look;
+    /// a not-enough-money button that is affordable again goes back to init_idle.
     /// </summary>
     private void checkEnoughMoneyPowerup(UIButtonGroup buttonGroup) {
         foreach (UIButton uiBtn in buttonGroup.GroupItemButtons) {
@@ -2202,6 +2210,8 @@ public class ShopScrollScreenManager : UIScreenManager {
                 if (!uiBtn.MC.CurrentSequence.Contains("owned")) {
                     uiBtn.MC.setSequence("notenoughmoney_idle", true, true);
                 }
+            } else if (uiBtn.MC.CurrentSequence.Contains("notenoughmoney")) {
+                uiBtn.MC.setSequence("init_idle", true, true);
             }
         }
     }

@@ -168,6 +168,33 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
+	public void AnAdAfterBuyingTheItemItRollsGivesTheNextPrize()
+	{
+		OpenShopOnline();
+		OpenShop();
+		Click("buttonShop_1_clip");
+		Click("accept_btn_clip");
+		Assert.Equal(1, Save.GetIntInSlot("levelowned_uniform_3"));
+		WatchAd();
+		Assert.Equal(1, Save.GetIntInSlot("levelowned_hair_3"));
+		Assert.Equal(Texts.Instance.GetText("item_hair_3_generic_name"), Text("itemWonAds_txt"));
+	}
+
+	[Fact]
+	public void AdCoinsMakeAPowerupAffordableAgain()
+	{
+		OwnAdPrizes();
+		Save.SetFloatInSlot("money", 120);
+		OpenShopOnline();
+		OpenShop();
+		Click("button_5_clip");
+		Assert.Equal("2 150 notenoughmoney_idle", Items("powerup_bg")[2]);
+		WatchAd();
+		Assert.Equal(170f, Save.GetFloatInSlot("money"));
+		Assert.Equal(new[] { "1 100 Default", "1 250 notenoughmoney_idle", "2 150 init_idle", "3 200 notenoughmoney_idle" }, Items("powerup_bg"));
+	}
+
+	[Fact]
 	public void TheTutorialRunsOnceGivesItsCoinsAndContinueOrEscapeGoBackToMap()
 	{
 		StandIns("Map");
