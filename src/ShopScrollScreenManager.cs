@@ -1937,10 +1937,10 @@ public class ShopScrollScreenManager : UIScreenManager {
             }
 
             // Only three buttons per group are authored. 7 shown items produce 4 clones, named
-            // buttonShop_4 to buttonShop_7.
+            // buttonShop_4 to buttonShop_7; 3 shown items produce none but still measure the spacing.
             int cantBotonesADuplicar = cantButtons - cantBotonesEnFlash;
 
-            if (cantBotonesADuplicar > 0) {
+            if (cantBotonesADuplicar >= 0) {
                 createButton(cantBotonesADuplicar, getButtonGroupFromName(bgName));
             }
 
@@ -2103,8 +2103,8 @@ public class ShopScrollScreenManager : UIScreenManager {
         }
 
         // distance, distanceEarth and distancePowerUp are set only here, so a kind whose groups
-        // never need extra buttons keeps 0. uniform, hair and weapon share distance, and the last
-        // group measured sets it.
+        // all have fewer than three items keeps 0. uniform, hair and weapon share distance, and
+        // the last group measured sets it.
         if(!bgName.Contains("powerup") && !bgName.Contains("earth")) {
             distance = getDistanceBetweenButtons(uiBtnGroup);
         }else if(!bgName.Contains("powerup")) {

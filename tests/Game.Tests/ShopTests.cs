@@ -113,6 +113,18 @@ public class ShopTests : GameTest
 		Assert.Equal(1, Save.GetIntInSlot("powerupSlot_1"));
 	}
 
+	[Fact]
+	public void ATabOfExactlyThreeItemsOpensTheThirdsPopup()
+	{
+		Config.Instance.GetItem("items", -1)[4][1][3]["cost"] = 100;
+		OpenShop();
+		Click("button_4_clip");
+		Assert.Equal(new[] { "2 80 init_idle", "3 160 init_idle", "4 100 init_idle" }, Items("earth_bg"));
+		Click("buttonShop_3_clip");
+		Assert.NotNull(GameObject.Find("accept_btn_clip"));
+		Assert.Equal("100", Text("precioPopUp_txt"));
+	}
+
 	static void OpenShopOnline()
 	{
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
