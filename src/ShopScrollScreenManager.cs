@@ -1674,9 +1674,8 @@ public class ShopScrollScreenManager : UIScreenManager {
     }
 
     /// <summary>
-    /// Returns the index of the pack size within a cantPack array, or 0 when no array lists it. The
-    /// outer loop does not stop, so a later powerup listing the same size overrides an earlier
-    /// match.
+    /// Returns the index of the pack size within the cantPack array of powerup nroCompra, or 0
+    /// when it does not list it.
     /// </summary>
     private int getCantPackPos(int nroCompra, int cantPowerupCompra) {
         int jsonPosition = getPositionInJson("powerup");
@@ -1688,7 +1687,7 @@ public class ShopScrollScreenManager : UIScreenManager {
         for (int i = 0; i < cantPowerupsInJson; i++) {
             cantPackBotonInJson = Config.Instance.GetItem("items", -1)[jsonPosition][1][i]["cantPack"].Count;
             for (int j = 0; j < cantPackBotonInJson; j++) {
-                if (cantPowerupCompra == int.Parse(Config.Instance.GetItem("items", -1)[jsonPosition][1][i]["cantPack"][j].ToString())) {
+                if (cantPowerupCompra == int.Parse(Config.Instance.GetItem("items", -1)[jsonPosition][1][i]["cantPack"][j].ToString()) && nroCompra == int.Parse(Config.Instance.GetItem("items", -1)[jsonPosition][1][i]["id"].ToString())) {
                     nroBotonInJson = j;
                     break;
                 }
