@@ -33,8 +33,8 @@ public class ScrollRectScript : MonoBehaviour {
 	}
 
 	public void setLimite(){
-		// This overwrites the range from Start with a value based only on the visible count.
-		limiteScroll = cantBotonesEnFlash * distance;
+		// Recomputes the range from Start, e.g. after cantBotones changed.
+		limiteScroll = (cantBotones - cantBotonesEnFlash) * distance;
 		print("LIMITE: " + limiteScroll);
 	}
 

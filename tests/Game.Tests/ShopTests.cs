@@ -125,6 +125,18 @@ public class ShopTests : GameTest
 		Assert.Equal("100", Text("precioPopUp_txt"));
 	}
 
+	[Fact]
+	public void ARowSnapsToAButtonAfterItsScrollRangeIsSetAgain()
+	{
+		OpenShop();
+		ScrollRect row = GameObject.Find("uniform_bg").GetComponent<UIButtonGroup>().ScrollRect;
+		row.GetComponent<ScrollRectScript>().setLimite();
+		row.horizontalNormalizedPosition = 0.7f;
+		row.GetComponent<ScrollRectScript>().checkEndDrag = true;
+		HostPlayer.Wait(1);
+		Assert.Equal(1f, row.horizontalNormalizedPosition, 3);
+	}
+
 	static void OpenShopOnline()
 	{
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
