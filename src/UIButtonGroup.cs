@@ -455,10 +455,13 @@ public class UIButtonGroup : MonoBehaviour {
 		if(bgMC.hasSequence(transition_name)){
 			bgMC.setSequence(transition_name, false, true);
 			// Buttons of both pages stay active until FixedUpdate sees the transition end; without
-			// a transition the target page shows at once.
+			// a transition the target page shows at once and the current page's buttons hide.
 			transitionEnd = true;
 		}else{
 			bgMC.setSequence(sequenceTarget, false, true);
+			for (int i = buttonsPerPage * (current - 1); i < buttonsPerPage * current && i < groupItemButtons.Count; i++) {
+				groupItemButtons[i].gameObject.SetActive(false);
+			}
 		}
 	}
 

@@ -100,13 +100,13 @@ public class ScreenFlowTests : GameTest
 	}
 
 	/// <summary>A group of three items, two a page, inside a clip with page sequences and prev/next arrows.</summary>
-	static UIButtonGroup Group()
+	static UIButtonGroup Group(params string[] pages)
 	{
 		UIButtonGroup group = Scenes.Add("group").AddComponent<UIButtonGroup>();
 		group.buttonsName = "item";
 		group.mcInsideButtonName = "icon";
 		group.buttonsPerPage = 2;
-		Transform items = Scenes.Clip("items_clip", group.transform, "page_1", "page_2", "transition_1_2", "transition_2_1").transform;
+		Transform items = Scenes.Clip("items_clip", group.transform, pages.Length > 0 ? pages : new[] { "page_1", "page_2", "transition_1_2", "transition_2_1" }).transform;
 		for(int i = 1; i <= 3; i++)
 			Scenes.Clip("item_" + i + "_clip", Scenes.Add("item_" + i, items).transform, "init_idle", "selected_idle");
 		foreach(string arrow in new[] { "prev", "next" })
@@ -138,5 +138,18 @@ public class ScreenFlowTests : GameTest
 		Assert.NotNull(GameObject.Find("item_3_clip"));
 		HostPlayer.Click("next_btn");
 		Assert.Equal(2, group.CurrentPage);
+	}
+
+	[Fact]
+	public void AButtonGroupWithoutPageTransitionsShowsOnlyTheNewPage()
+	{
+		UIButtonGroup group = null;
+		Engine.BuildDeferred(() => group = Group("page_1", "page_2"));
+		HostPlayer.Frames(2);
+		HostPlayer.Click("next_btn");
+		HostPlayer.Frames(2);
+		Assert.Equal(2, group.CurrentPage);
+		Assert.Null(GameObject.Find("item_1_clip"));
+		Assert.NotNull(GameObject.Find("item_3_clip"));
 	}
 }
