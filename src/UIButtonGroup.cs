@@ -25,7 +25,7 @@ public class UIButtonGroup : MonoBehaviour {
 	int currentPage = 1;
 	int pages;
 
-	ArrayList iconos;
+	ArrayList iconos = new ArrayList();
 
 	// Navigation variables
 	GameObject prevPageBtn;
@@ -210,6 +210,7 @@ public class UIButtonGroup : MonoBehaviour {
 				if (mcInside == null) {
 					mcInside = mc.gameObject.AddComponent<MovieClip>();
 				}
+				iconos.Add(mc.gameObject);
 				// A sequence named after the button number takes priority; otherwise the icon
 				// falls back to the frame with that number.
 				if(mcInside.hasSequence(btnNumber.ToString())){

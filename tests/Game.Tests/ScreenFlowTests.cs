@@ -152,4 +152,16 @@ public class ScreenFlowTests : GameTest
 		Assert.Null(GameObject.Find("item_1_clip"));
 		Assert.NotNull(GameObject.Find("item_3_clip"));
 	}
+
+	[Fact]
+	public void AButtonGroupMovesItsButtonsIconsOnForATab()
+	{
+		UIButtonGroup group = null;
+		MovieClip icon = null;
+		Engine.BuildDeferred(() => { group = Group(); icon = Scenes.Clip("icon_clip", group.transform.Find("items_clip/item_3/item_3_clip"), "a", "b", "c", "d"); });
+		HostPlayer.Frames(2);
+		Assert.Equal(3u, icon.currentFrame());
+		group.setIconFrame(1);
+		Assert.Equal(7u, icon.currentFrame());
+	}
 }
