@@ -109,19 +109,19 @@ public class CustomizationDebugger : MonoBehaviour
             initializeIndexes();
             return;
         }
-        else if (Input.GetKeyDown(KeyCode.LeftArrow))
+        else if (Input.GetKeyDown(KeyCode.LeftArrow) && sequences != null)
         {
             currentSequenceIdx--;
             if (currentSequenceIdx < 0)
             {
-                // Wraps to the last sequence, since sequences must already be loaded.
+                // Wraps to the last sequence; the arrows wait until the sequences are loaded.
                 currentSequenceIdx = sequences.Length - 1;
             }
             playCurrentSequence();
             return;
         }
 
-        else if (Input.GetKeyDown(KeyCode.RightArrow))
+        else if (Input.GetKeyDown(KeyCode.RightArrow) && sequences != null)
         {
             currentSequenceIdx++;
             if (currentSequenceIdx >= sequences.Length)
@@ -226,8 +226,8 @@ public class CustomizationDebugger : MonoBehaviour
             attributeIndex++;
         }
 
-        // Colour is applied only when it is asked for by number, not on a full refresh with -1.
-        if (attributeIndex == attributeNumberToUpdate)
+        // Colour is applied when it is asked for by number, and on a full refresh with -1.
+        if (attributeNumberToUpdate < 0 || attributeIndex == attributeNumberToUpdate)
         {
             var colorGroups = new String[] { "hair", "skin", "uniform" };
             foreach (string cg in colorGroups)

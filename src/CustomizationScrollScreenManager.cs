@@ -1816,8 +1816,10 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 			virtualPhoto.ReadPixels(new Rect(0, 0, ancho, alto), 0, 0);
 			RenderTexture.active = null;
 			cameraScreenshot.targetTexture = null;
+			Destroy(tempRT);
 
 			byte[] bytes = virtualPhoto.EncodeToPNG();
+			Destroy(virtualPhoto);
 
 			// The name is built as month_day_year followed by 12-hour hh_mm_ss.
 			fileName = "SoundtrackAttack_" + System.DateTime.Now.ToString("MM_dd_yyyy") + "_" + System.DateTime.Now.ToString("hh_mm_ss") + ".png";
