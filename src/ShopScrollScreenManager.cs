@@ -1186,6 +1186,13 @@ public class ShopScrollScreenManager : UIScreenManager {
             }
             Persistence.Instance.SetIntInSlot(strPersistence, nroValueToSet, -1);
 
+            // An owned powerup can no longer be won from an ad, as at the screen's start.
+            foreach (ItemToWinData item in itemsToWin) {
+                if (item.groupName == assetIdCompra && item.id.ToString() == strNumeroCompra) {
+                    item.probability = 0;
+                }
+            }
+
             userMoney -= precioCompra;
             Persistence.Instance.SetFloatInSlot("money", userMoney, -1);
             getUserMoney();
@@ -1949,7 +1956,7 @@ public class ShopScrollScreenManager : UIScreenManager {
 
     /// <summary>
     /// Only items with a positive probabilityAdPrize that are not owned when the screen starts can
-    /// be won from an ad; comprarItem takes out one bought later.
+    /// be won from an ad; comprarItem and comprarPowerup take out one bought later.
     /// </summary>
     private void addToItemsToWin(int j, int i, string groupName, int id) {
         string nroInJson = getTextFromJson(j, groupName, "probabilityAdPrize");

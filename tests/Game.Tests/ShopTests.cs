@@ -219,6 +219,24 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
+	public void AnAdAfterBuyingThePowerupItRollsToTheMaxGivesCoins()
+	{
+		Save.SetFloatInSlot("money", 1000);
+		OpenShopOnline();
+		OpenShop();
+		Click("button_5_clip");
+		for(int i = 0; i < 3; i++)
+		{
+			Click("buttonShop_3_clip");
+			Click("accept_btn_clip");
+		}
+		Assert.Equal(9, Save.GetIntInSlot("levelowned_powerup_2"));
+		WatchAd(10);
+		Assert.Equal("50 Crystal Coins!", Text("itemWonAds_txt"));
+		Assert.Equal(600f, Save.GetFloatInSlot("money"));
+	}
+
+	[Fact]
 	public void TheTutorialRunsOnceGivesItsCoinsAndContinueOrEscapeGoBackToMap()
 	{
 		StandIns("Map");
