@@ -1186,6 +1186,13 @@ public class ShopScrollScreenManager : UIScreenManager {
             }
             Persistence.Instance.SetIntInSlot(strPersistence, nroValueToSet, -1);
 
+            // An owned powerup can no longer be won from an ad, as at the screen's start.
+            foreach (ItemToWinData item in itemsToWin) {
+                if (item.groupName == assetIdCompra && item.id.ToString() == strNumeroCompra) {
+                    item.probability = 0;
+                }
+            }
+
             userMoney -= precioCompra;
             Persistence.Instance.SetFloatInSlot("money", userMoney, -1);
             getUserMoney();
@@ -1242,6 +1249,13 @@ public class ShopScrollScreenManager : UIScreenManager {
     private void comprarItem() {
         Persistence.Instance.SetStringInSlot("customization_" + assetIdCompra, strNumeroCompra, -1);
         Persistence.Instance.SetIntInSlot("levelowned_" + assetIdCompra + "_" + strNumeroCompra, 1, -1);
+
+        // An owned item can no longer be won from an ad.
+        foreach (ItemToWinData item in itemsToWin) {
+            if (item.groupName == assetIdCompra && item.id.ToString() == strNumeroCompra) {
+                item.probability = 0;
+            }
+        }
 
         updateGemsonaView("customization");
 
@@ -1667,9 +1681,8 @@ public class ShopScrollScreenManager : UIScreenManager {
     }
 
     /// <summary>
-    /// Returns the index of the pack size within a cantPack array, or 0 when no array lists it. The
-    /// outer loop does not stop, so a later powerup listing the same size overrides an earlier
-    /// match.
+    /// Returns the index of the pack size within the cantPack array of powerup nroCompra, or 0
+    /// when it does not list it.
     /// </summary>
     private int getCantPackPos(int nroCompra, int cantPowerupCompra) {
         int jsonPosition = getPositionInJson("powerup");
@@ -1681,7 +1694,7 @@ public class ShopScrollScreenManager : UIScreenManager {
         for (int i = 0; i < cantPowerupsInJson; i++) {
             cantPackBotonInJson = Config.Instance.GetItem("items", -1)[jsonPosition][1][i]["cantPack"].Count;
             for (int j = 0; j < cantPackBotonInJson; j++) {
-                if (cantPowerupCompra == int.Parse(Config.Instance.GetItem("items", -1)[jsonPosition][1][i]["cantPack"][j].ToString())) {
+                if (cantPowerupCompra == int.Parse(Config.Instance.GetItem("items", -1)[jsonPosition][1][i]["cantPack"][j].ToString()) && nroCompra == int.Parse(Config.Instance.GetItem("items", -1)[jsonPosition][1][i]["id"].ToString())) {
                     nroBotonInJson = j;
                     break;
                 }
@@ -1930,10 +1943,10 @@ public class ShopScrollScreenManager : UIScreenManager {
             }
 
             // Only three buttons per group are authored. 7 shown items produce 4 clones, named
-            // buttonShop_4 to buttonShop_7.
+            // buttonShop_4 to buttonShop_7; 3 shown items produce none but still measure the spacing.
             int cantBotonesADuplicar = cantButtons - cantBotonesEnFlash;
 
-            if (cantBotonesADuplicar > 0) {
+            if (cantBotonesADuplicar >= 0) {
                 createButton(cantBotonesADuplicar, getButtonGroupFromName(bgName));
             }
 
@@ -1943,7 +1956,7 @@ public class ShopScrollScreenManager : UIScreenManager {
 
     /// <summary>
     /// Only items with a positive probabilityAdPrize that are not owned when the screen starts can
-    /// be won from an ad.
+    /// be won from an ad; comprarItem and comprarPowerup take out one bought later.
     /// </summary>
     private void addToItemsToWin(int j, int i, string groupName, int id) {
         string nroInJson = getTextFromJson(j, groupName, "probabilityAdPrize");
@@ -2096,8 +2109,8 @@ public class ShopScrollScreenManager : UIScreenManager {
         }
 
         // distance, distanceEarth and distancePowerUp are set only here, so a kind whose groups
-        // never need extra buttons keeps 0. uniform, hair and weapon share distance, and the last
-        // group measured sets it.
+        // all have fewer than three items keeps 0. uniform, hair and weapon share distance, and
+        // the last group measured sets it.
         if(!bgName.Contains("powerup") && !bgName.Contains("earth")) {
             distance = getDistanceBetweenButtons(uiBtnGroup);
         }else if(!bgName.Contains("powerup")) {
@@ -2179,7 +2192,8 @@ public class ShopScrollScreenManager : UIScreenManager {
     }
 
     /// <summary>
-    /// Powerup prices are read from each button's precio_txt. Owned buttons keep their owned look.
+    /// Powerup prices are read from each button's precio_txt. Owned buttons keep their owned look;
+    /// a not-enough-money button that is affordable again goes back to init_idle.
     /// </summary>
     private void checkEnoughMoneyPowerup(UIButtonGroup buttonGroup) {
         foreach (UIButton uiBtn in buttonGroup.GroupItemButtons) {
@@ -2202,6 +2216,8 @@ public class ShopScrollScreenManager : UIScreenManager {
                 if (!uiBtn.MC.CurrentSequence.Contains("owned")) {
                     uiBtn.MC.setSequence("notenoughmoney_idle", true, true);
                 }
+            } else if (uiBtn.MC.CurrentSequence.Contains("notenoughmoney")) {
+                uiBtn.MC.setSequence("init_idle", true, true);
             }
         }
     }

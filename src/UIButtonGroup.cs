@@ -25,7 +25,7 @@ public class UIButtonGroup : MonoBehaviour {
 	int currentPage = 1;
 	int pages;
 
-	ArrayList iconos;
+	ArrayList iconos = new ArrayList();
 
 	// Navigation variables
 	GameObject prevPageBtn;
@@ -210,6 +210,7 @@ public class UIButtonGroup : MonoBehaviour {
 				if (mcInside == null) {
 					mcInside = mc.gameObject.AddComponent<MovieClip>();
 				}
+				iconos.Add(mc.gameObject);
 				// A sequence named after the button number takes priority; otherwise the icon
 				// falls back to the frame with that number.
 				if(mcInside.hasSequence(btnNumber.ToString())){
@@ -455,10 +456,13 @@ public class UIButtonGroup : MonoBehaviour {
 		if(bgMC.hasSequence(transition_name)){
 			bgMC.setSequence(transition_name, false, true);
 			// Buttons of both pages stay active until FixedUpdate sees the transition end; without
-			// a transition the target page shows at once.
+			// a transition the target page shows at once and the current page's buttons hide.
 			transitionEnd = true;
 		}else{
 			bgMC.setSequence(sequenceTarget, false, true);
+			for (int i = buttonsPerPage * (current - 1); i < buttonsPerPage * current && i < groupItemButtons.Count; i++) {
+				groupItemButtons[i].gameObject.SetActive(false);
+			}
 		}
 	}
 

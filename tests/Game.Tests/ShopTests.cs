@@ -113,6 +113,30 @@ public class ShopTests : GameTest
 		Assert.Equal(1, Save.GetIntInSlot("powerupSlot_1"));
 	}
 
+	[Fact]
+	public void ATabOfExactlyThreeItemsOpensTheThirdsPopup()
+	{
+		Config.Instance.GetItem("items", -1)[4][1][3]["cost"] = 100;
+		OpenShop();
+		Click("button_4_clip");
+		Assert.Equal(new[] { "2 80 init_idle", "3 160 init_idle", "4 100 init_idle" }, Items("earth_bg"));
+		Click("buttonShop_3_clip");
+		Assert.NotNull(GameObject.Find("accept_btn_clip"));
+		Assert.Equal("100", Text("precioPopUp_txt"));
+	}
+
+	[Fact]
+	public void ARowSnapsToAButtonAfterItsScrollRangeIsSetAgain()
+	{
+		OpenShop();
+		ScrollRect row = GameObject.Find("uniform_bg").GetComponent<UIButtonGroup>().ScrollRect;
+		row.GetComponent<ScrollRectScript>().setLimite();
+		row.horizontalNormalizedPosition = 0.7f;
+		row.GetComponent<ScrollRectScript>().checkEndDrag = true;
+		HostPlayer.Wait(1);
+		Assert.Equal(1f, row.horizontalNormalizedPosition, 3);
+	}
+
 	static void OpenShopOnline()
 	{
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -165,6 +189,51 @@ public class ShopTests : GameTest
 		Assert.Equal(3, Save.GetIntInSlot("levelowned_powerup_2"));
 		Assert.Equal(2, Save.GetIntInSlot("powerupSlot_1"));
 		Assert.Equal(300f, Save.GetFloatInSlot("money"));
+	}
+
+	[Fact]
+	public void AnAdAfterBuyingTheItemItRollsGivesTheNextPrize()
+	{
+		OpenShopOnline();
+		OpenShop();
+		Click("buttonShop_1_clip");
+		Click("accept_btn_clip");
+		Assert.Equal(1, Save.GetIntInSlot("levelowned_uniform_3"));
+		WatchAd();
+		Assert.Equal(1, Save.GetIntInSlot("levelowned_hair_3"));
+		Assert.Equal(Texts.Instance.GetText("item_hair_3_generic_name"), Text("itemWonAds_txt"));
+	}
+
+	[Fact]
+	public void AdCoinsMakeAPowerupAffordableAgain()
+	{
+		OwnAdPrizes();
+		Save.SetFloatInSlot("money", 120);
+		OpenShopOnline();
+		OpenShop();
+		Click("button_5_clip");
+		Assert.Equal("2 150 notenoughmoney_idle", Items("powerup_bg")[2]);
+		WatchAd();
+		Assert.Equal(170f, Save.GetFloatInSlot("money"));
+		Assert.Equal(new[] { "1 100 Default", "1 250 notenoughmoney_idle", "2 150 init_idle", "3 200 notenoughmoney_idle" }, Items("powerup_bg"));
+	}
+
+	[Fact]
+	public void AnAdAfterBuyingThePowerupItRollsToTheMaxGivesCoins()
+	{
+		Save.SetFloatInSlot("money", 1000);
+		OpenShopOnline();
+		OpenShop();
+		Click("button_5_clip");
+		for(int i = 0; i < 3; i++)
+		{
+			Click("buttonShop_3_clip");
+			Click("accept_btn_clip");
+		}
+		Assert.Equal(9, Save.GetIntInSlot("levelowned_powerup_2"));
+		WatchAd(10);
+		Assert.Equal("50 Crystal Coins!", Text("itemWonAds_txt"));
+		Assert.Equal(600f, Save.GetFloatInSlot("money"));
 	}
 
 	[Fact]
