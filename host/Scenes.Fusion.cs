@@ -126,8 +126,10 @@ public static partial class Scenes
 		Add("FusionMeter").AddComponent<FusionMeter>().fusionVideoManager = manager;
 
 		GameObject tutorial = Add("FusionTutorial", canvas.transform);
-		GAFAnimationAsset steps = Asset("tutorial", "paso1", "paso2_loop", "paso3_auto");
-		steps.getTimeline(0).AddSequence("fin", 30, 30);
+		// The last sequence, one frame of its own, ends the tutorial.
+		GAFAnimationAsset steps = GAFAnimationAsset.Create("tutorial", 31);
+		AddSequences(steps, 0, new[] { "paso1", "paso2_loop", "paso3_auto" });
+		steps.getTimeline(0).AddSequence("fin", 31, 31);
 		Clip(tutorial, steps);
 		Clip("botoncontinuar", tutorial.transform, "init_idle", "init_down");
 		tutorial.AddComponent<FusionTutorial>();

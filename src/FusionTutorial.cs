@@ -79,8 +79,7 @@ public class FusionTutorial : MonoBehaviour
 
 	void PlayNextSequence(){
 		currentSequenceIdx++;
-		// The last sequence is never started here, because the bound is Length-1.
-		if (currentSequenceIdx < sequences.Length-1) {
+		if (currentSequenceIdx < sequences.Length) {
 			string sequenceName = sequences [currentSequenceIdx];
 			// Sequence names are read for flags: "auto" moves on when the sequence ends, "loop"
 			// makes it repeat.
