@@ -432,8 +432,7 @@ public class Player : MonoBehaviour
 	private bool IsTemporaryAnimationComplete() {
 		
 		// Empty means none, and a sequence switched by other code also ends it.
-		var isTempAnimComplete = string.IsNullOrEmpty(temporaryAnimation) || this.MovieClip.CurrentSequence != temporaryAnimation || (this.MovieClip.CurrentSequence == temporaryAnimation && this.MovieClip.isSequenceComplete(temporaryAnimation));
-		return isTempAnimComplete;
+		return string.IsNullOrEmpty(temporaryAnimation) || this.MovieClip.CurrentSequence != temporaryAnimation || (this.MovieClip.CurrentSequence == temporaryAnimation && this.MovieClip.isSequenceComplete(temporaryAnimation));
 	}
 	
 	public bool IsPlayingTemporaryAnimation() {

@@ -52,9 +52,9 @@ public class StandingChecker : MonoBehaviour {
 		RaycastHit hit;
 		// Casting from 10000 above finds the topmost floor even when the point is under it; with
 		// no hit the given y is returned.
-		Vector3 position2 = new Vector3(position.x, position.y + 10000, position.z);
+		Vector3 rayOrigin = new Vector3(position.x, position.y + 10000, position.z);
 		
-		if(Physics.Raycast(position2, Vector3.down, out hit, float.PositiveInfinity, layerMask)) {
+		if(Physics.Raycast(rayOrigin, Vector3.down, out hit, float.PositiveInfinity, layerMask)) {
 			return hit.point.y;
 	    }
 		
