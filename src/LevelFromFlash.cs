@@ -39,18 +39,18 @@ public class LevelFromFlash : MonoBehaviour {
 		startFramesAFT2 = new List<uint> ();
 		aft2UIMovieClips = new List<UIMovieClip> ();
 		GAFObject[] gafObjs = gafMC.GetComponentsInChildren<GAFObject> ();
-		GAFObject gafOTemp = gafMC.GetComponentInChildren<GAFObject> ();
+		GAFObject firstGafObject = gafMC.GetComponentInChildren<GAFObject> ();
 		// Sequence names come from the first child GAFObject's timeline for this clip's
 		// timelineID.
-		List<GAFSequenceData> l = gafOTemp.serializedProperties.clip.asset.getTimeline (gafMC.timelineID).sequences;
+		List<GAFSequenceData> sequences = firstGafObject.serializedProperties.clip.asset.getTimeline (gafMC.timelineID).sequences;
 
-		foreach (GAFSequenceData sData in l) {
+		foreach (GAFSequenceData sData in sequences) {
 			// Drops the first character of the sequence name; a name of length 0 would throw here.
-			string tempString = sData.name.Substring (1, sData.name.Length - 1);
+			string childName = sData.name.Substring (1, sData.name.Length - 1);
 			if (sData.name != "Default") {
 				// Every non-Default sequence marks a beat; its start frame is passed to the
 				// matching child clip.
-				buscarChild (tempString, sData.startFrame, gafMC);
+				buscarChild (childName, sData.startFrame, gafMC);
 			}
 		}
 	}
