@@ -31,7 +31,7 @@ public class GameController : UIScreenManager
 			Debug.Log ("WARNING! Disabling Canvas on stage. Using prefab from Assets/Resources/Canvas.prefab");
 			runnerCanvas.gameObject.SetActive(false);
 		}
-		GameObject canvasGObj = GameObject.Instantiate(Resources.Load<GameObject>("Canvas")) as GameObject;
+		GameObject canvasGObj = GameObject.Instantiate(Resources.Load<GameObject>("Canvas"));
 		canvasGObj.SetActive(true);
 		Debug.Log("canvasGObj: " + canvasGObj);
 	}

@@ -680,7 +680,7 @@ public class LevelController : MonoBehaviour {
 
         // With fewer than two marks, the mapping is linear from the player's start x at base
         // speed.
-        return playerPosAtTime0.x + audioPositionMs * player.baseVelocity * 0.001f; ;
+        return playerPosAtTime0.x + audioPositionMs * player.baseVelocity * 0.001f;
     }
 
     public int GetMusicPositionAtWorldX( float xPos ) {
@@ -707,7 +707,7 @@ public class LevelController : MonoBehaviour {
 
         // The fallback measures from StartingPositionInLevel rather than playerPosAtTime0, which
         // the forward mapping uses.
-        return Mathf.RoundToInt( ( xPos - player.StartingPositionInLevel.x ) / ( player.baseVelocity * 0.001f ) ); ;
+        return Mathf.RoundToInt( ( xPos - player.StartingPositionInLevel.x ) / ( player.baseVelocity * 0.001f ) );
     }
 
     public void TogglePause( bool value ) {

@@ -46,7 +46,6 @@ public class LevelDebug : MonoBehaviour
 			musicSeeker.value = levelController.GetPercentage();
 		}
 		ignoreNextSeekValueChange = false;
-		ignoreNextSeekValueChange = false;
 
 		if (loop)
 		{

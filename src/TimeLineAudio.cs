@@ -28,7 +28,7 @@ public class TimeLineAudio : MonoBehaviour {
 			sortStructArray(timedAudio);
 		}
 
-		source = GetComponent<AudioSource>() as AudioSource;
+		source = GetComponent<AudioSource>();
 	}
 	void Start() {
 	
