@@ -252,20 +252,20 @@ public class PowerupButton : MonoBehaviour {
 		Transform[] childrenAndMe = this.movieClip.GetComponentsInChildren<Transform>();
 		foreach(Transform t in childrenAndMe){
 			if(t.name.Equals(hitAreaName)){
-				HitAreaScript hasc;
+				HitAreaScript hitAreaScript;
 				if(t.gameObject.GetComponent<HitAreaScript>() == null){
-					hasc = t.gameObject.AddComponent<HitAreaScript>();
+					hitAreaScript = t.gameObject.AddComponent<HitAreaScript>();
 						
 					// A collider is added only along with a new HitAreaScript, so an existing
 					// script is expected to already have one.
 					t.gameObject.AddComponent<BoxCollider>();
 				}else{
-					hasc = t.gameObject.GetComponentInChildren<HitAreaScript>();
+					hitAreaScript = t.gameObject.GetComponentInChildren<HitAreaScript>();
 				}
-				hasc.AddOnClickCallback(OnHitAreaClick);
-				hasc.AddOnExitCallback(OnHitAreaExit);
-				hasc.AddOnDownCallback(OnHitAreaDown);
-				BoxCollider col = hasc.GetComponent<BoxCollider>();
+				hitAreaScript.AddOnClickCallback(OnHitAreaClick);
+				hitAreaScript.AddOnExitCallback(OnHitAreaExit);
+				hitAreaScript.AddOnDownCallback(OnHitAreaDown);
+				BoxCollider col = hitAreaScript.GetComponent<BoxCollider>();
 				// The hit area edges bound where level input counts as an action: the left edge of
 				// slot 1 and the right edge of slot 2.
 				if(SlotNumber == 1){

@@ -24,9 +24,9 @@ public class SetLayersAction : MonoBehaviour {
 	/// GetComponentsInChildren includes mc itself and inactive children are skipped.
 	/// </summary>
 	public void setLayerForChildren(GameObject mc){
-		Transform[] t = mc.GetComponentsInChildren<Transform> ();
+		Transform[] transforms = mc.GetComponentsInChildren<Transform> ();
 
-		foreach (Transform tChild in t) {
+		foreach (Transform tChild in transforms) {
 			tChild.gameObject.layer = nroLayer;
 		}
 	}
