@@ -41,14 +41,13 @@ public class RhythmAction
 	/// The CoinValue argument is stored in coinValue; specialType is set only by
 	/// DetermineSpecialType during Initialize.
 	/// </summary>
-	public RhythmAction(float startTime, float endTime, ActionType type, Side side, CoinValue specialType, RhythmGameConfig rhythmGameConfig)
+	public RhythmAction(float startTime, float endTime, ActionType type, Side side, CoinValue coinValue, RhythmGameConfig rhythmGameConfig)
 	{
 		this.startTime = startTime;
 		this.endTime = endTime;
 		this.type = type;
 		this.side = side;
-		this.coinValue = specialType;
-		this.coinValue = specialType;
+		this.coinValue = coinValue;
 		this.evaluated = false;
 		this.passed = false;
 		this.lastResult = Result.Inconclusive;

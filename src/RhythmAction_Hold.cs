@@ -16,7 +16,7 @@ public class RhythmAction_Hold : RhythmAction
 	bool validStart;
 	float lastXOnCurvedPath;
 
-	public RhythmAction_Hold (float startTime, float endTime, ActionType type, Side side, CoinValue specialType, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, specialType,rhythmGameConfig)
+	public RhythmAction_Hold (float startTime, float endTime, ActionType type, Side side, CoinValue coinValue, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, coinValue,rhythmGameConfig)
 	{
 		baseMeterDeltaPct = rhythmGameConfig.baseMeterDeltaPctHoldHold;
 	}
@@ -139,8 +139,8 @@ public class RhythmAction_Hold : RhythmAction
 
 		for (int i = 0; i < NUM_LINE_POINTS; i++)
 		{
-			float x = (float)i / (NUM_LINE_POINTS - 1);
-			float y = Mathf.Lerp(startActionView.transform.position.y, endActionView.transform.position.y, x);
+			float t = (float)i / (NUM_LINE_POINTS - 1);
+			float y = Mathf.Lerp(startActionView.transform.position.y, endActionView.transform.position.y, t);
 
 			float xForHoldLine = startActionView.transform.position.x;
 

@@ -10,7 +10,7 @@ public class RhythmAction_SingleAction : RhythmAction
 	protected RhythmActionView_SingleMC actionView;
 	private float lastXOnCurvedPath;
 
-	public RhythmAction_SingleAction (float startTime, float endTime, ActionType type, Side side, CoinValue specialType, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, specialType, rhythmGameConfig)
+	public RhythmAction_SingleAction (float startTime, float endTime, ActionType type, Side side, CoinValue coinValue, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, coinValue, rhythmGameConfig)
 	{ }
 
 	#region implemented abstract members of RhythmAction
@@ -94,7 +94,7 @@ public class RhythmAction_SingleAction : RhythmAction
 			1.0f - (startTime - currentAudioPositionMs) / rhythmGameConfig.timeToReachTargetMs);
 
 		// Compute angle along path and pre-rotate if inside the circle
-		float xDirModifier = (int)side == 0 ? -1 : 1;
+		float xDirModifier = side == Side.Left ? -1 : 1;
 		// Progress runs from 0 at the start mark to 1 at the target; unclamped, so it keeps moving
 		// past the target. Example: 3000 ms travel, 1500 ms before start time gives 0.5.
 		float deltaY = actionView.transform.position.y - sideRhythmController.GuideCenter.y;
@@ -111,10 +111,10 @@ public class RhythmAction_SingleAction : RhythmAction
 			float angleInRadians = Mathf.Atan2 (deltaY, lastXOnCurvedPath - sideRhythmController.GuideCenter.x);
 
 			// If this is left side, need to add pi to the angle to get the correct result (since we are calculating to the left of centerDistX)
-			if ((int)side == 0) {
+			if (side == Side.Left) {
 				// On the left, X lies left of the centre, so adding pi turns the Atan2 angle to
 				// match the right side's orientation.
-				angleInRadians += (float)System.Math.PI;
+				angleInRadians += Mathf.PI;
 			}
 
 			// Rotate z appropriately

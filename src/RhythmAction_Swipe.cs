@@ -7,7 +7,7 @@ public class RhythmAction_Swipe : RhythmAction_SingleAction
 {
 	protected RhythmActionView_SingleMC directionView;
 
-	public RhythmAction_Swipe (float startTime, float endTime, ActionType type, Side side, CoinValue specialType, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, specialType, rhythmGameConfig) 
+	public RhythmAction_Swipe (float startTime, float endTime, ActionType type, Side side, CoinValue coinValue, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, coinValue, rhythmGameConfig) 
 	{ 
 		this.baseMeterDeltaPct = rhythmGameConfig.baseMeterDeltaPctSwipe;
 	}

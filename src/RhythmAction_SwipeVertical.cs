@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class RhythmAction_SwipeVertical : RhythmAction_Swipe
 {
-	public RhythmAction_SwipeVertical (float startTime, float endTime, ActionType type, Side side, CoinValue specialType, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, specialType, rhythmGameConfig)
+	public RhythmAction_SwipeVertical (float startTime, float endTime, ActionType type, Side side, CoinValue coinValue, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, coinValue, rhythmGameConfig)
 	{ }
 
 	#region implemented abstract members of RhythmAction

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class RhythmAction_Tap : RhythmAction_SingleAction
 {
-	public RhythmAction_Tap (float startTime, float endTime, ActionType type, Side side, CoinValue specialType, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, specialType, rhythmGameConfig)
+	public RhythmAction_Tap (float startTime, float endTime, ActionType type, Side side, CoinValue coinValue, RhythmGameConfig rhythmGameConfig) : base(startTime, endTime, type, side, coinValue, rhythmGameConfig)
 	{ 
 		this.baseMeterDeltaPct = rhythmGameConfig.baseMeterDeltaPctTap;
 	}
