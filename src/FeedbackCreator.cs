@@ -5,17 +5,17 @@ using UnityEngine;
 /// </summary>
 public class FeedbackCreator : MonoBehaviour
 {
-    private static FeedbackCreator feedback;
+    private static FeedbackCreator instance;
 
     public static FeedbackCreator Instance
     {
         get
         {
-            if (feedback == null)
+            if (instance == null)
             {
-                feedback = new GameObject("FeedbackCreator").AddComponent<FeedbackCreator>();
+                instance = new GameObject("FeedbackCreator").AddComponent<FeedbackCreator>();
             }
-            return feedback;
+            return instance;
         }
     }
 

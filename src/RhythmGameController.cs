@@ -382,14 +382,14 @@ public class RhythmGameController {
 		// Round robin over the pool; with 3 views the fourth request reuses the first, even if it
 		// is still playing. An empty pool throws here.
 		int idx = nextElementIdxs[type];
-		RhythmActionView sprite = pool[idx];
+		RhythmActionView view = pool[idx];
 
 		idx++;
 		if (idx >= pool.Count)
 			idx = 0;
 		nextElementIdxs[type] = idx;
 
-		return sprite;
+		return view;
 	}
 	
 	//

@@ -116,25 +116,25 @@ public class RhythmHUD : MonoBehaviour {
 			// Rhythm meter action <- right feedback
 			GameObject rhythmMeterActionRightFeedback = GameObjectUtils.FindChild(rhythmMeterMCs[i].gameObject, "action_right");
 			Debug.Log("rhythmMeterActionRightFeedback[" + i + "]: " + rhythmMeterActionRightFeedback);
-			MovieClip rmaMC = rhythmMeterActionRightFeedback.GetComponent<MovieClip>();
-			if (rmaMC == null) {
+			MovieClip rightFeedbackMC = rhythmMeterActionRightFeedback.GetComponent<MovieClip>();
+			if (rightFeedbackMC == null) {
 				Debug.Log("Adding MovieClip");
 				// Adds a MovieClip when the child lacks one, so the later setSequence calls always
 				// have a target.
-				rmaMC = rhythmMeterActionRightFeedback.AddComponent<MovieClip>();
+				rightFeedbackMC = rhythmMeterActionRightFeedback.AddComponent<MovieClip>();
 			}
-			Debug.Log("rhythmMeterActionRightFeedbackMCs[" + i + "]: " + rmaMC);
-			rhythmMeterActionRightFeedbackMCs[i] = rmaMC;
-			rmaMC.setSequence("hide", false, true);
+			Debug.Log("rhythmMeterActionRightFeedbackMCs[" + i + "]: " + rightFeedbackMC);
+			rhythmMeterActionRightFeedbackMCs[i] = rightFeedbackMC;
+			rightFeedbackMC.setSequence("hide", false, true);
 
 			// Rhythm meter action <- wrong feedback
 			GameObject rhythmMeterActionWrongFeedback = GameObjectUtils.FindChild(rhythmMeterMCs[i].gameObject, "action_wrong");
-			MovieClip rmaMC2 = rhythmMeterActionWrongFeedback.GetComponent<MovieClip>();
-			if (rmaMC2 == null) {
-				rmaMC2 = rhythmMeterActionWrongFeedback.AddComponent<MovieClip>();
+			MovieClip wrongFeedbackMC = rhythmMeterActionWrongFeedback.GetComponent<MovieClip>();
+			if (wrongFeedbackMC == null) {
+				wrongFeedbackMC = rhythmMeterActionWrongFeedback.AddComponent<MovieClip>();
 			}
-			rhythmMeterActionWrongFeedbackMCs[i] = rmaMC2;
-			rmaMC2.setSequence("hide", false, true);
+			rhythmMeterActionWrongFeedbackMCs[i] = wrongFeedbackMC;
+			wrongFeedbackMC.setSequence("hide", false, true);
 		}
 
 		SetRhythmMetersPct(prevPct);

@@ -81,8 +81,7 @@ public class SideRhythmController {
 
 		hitArea = new Rect(posMinX, 0, Screen.width*0.5f, Screen.height*0.5f);
 
-		LevelController lc = ((LevelController)LevelController.Instance);
-		canvasNativeCamera = lc.CanvasCamera.NativeCamera;
+		canvasNativeCamera = LevelController.Instance.CanvasCamera.NativeCamera;
 
 		// retrieve hold indicator anim
 		holdIndicatorView = (RhythmActionView_SingleMC)rhythmGameController.GetNextAnimation(RhythmActionView.ActionViewType.HOLD_INDICATOR);
@@ -162,7 +161,7 @@ public class SideRhythmController {
 
 				// Z and X count only on the frame they go down, while A and S count every frame
 				// they are held, which suits holds.
-				bool onlyArrowPressed = ( (side == RhythmAction.Side.Left  
+				bool keyPressed = ( (side == RhythmAction.Side.Left  
 				                           && (Input.GetKeyDown(KeyCode.Z) 
 				                               || Input.GetKey(KeyCode.A)) ) 
 				                         || (side == RhythmAction.Side.Right 
@@ -170,7 +169,7 @@ public class SideRhythmController {
 				                                 || Input.GetKey(KeyCode.S)) ) );
 
 				if (rhythmActionData.Initialized()) {
-					RhythmAction.Result result = rhythmActionData.EvaluateInput(individualTouchAction, prevIndividualTouchAction, currentAudioPositionMs, rhythmGameConfig, onlyArrowPressed);
+					RhythmAction.Result result = rhythmActionData.EvaluateInput(individualTouchAction, prevIndividualTouchAction, currentAudioPositionMs, rhythmGameConfig, keyPressed);
 					switch (result) {
 						case RhythmAction.Result.Right:
 							rhythmActionData.OnEvaluated(result);
@@ -211,7 +210,7 @@ public class SideRhythmController {
 						targetFrontMarkMC.setSequence("single_action",false,true);
 					}
 				
-				} else if (onlyArrowPressed || individualTouchAction.CurrentPhase == IndividualTouchAction.Phase.None) {//If there are no active actions at this time and the kb controls are being used, notify errors.
+				} else if (keyPressed || individualTouchAction.CurrentPhase == IndividualTouchAction.Phase.None) {//If there are no active actions at this time and the kb controls are being used, notify errors.
 					rhythmGameController.OnActionResult(null, RhythmAction.Result.Wrong, individualTouchAction, side);
 				}
 			}
