@@ -60,8 +60,8 @@ public class FusionVideoManager : MonoBehaviour
 	private int alturaScreen = 768;
 	private Vector2 targetSize;
 	private Vector2 startReferenceResolution;
-	private float difFrames;
-	private float startFrame;
+	private float zoomDurationMs;
+	private float zoomStartMs;
 	private float t;
 	private bool cameraFrameCheck = true;
 
@@ -264,8 +264,6 @@ public class FusionVideoManager : MonoBehaviour
 	void getAllActions()
 	{
 		List<GameObject> ListOfKeys = new List<GameObject>(prevFrameDictionary.Keys);
-		bool value = false;
-		int cont = 0;
 		// Bakes the whole clip by stepping it frame by frame and reading which marks are visible.
 		// A rising edge (hidden to shown) creates an action, and a falling edge closes a hold.
 		for(uint i=0 ; i<totalFrames ; i++)
@@ -293,7 +291,7 @@ public class FusionVideoManager : MonoBehaviour
 					cr.msPosition = (i*1000)/30;
 					// Size is stored as a fraction of the 1024x768 reference, e.g. a localScale.x
 					// of 512 gives 0.5.
-					cr.sizeCameraRect = new Vector3(camera_frame.transform.localScale.x/1024, camera_frame.transform.localScale.y/768, 1);
+					cr.sizeCameraRect = new Vector3(camera_frame.transform.localScale.x/anchoScreen, camera_frame.transform.localScale.y/alturaScreen, 1);
 					cr.posCameraRect = new Vector3(camera_frame.transform.localPosition.x, camera_frame.transform.localPosition.y, fusionVideo.transform.position.z);
 					cr.valorCameraRect = camera_frame.GetComponent<MeshRenderer>().enabled;
 				}
@@ -380,7 +378,7 @@ public class FusionVideoManager : MonoBehaviour
 		{
 			if(m.name == actionName)
 			{
-				go = (GameObject)Instantiate(m.gameObject);
+				go = Instantiate(m.gameObject);
 				go.transform.SetParent(actionsCanvasContainer.transform);
 				go.GetComponent<RectTransform>().pivot = new Vector2(0, 1);
 				go.transform.localScale = new Vector3(1, 1, 1);
@@ -404,9 +402,9 @@ public class FusionVideoManager : MonoBehaviour
 				action.setPosicionWorld(posWorld);
 				action.setMC(go.GetComponent<MovieClip>());
 				action.setRotacion(rotacion);
-				GAF.Objects.GAFObject gaftest = action.GetComponentInChildren<GAF.Objects.GAFObject>();
+				GAF.Objects.GAFObject gafObject = action.GetComponentInChildren<GAF.Objects.GAFObject>();
 				GAF.Core.GAFMovieClip gafmc = action.GetComponentInChildren<GAF.Core.GAFMovieClip>();
-				List<GAFInternal.Data.GAFSequenceData> list = gaftest.serializedProperties.clip.asset.getSequences(gafmc.timelineID);
+				List<GAFInternal.Data.GAFSequenceData> list = gafObject.serializedProperties.clip.asset.getSequences(gafmc.timelineID);
 				foreach(GAFInternal.Data.GAFSequenceData seq in list)
 				{
 					if(seq.name == "right")
@@ -469,12 +467,12 @@ public class FusionVideoManager : MonoBehaviour
 		}
 
 		uint nroFrameActual = fusionVideoGAFMC.currentFrameNumber;
-		uint beatFrame = actions[nroAction].StartFrame;
+		uint actionStartFrame = actions[nroAction].StartFrame;
 		// Enabling late: the action clip is fast-forwarded by how many frames the video is past
 		// StartFrame, so it plays in step.
-		if(nroFrameActual > beatFrame)
+		if(nroFrameActual > actionStartFrame)
 		{
-			uint diffNumFrames = nroFrameActual - beatFrame;
+			uint diffNumFrames = nroFrameActual - actionStartFrame;
 			actions[nroAction].Mc.gotoAndPlay(1 + diffNumFrames);
 		}
 	}
@@ -719,7 +717,6 @@ public class FusionVideoManager : MonoBehaviour
 		bool actionsThatCanBeClicked = false;
 		ActionMC currentAction = null;
 
-		Vector3 touchPos = posicion;
 		for(int i=0 ; i<actions.Count ; i++)
 		{
 		  if(actions[i].CheckingTolerance)
@@ -899,11 +896,11 @@ public class FusionVideoManager : MonoBehaviour
 				gameStarted = false;
 
 				levelAudioSource.Stop();
-				fusionVideo.gotoAndStop((uint)frameActual);
+				fusionVideo.gotoAndStop(frameActual);
 
 				if(caminosAcciones != null)
 				{
-					caminosAcciones.gotoAndStop ((uint)frameActual);
+					caminosAcciones.gotoAndStop (frameActual);
 				}
 
 				stopAllCurrentActions();
@@ -1016,8 +1013,8 @@ public class FusionVideoManager : MonoBehaviour
 						startPos = fusionVideo.transform.localPosition;
 						// Zoom length in ms, e.g. 1500 to 2500 gives 1000, so t reaches 0.5 at
 						// 2000 ms.
-						difFrames = cameraRectList[contCameraFrame+1].msPosition - cameraRectList[contCameraFrame].msPosition;
-						startFrame = cameraRectList[contCameraFrame].msPosition;
+						zoomDurationMs = cameraRectList[contCameraFrame+1].msPosition - cameraRectList[contCameraFrame].msPosition;
+						zoomStartMs = cameraRectList[contCameraFrame].msPosition;
 						t = 0f;
 						// Stops while at least one full pair still exists beyond the current one.
 						// After that the zoom checks end for the rest of the song.
@@ -1037,14 +1034,14 @@ public class FusionVideoManager : MonoBehaviour
 			{
 				camera_frame.GetComponent<MeshRenderer>().enabled = false;
 			}
-			if(difFrames > 0)
+			if(zoomDurationMs > 0)
 			{
 				if(t < 1)
 				{
 					camera_frameMoving.enabled = false;
 					// t comes from the audio position, not from frame time, so a hitch in
 					// rendering does not desync the zoom.
-					t = (currentAudioPositionMs - startFrame)/difFrames;
+					t = (currentAudioPositionMs - zoomStartMs)/zoomDurationMs;
 					// Zooming works by lerping the CanvasScaler reference resolution toward the
 					// target rect size in reference pixels.
 					canvas.GetComponent<CanvasScaler>().referenceResolution = Vector2.Lerp(startReferenceResolution, targetSize, t);
