@@ -384,18 +384,18 @@ public class ActionMC : MonoBehaviour {
                             // holdStart + (holdEnd - holdStart) equals holdEnd, so these are
                             // release windows measured back from holdEnd. Example: holdEnd 130
                             // with tolerances 10 and 5 gives 120 and 125.
-                            uint tolerance_a = holdStart + (holdEnd - holdStart) - toleranciaAfter;
-                            uint tolerance_perfect_a = holdStart + (holdEnd - holdStart) - toleranciaPerfectAfter;
+                            uint rightReleaseFrom = holdStart + (holdEnd - holdStart) - toleranciaAfter;
+                            uint perfectReleaseFrom = holdStart + (holdEnd - holdStart) - toleranciaPerfectAfter;
                             uint hold_end = holdStart + (holdEnd - holdStart);
 
                             // The perfect window is tested first so it wins over the wider right
                             // window.
-                            if (FusionVideoManager.frameActual >= tolerance_perfect_a && FusionVideoManager.frameActual <= (hold_end + toleranciaPerfectAfter))
+                            if (FusionVideoManager.frameActual >= perfectReleaseFrom && FusionVideoManager.frameActual <= (hold_end + toleranciaPerfectAfter))
                             {
                                 perfectRelease = true;
                                 clicked = true;
                             }
-                            else if (FusionVideoManager.frameActual >= tolerance_a && FusionVideoManager.frameActual <= (hold_end + toleranciaAfter))
+                            else if (FusionVideoManager.frameActual >= rightReleaseFrom && FusionVideoManager.frameActual <= (hold_end + toleranciaAfter))
                             {
                                 perfectRelease = false;
                                 clicked = true;
@@ -533,23 +533,19 @@ public class ActionMC : MonoBehaviour {
 	{
 		// Looks up the manager by tag on every call; a missing tag makes GetComponent throw.
 		FusionVideoManager fusionVideoManager = GameObject.FindGameObjectWithTag("FusionVideoManager").GetComponent<FusionVideoManager>();
-		float newRhythmMeter;
 
 		switch(nroCase) 
 		{
 			case 0:
-				newRhythmMeter = fusionVideoManager.RhythmMeterPct - fusionVideoManager.fusionGameConfig.meterDrainOnWrong.Evaluate(fusionVideoManager.RhythmMeterPct * 0.01f) * fusionVideoManager.fusionGameConfig.baseMeterDeltaPctWrongAction;
-				fusionVideoManager.RhythmMeterPct = newRhythmMeter;
+				fusionVideoManager.RhythmMeterPct = fusionVideoManager.RhythmMeterPct - fusionVideoManager.fusionGameConfig.meterDrainOnWrong.Evaluate(fusionVideoManager.RhythmMeterPct * 0.01f) * fusionVideoManager.fusionGameConfig.baseMeterDeltaPctWrongAction;
 				break;
 
 			case 1:
-				newRhythmMeter = fusionVideoManager.RhythmMeterPct + fusionVideoManager.fusionGameConfig.meterGainOnRight.Evaluate(fusionVideoManager.RhythmMeterPct * 0.01f) * fusionVideoManager.fusionGameConfig.baseMeterDeltaPctHoldHold;
-				fusionVideoManager.RhythmMeterPct = newRhythmMeter;
+				fusionVideoManager.RhythmMeterPct = fusionVideoManager.RhythmMeterPct + fusionVideoManager.fusionGameConfig.meterGainOnRight.Evaluate(fusionVideoManager.RhythmMeterPct * 0.01f) * fusionVideoManager.fusionGameConfig.baseMeterDeltaPctHoldHold;
 				break;
 
 			case 2:
-				newRhythmMeter = fusionVideoManager.RhythmMeterPct + fusionVideoManager.fusionGameConfig.meterGainOnPerfect.Evaluate(fusionVideoManager.RhythmMeterPct * 0.01f) * fusionVideoManager.fusionGameConfig.baseMeterDeltaPctHoldHold;
-				fusionVideoManager.RhythmMeterPct = newRhythmMeter;
+				fusionVideoManager.RhythmMeterPct = fusionVideoManager.RhythmMeterPct + fusionVideoManager.fusionGameConfig.meterGainOnPerfect.Evaluate(fusionVideoManager.RhythmMeterPct * 0.01f) * fusionVideoManager.fusionGameConfig.baseMeterDeltaPctHoldHold;
 				break;
 
 		}
