@@ -65,9 +65,9 @@ public class ScreenshotCapture : MonoBehaviour {
 
 		// With no target, the sprite goes on a new object with no parent.
 		if (targetGameObject == null) {
-			GameObject sprite = new GameObject ();
-			Image sr = sprite.AddComponent<Image> ();
-			sr.sprite = tempSprite;
+			GameObject spriteObject = new GameObject ();
+			Image image = spriteObject.AddComponent<Image> ();
+			image.sprite = tempSprite;
 		} else {
 			if (targetGameObject.GetComponent<Image> () != null) {
 				targetGameObject.GetComponent<Image> ().sprite = tempSprite;
