@@ -42,9 +42,9 @@ public class ResultPopupManager : MonoBehaviour{
 	{
 		Debug.Log("Destroying Popup " + name);
 		if(gameObjectsToDestroyOnDestroy != null)
-			foreach(GameObject gameObject in gameObjectsToDestroyOnDestroy){
-				Debug.Log(" -- Destroying Game Object " + gameObject.name);
-				Destroy(gameObject);
+			foreach(GameObject objectToDestroy in gameObjectsToDestroyOnDestroy){
+				Debug.Log(" -- Destroying Game Object " + objectToDestroy.name);
+				Destroy(objectToDestroy);
 			}
 	}
 
