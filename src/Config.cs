@@ -11,14 +11,14 @@ public class Config{
 	public enum Resolution{SD = 0, HD}
 	Resolution resolution;
 
-	private static Config json;
+	private static Config instance;
 	private string jsonString;
 	private JsonData itemData;
 	private bool debugMode;
 	private bool chromaticaEnabled = true;
 
 	public Config() {
-        TextAsset textAsset = (TextAsset) Resources.Load<TextAsset>("Atributos");
+        TextAsset textAsset = Resources.Load<TextAsset>("Atributos");
         this.jsonString = textAsset.text;
         this.itemData = JsonMapper.ToObject(this.jsonString);
         // Only the exact text "true" turns debug on; a missing "debug" key yields null here and
@@ -38,7 +38,7 @@ public class Config{
 
     public static Config Instance
     {
-        get { return Config.json ?? (Config.json = new Config()); }
+        get { return Config.instance ?? (Config.instance = new Config()); }
     }
 
     public bool DebugMode { 

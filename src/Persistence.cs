@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class Persistence {
 
-	private static Persistence playerPrefs;
+	private static Persistence instance;
 	int currentSlot;
 	/// <summary>
 	/// World and level start at 1 while the slot starts at 0.
@@ -20,7 +20,7 @@ public class Persistence {
 
     public static Persistence Instance
     {
-        get { return Persistence.playerPrefs ?? (Persistence.playerPrefs = new Persistence()); }
+        get { return Persistence.instance ?? (Persistence.instance = new Persistence()); }
     }
 
     #region General methods (non-slot specific)
@@ -106,36 +106,36 @@ public class Persistence {
 	/// </summary>
 	public void DeleteKeyInSlot(string key, int slot = -1)
     {
-		int auxSlot = (slot >= 0) ? slot : currentSlot;
-		string keySlot = "slot_" + auxSlot.ToString () + "_" + key;
+		int slotIndex = (slot >= 0) ? slot : currentSlot;
+		string keySlot = "slot_" + slotIndex.ToString () + "_" + key;
 		PlayerPrefs.DeleteKey(keySlot);
     }
 
 	public float GetFloatInSlot(string key, int slot = -1, float defaultValue = 0)
     {
-		int auxSlot = (slot >= 0) ? slot : currentSlot;
-		string keySlot = "slot_" + auxSlot.ToString () + "_" + key;
+		int slotIndex = (slot >= 0) ? slot : currentSlot;
+		string keySlot = "slot_" + slotIndex.ToString () + "_" + key;
 		return PlayerPrefs.GetFloat(keySlot, defaultValue);
     }
 
 	public int GetIntInSlot(string key, int slot = -1, int defaultValue = 0)
     {
-		int auxSlot = (slot >= 0) ? slot : currentSlot;
-		string keySlot = "slot_" + auxSlot.ToString () + "_" + key;
+		int slotIndex = (slot >= 0) ? slot : currentSlot;
+		string keySlot = "slot_" + slotIndex.ToString () + "_" + key;
 		return PlayerPrefs.GetInt(keySlot, defaultValue);
     }
 
 	public string GetStringInSlot(string key, int slot = -1, string defaultValue = "")
     {
-		int auxSlot = (slot >= 0) ? slot : currentSlot;
-		string keySlot = "slot_" + auxSlot.ToString () + "_" + key;
+		int slotIndex = (slot >= 0) ? slot : currentSlot;
+		string keySlot = "slot_" + slotIndex.ToString () + "_" + key;
 		return PlayerPrefs.GetString(keySlot, defaultValue);
     }
 
 	public bool HasKeyInSlot(string key, int slot = -1 )
     {
-		int auxSlot = (slot >= 0) ? slot : currentSlot;
-		string keySlot = "slot_" + auxSlot.ToString () + "_" + key;
+		int slotIndex = (slot >= 0) ? slot : currentSlot;
+		string keySlot = "slot_" + slotIndex.ToString () + "_" + key;
 		return PlayerPrefs.HasKey(keySlot);
     }
 
@@ -144,22 +144,22 @@ public class Persistence {
 	/// </summary>
 	public void SetFloatInSlot(string key, float value, int slot = -1)
     {
-		int auxSlot = (slot >= 0) ? slot : currentSlot;
-		string keySlot = "slot_" + auxSlot.ToString () + "_" + key;
+		int slotIndex = (slot >= 0) ? slot : currentSlot;
+		string keySlot = "slot_" + slotIndex.ToString () + "_" + key;
 		PlayerPrefs.SetFloat(keySlot, value);
     }
 
 	public void SetIntInSlot(string key, int value, int slot = -1)
     {
-		int auxSlot = (slot >= 0) ? slot : currentSlot;
-		string keySlot = "slot_" + auxSlot.ToString () + "_" + key;
+		int slotIndex = (slot >= 0) ? slot : currentSlot;
+		string keySlot = "slot_" + slotIndex.ToString () + "_" + key;
 		PlayerPrefs.SetInt(keySlot, value);
     }
 
 	public void SetStringInSlot(string key, string value, int slot = -1)
     {
-		int auxSlot = (slot >= 0) ? slot : currentSlot;
-		string keySlot = "slot_" + auxSlot.ToString () + "_" + key;
+		int slotIndex = (slot >= 0) ? slot : currentSlot;
+		string keySlot = "slot_" + slotIndex.ToString () + "_" + key;
 		PlayerPrefs.SetString(keySlot, value);
     }
     #endregion
