@@ -78,7 +78,6 @@ public class NestedMovieClip : IMovieClipInternal {
             }
         } else {
             GAFMovieClip[] childAnimations = gafMC.GetComponentsInChildren<GAFMovieClip>();
-            string clipSymbolsRootName = symbolId + "_clip";
             foreach (GAFMovieClip childAnimation in childAnimations) {
                 if (childAnimation.name.StartsWith(symbolId)) {
                     childAnimation.setSequence(symbolValue);
@@ -92,7 +91,6 @@ public class NestedMovieClip : IMovieClipInternal {
         Debug.Log("Tinting symbol " + symbolId);
 
         GAFMovieClip[] childAnimations = gafMC.GetComponentsInChildren<GAFMovieClip>();
-        string clipSymbolsRootName = symbolId + "_clip";
         foreach (GAFMovieClip childAnimation in childAnimations) {
             if (childAnimation.name.StartsWith(symbolId)) {
                 Debug.Log("childAnimation: " + childAnimation + " (name: " + childAnimation.name + ") - gObjName: " + childAnimation.gameObject.name);
@@ -249,13 +247,13 @@ public class NestedMovieClip : IMovieClipInternal {
 
     public string[] getSequences() {
         // Names come out in the order the timeline lists its sequences.
-        string[] r = new string[GafMC.asset.getSequences(GafMC.timelineID).Count];
+        string[] names = new string[GafMC.asset.getSequences(GafMC.timelineID).Count];
 
         for (int i = 0; i < GafMC.asset.getSequences(GafMC.timelineID).Count; i++) {
-            r[i] = GafMC.asset.getSequences(GafMC.timelineID)[i].name;
+            names[i] = GafMC.asset.getSequences(GafMC.timelineID)[i].name;
         }
 
-        return r;
+        return names;
     }
 
     public void DebugMC() {
@@ -276,7 +274,6 @@ public class NestedMovieClip : IMovieClipInternal {
         // not found in cache so we create it
         List<GAFMovieClip> list = new List<GAFMovieClip>();
         cachedSymbols.Add(symbolId, list);
-        string clipSymbolsRootName = symbolId + "_clip";
         GAFMovieClip[] childAnimations = gafMC.GetComponentsInChildren<GAFMovieClip>();
         foreach (GAFMovieClip childAnimation in childAnimations) {
             if (childAnimation.name.StartsWith(symbolId)) {
