@@ -70,13 +70,13 @@ public class ManualTextfield : MonoBehaviour {
 		foreach(Transform tr in trs){
 			if(tr.name.Contains("_txt")){
 
-				GAF.Objects.GAFObject text_go = tr.GetComponent<GAF.Objects.GAFObject> ();
+				GAF.Objects.GAFObject textGAFObject = tr.GetComponent<GAF.Objects.GAFObject> ();
 				textTransform = tr.transform;
-				if(text_go != null){
+				if(textGAFObject != null){
 					// Width and height are the atlas rect scaled by the object's local scale, e.g.
 					// a 200x40 rect at scale 0.5 gives 100x20.
-					anchoTextfield = text_go.serializedProperties.atlasTextureRect.width * text_go.transform.localScale.x;
-					altoTextfield = text_go.serializedProperties.atlasTextureRect.height * text_go.transform.localScale.y;
+					anchoTextfield = textGAFObject.serializedProperties.atlasTextureRect.width * textGAFObject.transform.localScale.x;
+					altoTextfield = textGAFObject.serializedProperties.atlasTextureRect.height * textGAFObject.transform.localScale.y;
 				}
 				print("Disabling MCText " + tr.gameObject.name);
 				// FlashTextfield with keepDisabled keeps the original text from being shown again.
@@ -101,11 +101,11 @@ public class ManualTextfield : MonoBehaviour {
 		foreach(Transform tr in trs){
 			if(tr.name.Contains(textGo.name)){
 
-				GAF.Objects.GAFObject text_go = tr.GetComponent<GAF.Objects.GAFObject> ();
+				GAF.Objects.GAFObject textGAFObject = tr.GetComponent<GAF.Objects.GAFObject> ();
 				textTransform = tr.transform;
-				if(text_go != null){
-					anchoTextfield = text_go.serializedProperties.atlasTextureRect.width * text_go.transform.localScale.x;
-					altoTextfield = text_go.serializedProperties.atlasTextureRect.height * text_go.transform.localScale.y;
+				if(textGAFObject != null){
+					anchoTextfield = textGAFObject.serializedProperties.atlasTextureRect.width * textGAFObject.transform.localScale.x;
+					altoTextfield = textGAFObject.serializedProperties.atlasTextureRect.height * textGAFObject.transform.localScale.y;
 				}
 				print("Setting MCText " + name);
 				tr.gameObject.AddComponent<FlashTextfield> ();

@@ -87,12 +87,12 @@ public class TextScript : MonoBehaviour {
 	{
 		//ESTO HACE QUE FUNCIONE CUANDO LE SETEAMOS UN TEXTO CHICO
 		//ANTES, SIN ESTO SE VEIA CORTADO
-		bool valAux = referencia.gameObject.activeSelf;
+		bool wasActive = referencia.gameObject.activeSelf;
 
 		// Toggling the object active and back restores its original state but forces a layout
 		// refresh so short texts are not clipped.
 		referencia.gameObject.SetActive(true);
-		referencia.gameObject.SetActive(valAux);
+		referencia.gameObject.SetActive(wasActive);
 
 		referenceInitialized = true;
 

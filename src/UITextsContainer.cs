@@ -33,10 +33,10 @@ public class UITextsContainer : MonoBehaviour {
 
 		GameObject parentGO = textGameObject;
 		while(!encontrado && parentGO != null){
-			string tempString = parentGO.name;
+			string objectName = parentGO.name;
 			// Drops the last underscore suffix, so "title_txt" is looked up as "title"; names
 			// without an underscore are used whole.
-			string stringAbuscar = tempString.IndexOf("_") < 0 ? tempString : tempString.Substring (0, tempString.LastIndexOf("_"));
+			string stringAbuscar = objectName.IndexOf("_") < 0 ? objectName : objectName.Substring (0, objectName.LastIndexOf("_"));
 			if(recorrerTextos(textGameObject, stringAbuscar)){
 				encontrado = true;
 				break;
@@ -50,16 +50,16 @@ public class UITextsContainer : MonoBehaviour {
 		}
 	}
 
-	bool recorrerTextos(GameObject textGameObject,string temp){
+	bool recorrerTextos(GameObject textGameObject,string nameToFind){
 		if (textObjectsToDisplayContainer != null) {
 			Text[] texts = textObjectsToDisplayContainer.GetComponentsInChildren<Text> ();
 			foreach (Text text in texts) {			
-				if (text.name.Contains(temp)) {
+				if (text.name.Contains(nameToFind)) {
 					if(text.GetComponent<TextScript>() != null){
 						// A duplicate copy is used, so the same source label can fill several
 						// placeholders; otherwise the source itself is moved.
 						if(text.GetComponent<TextScript>().duplicate){
-							GameObject copia = Instantiate(text.gameObject) as GameObject;
+							GameObject copia = Instantiate(text.gameObject);
 							copia.name = text.name;
 							crearTextfield(copia.GetComponent<Text>(), textGameObject);
 							return true;
@@ -111,12 +111,12 @@ public class UITextsContainer : MonoBehaviour {
 		var textGO = Instantiate(Resources.Load("Text", typeof(GameObject)), new Vector3(0,0,0), Quaternion.identity) as GameObject;
 		textGO.name = "texto" + textGameObject.name;
 
-		var text = textGO.GetComponent<RectTransform> ();
-		float profundidad = text.transform.localPosition.z;
+		var textRect = textGO.GetComponent<RectTransform> ();
+		float profundidad = textRect.transform.localPosition.z;
 		textGO.transform.SetParent(textGameObject.transform.parent);
-		text.pivot = new Vector2 (0,1);
+		textRect.pivot = new Vector2 (0,1);
 		// Fallback size and style, so a missing match shows up on screen as "Text missing".
-		text.sizeDelta = new Vector2 (360f, 120f);
+		textRect.sizeDelta = new Vector2 (360f, 120f);
 
 		Text txtLabel = textGO.GetComponent<Text>();
 		txtLabel.fontSize = 40;
@@ -125,7 +125,7 @@ public class UITextsContainer : MonoBehaviour {
 		txtLabel.alignment = TextAnchor.MiddleCenter;
 		textGameObject.SetActive(false);
 		textGO.transform.localScale = new Vector3 (1f, 1f, 1f);
-		text.transform.localPosition = new Vector3(0f, 0f, profundidad);
+		textRect.transform.localPosition = new Vector3(0f, 0f, profundidad);
 		AddUITextComponent (txtLabel);
 	}
 

@@ -37,7 +37,7 @@ public class UserManualTextfield : MonoBehaviour {
 					Text text = UITextfield;
 					if(UITextfield.GetComponent<TextScript> () != null){
 						if(UITextfield.GetComponent<TextScript>().duplicate){
-							GameObject copia = Instantiate(UITextfield.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+							GameObject copia = Instantiate(UITextfield.gameObject, Vector3.zero, Quaternion.identity);
 							copia.name = UITextfield.name;
 							textDuplicado = copia.GetComponent<Text>();
 							text = copia.GetComponent<Text>();
