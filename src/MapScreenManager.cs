@@ -254,18 +254,16 @@ public class MapScreenManager : UIScreenManager
 				goGemsona.transform.SetParent (go, false);
 		}
 
-		GameObject soundContainer = GameObjectUtils.FindChild (editBtnGObj, "gemsonaContainer");
-		gemsonaContainer.transform.localPosition = (Vector2)Vector2.zero;
+		GameObject editGemsonaContainer = GameObjectUtils.FindChild (editBtnGObj, "gemsonaContainer");
+		gemsonaContainer.transform.localPosition = Vector2.zero;
 		if (MovieClip.IsMultiresFromObject (gemsonaContainer)) {
 			// Multires clips are drawn at half scale here.
 			gemsonaContainer.transform.localScale = new Vector3 (0.5f, 0.5f, 1);
 		} else {
 			gemsonaContainer.transform.localScale = new Vector3 (1f, 1f, 1);
 		}
-		gemsonaContainer.transform.SetParent (soundContainer.transform, false);
-		gemsonaContainer.GetComponent<RectTransform>().anchoredPosition = (Vector3)Vector3.zero;
-
-		Vector3 gemsonaParentScale = gemsonaContainer.transform.localScale;
+		gemsonaContainer.transform.SetParent (editGemsonaContainer.transform, false);
+		gemsonaContainer.GetComponent<RectTransform>().anchoredPosition = Vector3.zero;
 
 		goGemsona.GetComponent<RectTransform>().pivot = new Vector2(0, 1);
 
@@ -390,16 +388,16 @@ public class MapScreenManager : UIScreenManager
 		}
 	}
 
-	private string getNroFromString (string temp)
+	private string getNroFromString (string objectName)
 	{
 		string stringNroWorldThumb;
 
 		// With two or more underscores the text between the first and last is taken, otherwise
 		// everything after the only underscore.
-		if (temp.IndexOf ("_") != temp.LastIndexOf ("_")) {
-			stringNroWorldThumb = temp.Substring (temp.IndexOf ("_") + 1, temp.LastIndexOf ("_") - temp.IndexOf ("_") - 1);
+		if (objectName.IndexOf ("_") != objectName.LastIndexOf ("_")) {
+			stringNroWorldThumb = objectName.Substring (objectName.IndexOf ("_") + 1, objectName.LastIndexOf ("_") - objectName.IndexOf ("_") - 1);
 		} else {
-			stringNroWorldThumb = temp.Substring (temp.IndexOf ("_") + 1, temp.Length - temp.IndexOf ("_") - 1);
+			stringNroWorldThumb = objectName.Substring (objectName.IndexOf ("_") + 1, objectName.Length - objectName.IndexOf ("_") - 1);
 		}
 
 		return stringNroWorldThumb;
@@ -426,8 +424,8 @@ public class MapScreenManager : UIScreenManager
 
 				// The parent name holds a 1-based world number; for example, a parent name with 3
 				// between its underscores becomes id "2" and fills btns[2].
-				int stringNroWorldThumb = int.Parse (getNroFromString (comp.transform.parent.name)) - 1;
-				button.setId (stringNroWorldThumb.ToString ());
+				int worldIndex = int.Parse (getNroFromString (comp.transform.parent.name)) - 1;
+				button.setId (worldIndex.ToString ());
 
 				int btnsListValue = int.Parse (button.Id);
 
@@ -525,8 +523,6 @@ public class MapScreenManager : UIScreenManager
 	private void setLevelTextfields (string textToSearch)
 	{
 		MovieClip buttonMC;
-
-		int cant = int.Parse (Config.Instance.GetItem ("cantLevels", -1).ToString ());
 
 		int cantLevelsInWorld = int.Parse (Config.Instance.GetItem ("cantLevels", -1).ToString ());
 		int maxStars = cantLevelsInWorld * 3;
