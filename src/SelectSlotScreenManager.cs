@@ -156,13 +156,12 @@ public class SelectSlotScreenManager : UIScreenManager {
    				intNro--;
 
    				iconos[ intNro ] = icono; //cada mc de personaje esta en su posicion correspondiente del slots y puedo modificar el mismo
-				int i = intNro;
 				// Looks up the body type with the key "slot_" plus the 0-based index.
 				// setTypeNames, OnSlotClicked and setUnityTextfields instead index the same config
 				// item by number.
-				string nameSlot = Config.Instance.GetItem("slots_bodytypes", -1)["slot_" + i.ToString()].ToString();
+				string nameSlot = Config.Instance.GetItem("slots_bodytypes", -1)["slot_" + intNro.ToString()].ToString();
 
-				string seqName = Persistence.Instance.GetIntInSlot(keyGameStarted, i, 0) == 0 ? "empty" : "playing";
+				string seqName = Persistence.Instance.GetIntInSlot(keyGameStarted, intNro, 0) == 0 ? "empty" : "playing";
 				icono.setSequence(nameSlot.ToLower() + "_" + seqName, false, true);
 
 				if (seqName == "playing") {
@@ -175,7 +174,7 @@ public class SelectSlotScreenManager : UIScreenManager {
 							typeof(GameObject))) as GameObject;
 						GameObject container = GameObjectUtils.FindChild(icono.gameObject, "gemsonaContainer_mc");
 
-						GameObject gemsonasContainerInstance = Instantiate(gemsonasContainer) as GameObject;
+						GameObject gemsonasContainerInstance = Instantiate(gemsonasContainer);
 						gemsonasContainerInstance.name = "GemsonasContainer";
 						Transform[] correctBodyAreas = gemsonasContainerInstance.GetComponentsInChildren<Transform>();
 						foreach (Transform bodyArea in correctBodyAreas) {
@@ -202,7 +201,7 @@ public class SelectSlotScreenManager : UIScreenManager {
 						// The previous colour id is reset before each customisation so that
 						// colours from one slot do not carry into the next.
 						CharacterCustomizationManager.ResetPrevColorId();
-						CharacterCustomizationManager.CustomizeFromPersistence(nameSlot, gemsona, true, null, true, i);
+						CharacterCustomizationManager.CustomizeFromPersistence(nameSlot, gemsona, true, null, true, intNro);
 						gemsona.setSequence("earth", true);
                         if (gemsonasMCs == null) {
                             gemsonasMCs = new List<MovieClip>();
@@ -243,8 +242,7 @@ public class SelectSlotScreenManager : UIScreenManager {
    				iconos[ intNro ] = typeMc; //cada mc de personaje esta en su posicion correspondiente del slots y puedo modificar el mismo
    				//hasta aca obtuve el mc del icono
 
-				int i = intNro;
-				string nameSlot = Config.Instance.GetItem("slots_bodytypes", -1)[i].ToString();
+				string nameSlot = Config.Instance.GetItem("slots_bodytypes", -1)[intNro].ToString();
 
 				typeMc.setSequence(nameSlot.ToLower(), false, true);
             }
@@ -268,8 +266,7 @@ public class SelectSlotScreenManager : UIScreenManager {
    				//hasta aca obtuve el mc del icono
 
 				//segun esto pongo la letra que corresponda
-				int i = intNro;
-				string sequence = Persistence.Instance.GetIntInSlot(keyGameStarted, i, 0) == 0 ? "empty" : "playing";
+				string sequence = Persistence.Instance.GetIntInSlot(keyGameStarted, intNro, 0) == 0 ? "empty" : "playing";
 				infomc.setSequence(sequence, false, true);
             }
         }
@@ -396,19 +393,19 @@ public class SelectSlotScreenManager : UIScreenManager {
         OnCancelEraseClicked();
     }
 
-    private string getNroFromString(string temp)
+    private string getNroFromString(string objectName)
     {
         string nro;
         // With two underscores the number is the part between them ("slot_3_clip" gives "3"). With
         // one underscore it is everything after it ("slot_3" gives "3"). A name with no underscore
         // returns the whole string, and the parse that follows fails.
-        if (temp.IndexOf("_") != temp.LastIndexOf("_"))
+        if (objectName.IndexOf("_") != objectName.LastIndexOf("_"))
         {
-            nro = temp.Substring(temp.IndexOf("_") + 1, temp.LastIndexOf("_") - temp.IndexOf("_") - 1);
+            nro = objectName.Substring(objectName.IndexOf("_") + 1, objectName.LastIndexOf("_") - objectName.IndexOf("_") - 1);
         }
         else
         {
-            nro = temp.Substring(temp.IndexOf("_") + 1, temp.Length - temp.IndexOf("_") - 1);
+            nro = objectName.Substring(objectName.IndexOf("_") + 1, objectName.Length - objectName.IndexOf("_") - 1);
         }
         return nro;
     }
