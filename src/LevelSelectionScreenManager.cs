@@ -482,19 +482,19 @@ public class LevelSelectionScreenManager : UIScreenManager
 
 
 
-    private string getNroFromString(string temp)
+    private string getNroFromString(string objectName)
     {
         string ret;
-        if (temp.IndexOf("_") != temp.LastIndexOf("_"))
+        if (objectName.IndexOf("_") != objectName.LastIndexOf("_"))
         {
             // Returns the text between the first and last underscore, e.g. "level_3_clip" gives
             // "3". With one underscore it returns the rest, e.g. "stars_4" gives "4". With none,
             // IndexOf is -1 and the whole string is returned.
-            ret = temp.Substring(temp.IndexOf("_") + 1, temp.LastIndexOf("_") - temp.IndexOf("_") - 1);
+            ret = objectName.Substring(objectName.IndexOf("_") + 1, objectName.LastIndexOf("_") - objectName.IndexOf("_") - 1);
         }
         else
         {
-            ret = temp.Substring(temp.IndexOf("_") + 1, temp.Length - temp.IndexOf("_") - 1);
+            ret = objectName.Substring(objectName.IndexOf("_") + 1, objectName.Length - objectName.IndexOf("_") - 1);
         }
         return ret;
     }
@@ -514,7 +514,7 @@ public class LevelSelectionScreenManager : UIScreenManager
                 // overwrites the earlier icon, and a missing one leaves a 0 that casts to null.
                 iconosStars[int.Parse(getNroFromString(child.transform.parent.name)) - 1] = mc;
                 // Starts every icon on the zero-star frame until setAllLevelsStars runs.
-                mc.gotoAndStop(0 + 1);
+                mc.gotoAndStop(1);
             }
         }
     }
@@ -692,7 +692,7 @@ public class LevelSelectionScreenManager : UIScreenManager
         }
 
         // instantiate the dialog prefab and bring it to the screen
-        GameObject dialogGo = (GameObject)Instantiate(Resources.Load<GameObject>("DialogFromAnimation"));
+        GameObject dialogGo = Instantiate(Resources.Load<GameObject>("DialogFromAnimation"));
         dialogGo.SetActive(true);
         currentDialog = dialogGo.GetComponent<DialogFromAnimation>();
 
