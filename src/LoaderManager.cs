@@ -12,8 +12,6 @@ using UnityEngine.SceneManagement;
 public class LoaderManager : MonoBehaviour
 {
 	MovieClip loaderMC;
-	bool doneLoadingScene;
-	AsyncOperation ao;
 	public string sceneTarget;
 	Text loader_txt;
 	bool startChecking=false;
@@ -134,7 +132,6 @@ public class LoaderManager : MonoBehaviour
 		float progress_load_init = float.Parse(Config.Instance.GetItem("porcentaje_carga_escenas",-1)[UIScreenManager.GetSceneBaseName(scene)].ToString());
 
 		UIScreenManager nextScreenManager = null;
-		float progressPorcentaje = 0f;
 		float progress = 0;
 		float progressAsyncOp = 0;
 
@@ -142,7 +139,6 @@ public class LoaderManager : MonoBehaviour
 		while (!ao.isDone) {
 			// you can't go to 100% until the screen is ready
 			progress = Mathf.Clamp01 (ao.progress / 0.9f);
-			progressPorcentaje = progress*100f;
 			float realProgress = progress * (1f - progress_load_init) * 100;
 			loader_txt.text = Mathf.RoundToInt (realProgress) + "%";
 			progressAsyncOp = progress * (1f - progress_load_init);

@@ -7,8 +7,6 @@ using UnityEngine.UI;
 public class UIScreenManager : MonoBehaviour
 {
 	protected delegate void OnBackButtonPressed();
-	bool doneLoadingScene;
-	AsyncOperation ao;
 
 	public InputBlocker fullScreenBlocker;
 	public GameObject[] gameObjectsToDestroyOnDestroy;
