@@ -700,9 +700,6 @@ public class ShopScrollScreenManager : UIScreenManager {
         obj.transform.localPosition = (Vector2.zero);
         obj.transform.localScale = new Vector3(1f, 1f, 1);
         obj.GetComponent<RectTransform>().pivot = new Vector2(0, 1);
-
-        var gafMc = obj.GetComponent<MovieClip>();
-
     }
 
     private void disableFlashTextfield(GameObject textGameObject) {
@@ -766,8 +763,6 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// first time it is shown.
     /// </summary>
     private void OnButtonSelected(UIButtonGroup uiBtnGroup, UIButton uiBtn) {
-        string shopBtnId = string.Empty;
-
         // Si es el tab, lo que tiene que hacer es enseñar la categoría y miniatura correspondiente.
         if (uiBtnGroup.isTabController) {
             soundManager.playSound(soundManager.tabs);
@@ -879,10 +874,9 @@ public class ShopScrollScreenManager : UIScreenManager {
 
     private void setCurrentTab() {
         for (int i = 0; i < tabList.Count; i++) {
-            int nroTab = i;
             for (int j = 0; j < tabList[i].elementosTab.Length; j++) {
                 GameObject uiMCBg = tabList[i].elementosTab[j];
-                if (nroTab != currentTab) {
+                if (i != currentTab) {
                     uiMCBg.SetActive(false);
                 }
             }
@@ -1431,7 +1425,6 @@ public class ShopScrollScreenManager : UIScreenManager {
     private void setButtonsListeners() {
         UIButtonGroup lastUiBtnGroup = null;
         for (int i = 0; i < tabList.Count; i++) {
-            int nroTab = i;
             for (int j = 0; j < tabList[i].elementosTab.Length; j++) {
                 UIButtonGroup uiBtnGroup = tabList[i].elementosTab[j].GetComponent<UIButtonGroup>();
                 if (uiBtnGroup != null) {
@@ -1726,7 +1719,6 @@ public class ShopScrollScreenManager : UIScreenManager {
         int stepValue = 0;
 
         for (int i = 0; i < tabList.Count; i++) {
-            int nroTab = i;
             for (int j = 0; j < tabList[i].elementosTab.Length; j++) {
                 UIButtonGroup buttonGroup = tabList[i].elementosTab[j].GetComponent<UIButtonGroup>();
                 if (buttonGroup != null) {
@@ -1756,8 +1748,6 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// </summary>
     private void setIconsForPowerUpButtons(UIButtonGroup uiBtnGroup) {
         string bgName = getStringFromBgName(uiBtnGroup.buttonGroupName);
-
-        GameObject icon = null;
 
         List<string> arrPowerup = new List<string>();
 
@@ -1845,8 +1835,7 @@ public class ShopScrollScreenManager : UIScreenManager {
             if (text.name.Contains("precio")) {
                 // An array cost shows its first entry.
                 if ((itemsToShow[nroItemToShow][1]).IsArray) {
-                    int nroWorld = 0;
-                    text.text = (itemsToShow[nroItemToShow][1][nroWorld]).ToString();
+                    text.text = (itemsToShow[nroItemToShow][1][0]).ToString();
                 } else {
                     text.text = (itemsToShow[nroItemToShow][1]).ToString();
                 }
@@ -2293,7 +2282,6 @@ public class ShopScrollScreenManager : UIScreenManager {
         GameObject uiMCBg;
         ArrayList botonesNavegacion;
         for (int i = 0; i < tabList.Count; i++) {
-            int nroTab = i;
             for (int j = 0; j < tabList[i].elementosTab.Length; j++) {
                 uiMCBg = tabList[i].elementosTab[j];
                 if (uiMCBg.GetComponent<UIButtonGroup>() != null) {
@@ -2394,7 +2382,6 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// </summary>
     private void setExtraButtonsMask(int nroTab, int usingFlashMasks) {
         GameObject uiMCBg;
-        GameObject mask;
         ArrayList botonesNavegacion;
         int cantBotonesFull = cantBotonesEnFlash;
         Transform botonParent = null;
@@ -2464,7 +2451,7 @@ public class ShopScrollScreenManager : UIScreenManager {
 
                     // A Unity UI Mask needs a Graphic on the same object to clip, so an Image is
                     // added and hidden through showMaskGraphic.
-                    Image img = btnGroupParent.AddComponent<Image>();
+                    btnGroupParent.AddComponent<Image>();
                     RectTransform srRT = btnGroupParent.GetComponent<RectTransform>();
                     ScrollRect sr = btnGroupParent.AddComponent<ScrollRect>();
                     ScrollRectScript suavizado = sr.gameObject.AddComponent<ScrollRectScript>();
@@ -2472,9 +2459,8 @@ public class ShopScrollScreenManager : UIScreenManager {
                     suavizado.cantBotones = uiBtnGroup.GroupItemButtons.Count;
                     suavizado.distance = uiBtnGroupDistance;
 
-                    Mask mask2 = null;
-                    mask2 = btnGroupParent.AddComponent<Mask>();
-                    mask2.showMaskGraphic = false;
+                    Mask mask = btnGroupParent.AddComponent<Mask>();
+                    mask.showMaskGraphic = false;
 
                     EventTrigger evtrig = btnGroupParent.AddComponent<EventTrigger>();
                     uiBtnGroup.setMyEventTrigger(evtrig);
@@ -2897,7 +2883,6 @@ public class ShopScrollScreenManager : UIScreenManager {
                         // placeInSlot writes a count of 0 first, and refreshPowerupSlotText then
                         // writes the real count, so the two calls must stay in this order.
                         placeInSlot((nroSlot - 1), nroPowerupInSlot.ToString());
-                        Text powerupSlotText = gft.gameObject.GetComponentInChildren<Text>();
                         refreshPowerupSlotText(gft.gameObject, nroPowerupInSlot);
                     } else {
                         gft.setSequence("slot_hideIcon", true);
@@ -2908,7 +2893,7 @@ public class ShopScrollScreenManager : UIScreenManager {
                         gft.gameObject.AddComponent<MovieClip>();
                         UIButton btn = gft.gameObject.AddComponent<UIButton>();
                         btn.playAutomatically = false;
-                        MCButtonManager mcbtnmgr = gft.transform.parent.gameObject.AddComponent<MCButtonManager>();
+                        gft.transform.parent.gameObject.AddComponent<MCButtonManager>();
                         btn.AddOnClickCallback(BotonNavegacionClick);
                         gft.setSequence("idle", true);
                     }
