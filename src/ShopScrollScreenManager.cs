@@ -1856,9 +1856,9 @@ public class ShopScrollScreenManager : UIScreenManager {
         // Ajustar tamaño de textos si tiene el asset "TextScript".
         TextScript txtScript = text.gameObject.GetComponent<TextScript>();
         if (txtScript != null) {
-            MeshRenderer cotnainerRenderer = textGameObject.GetComponent<MeshRenderer>();
-            if (cotnainerRenderer != null) {
-                txtScript.referencia = cotnainerRenderer;
+            MeshRenderer containerRenderer = textGameObject.GetComponent<MeshRenderer>();
+            if (containerRenderer != null) {
+                txtScript.referencia = containerRenderer;
             }
         }
     }
@@ -1884,9 +1884,9 @@ public class ShopScrollScreenManager : UIScreenManager {
         itemsToWin = new List<ItemToWinData>();
 
         int cantItemToShow = 0;
-        int cantWorldos = (Config.Instance.GetItem("items", -1)).Count;
+        int cantGroups = (Config.Instance.GetItem("items", -1)).Count;
         string bgName = string.Empty;
-        for (int i = 0; i < cantWorldos; i++) {
+        for (int i = 0; i < cantGroups; i++) {
             bgName = (Config.Instance.GetItem("items", -1))[i][0].ToString();
             int cantItemsInJson = (Config.Instance.GetItem("items", -1)[i][1].Count);
             int cantButtons = getShopItemsAmount(getPositionInJson(bgName));
@@ -2338,8 +2338,8 @@ public class ShopScrollScreenManager : UIScreenManager {
                     // the right is 6-(2+2)=2. The move is 2 buttons of 1/(7-3)=0.25 each, so the
                     // position rises by 0.5.
                     float minHorMov = Mathf.Min(distanciaIzquierda, distanciaDerecha);
-                    float posYBotonParaScroll = uiBtnGroupDistance / tamMask;
-                    uiBtnGroup.ScrollRect.horizontalNormalizedPosition = (uiBtnGroup.ScrollRect.horizontalNormalizedPosition + (posYBotonParaScroll * minHorMov) * ajusteMask);
+                    float scrollPerButton = uiBtnGroupDistance / tamMask;
+                    uiBtnGroup.ScrollRect.horizontalNormalizedPosition = (uiBtnGroup.ScrollRect.horizontalNormalizedPosition + (scrollPerButton * minHorMov) * ajusteMask);
                 }
             } else if (uiBtn.name.Contains("prev") && actualScroll > 0) { // Si tocan prev
 
@@ -2355,8 +2355,8 @@ public class ShopScrollScreenManager : UIScreenManager {
                 // Prev: the move is the smaller of the first visible index and a page of 3. From
                 // index 2 it is 2 buttons, so the position drops by 0.5 with 7 buttons.
                 float minHorMov = Mathf.Min(distanciaIzquierda, distanciaDerecha);
-                float posYBotonParaScroll = uiBtnGroupDistance / tamMask;
-                uiBtnGroup.ScrollRect.horizontalNormalizedPosition = (uiBtnGroup.ScrollRect.horizontalNormalizedPosition - (posYBotonParaScroll * minHorMov) * ajusteMask);
+                float scrollPerButton = uiBtnGroupDistance / tamMask;
+                uiBtnGroup.ScrollRect.horizontalNormalizedPosition = (uiBtnGroup.ScrollRect.horizontalNormalizedPosition - (scrollPerButton * minHorMov) * ajusteMask);
             }
         }
     }
@@ -2525,17 +2525,17 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// Searches the parent of the given object's parent, skipping "_reseter" masks.
     /// </summary>
     private GameObject getMaskInGameObject(GameObject btnGameObj) {
-        GameObject txt = null;
+        GameObject mask = null;
 
-        Transform[] textContainer = btnGameObj.transform.parent.gameObject.GetComponentsInChildren<Transform>();
-        foreach (Transform text in textContainer) {
-            if (text.name.Contains("_mask") && !text.name.Contains("_reseter")) {
-                txt = text.gameObject;
+        Transform[] tArr = btnGameObj.transform.parent.gameObject.GetComponentsInChildren<Transform>();
+        foreach (Transform t in tArr) {
+            if (t.name.Contains("_mask") && !t.name.Contains("_reseter")) {
+                mask = t.gameObject;
                 break;
             }
         }
 
-        return txt;
+        return mask;
     }
     
     /// <summary>
@@ -2614,13 +2614,13 @@ public class ShopScrollScreenManager : UIScreenManager {
                 if (uiBtnGroup.buttonGroupName.Contains("powerup")) {
                     string bgName = getStringFromBgName(uiBtnGroup.buttonGroupName);
                     int nroValue = Persistence.Instance.GetIntInSlot("levelowned_" + bgName + "_" + uiBtn.Id, -1, 0);
-                    float tamDivPowerupLevel = int.Parse(Config.Instance.GetItem("powerup_max_amount", -1).ToString());
+                    float maxValuePowerup = int.Parse(Config.Instance.GetItem("powerup_max_amount", -1).ToString());
 
                     if (nroValue == 0) {
                         gaf.settings.playAutomatically = false;
                         gaf.settings.wrapMode = GAFWrapMode.Once;
                         gaf.gotoAndStop(1);
-                    } else if (nroValue == tamDivPowerupLevel) {
+                    } else if (nroValue == maxValuePowerup) {
                         uiBtn.GetComponentInChildren<UIButton>().playAutomatically = false;
                         uiBtn.GetComponentInChildren<GAFMovieClip>().setSequence("owned_idle", true);
                     }
@@ -2808,7 +2808,7 @@ public class ShopScrollScreenManager : UIScreenManager {
         int nroCantpowerup2 = 0;
 
         // Only powerup ids 1 to 5 are considered when refilling a slot.
-        string[] cantPowerups = new string[5] {"1", "2", "3", "4", "5"};
+        string[] powerupIds = new string[5] {"1", "2", "3", "4", "5"};
 
         //por si nroPowerup1 está igualado con nroPowerup2 (habia pasado que el persitente de nroPowerup2 estaba seteado en nroPowerup1 igual)
         if(nroPowerup2 == nroPowerup1) {
@@ -2827,13 +2827,13 @@ public class ShopScrollScreenManager : UIScreenManager {
         // Example: slot 1 holds 3 (count 0) and slot 2 holds 4 (count 2), while id 1 has 0 and id
         // 2 has 1. Slot 2 is kept and slot 1 becomes 2.
         if (nroPowerup2 > 0 && nroCantpowerup2 <= 0) {
-            foreach (string nroPowerupStr in cantPowerups) {
+            foreach (string nroPowerupStr in powerupIds) {
                 int nroPowerup = int.Parse(nroPowerupStr);
                 if (nroPowerup != nroPowerup1 && nroPowerup != nroPowerup2) {
-                    int nroTemp = Persistence.Instance.GetIntInSlot("levelowned_" + "powerup" + "_" + nroPowerupStr, -1, 0);
-                    if (nroTemp > 0) {
+                    int cantOwned = Persistence.Instance.GetIntInSlot("levelowned_" + "powerup" + "_" + nroPowerupStr, -1, 0);
+                    if (cantOwned > 0) {
                         nroPowerup2 = nroPowerup;
-                        nroCantpowerup2 = nroTemp;
+                        nroCantpowerup2 = cantOwned;
                         Persistence.Instance.SetIntInSlot("powerupSlot_" + 2, nroPowerup);
                         break;
                     }
@@ -2842,13 +2842,13 @@ public class ShopScrollScreenManager : UIScreenManager {
         }
 
         if (nroPowerup1 > 0 && nroCantpowerup1 <= 0) {
-            foreach (string nroPowerupStr in cantPowerups) {
+            foreach (string nroPowerupStr in powerupIds) {
                 int nroPowerup = int.Parse(nroPowerupStr);
                 if (nroPowerup != nroPowerup1 && nroPowerup != nroPowerup2) {
-                    int nroTemp = Persistence.Instance.GetIntInSlot("levelowned_" + "powerup" + "_" + nroPowerupStr, -1, 0);
-                    if (nroTemp > 0) {
+                    int cantOwned = Persistence.Instance.GetIntInSlot("levelowned_" + "powerup" + "_" + nroPowerupStr, -1, 0);
+                    if (cantOwned > 0) {
                         nroPowerup1 = nroPowerup;
-                        nroCantpowerup1 = nroTemp;
+                        nroCantpowerup1 = cantOwned;
                         Persistence.Instance.SetIntInSlot("powerupSlot_" + 1, nroPowerup);
                         break;
                     }
@@ -2983,15 +2983,15 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// listed. Callers subtract 1 to get a list index.
     /// </summary>
     private int nroStartPosInArray(int nroStart) {
-        int sumador = 0;
+        int pos = 0;
         for (int i = 0; i < powerupOwned.Count; i++) {
             if (nroStart == getNroFromPersistenceName(powerupOwned[i])) {
-                sumador = i;
+                pos = i;
                 break;
             }
         }
 
-        return sumador + 1;
+        return pos + 1;
     }
 
     /// <summary>
