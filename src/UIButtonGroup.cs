@@ -570,11 +570,9 @@ public class UIButtonGroup : MonoBehaviour {
 		int separador = nroString.IndexOf (',');
 		if (separador != -1) {
 			if (nro == 0) {
-				int ini = int.Parse (nroString.Substring (0, separador));
-				return ini;
+				return int.Parse (nroString.Substring (0, separador));
 			} else {
-				int fin = int.Parse (nroString.Substring (separador + 1, nroString.Length - 1 - separador));
-				return fin;
+				return int.Parse (nroString.Substring (separador + 1, nroString.Length - 1 - separador));
 			}
 		}
 		return -1;
@@ -622,7 +620,7 @@ public class UIButtonGroup : MonoBehaviour {
 	public float selectedPage(){
 		// 1-based page of the selection: button 5 at 4 per page is on page 2; no selection gives
 		// 0.
-		return Mathf.Ceil ((float)nroButtonSelected / (float)buttonsPerPage);
+		return Mathf.Ceil ((float)nroButtonSelected / buttonsPerPage);
 	}
 
 	public static UIButtonGroup Create(GameObject baseGObj) {
@@ -630,11 +628,11 @@ public class UIButtonGroup : MonoBehaviour {
 		if (mc == null) {
 			mc = baseGObj.AddComponent<MovieClip>();
 		}
-		UIButtonGroup uiBtn = baseGObj.GetComponent<UIButtonGroup> ();
-		if (uiBtn == null) {
-			uiBtn = baseGObj.AddComponent<UIButtonGroup>();
+		UIButtonGroup uiBtnGroup = baseGObj.GetComponent<UIButtonGroup> ();
+		if (uiBtnGroup == null) {
+			uiBtnGroup = baseGObj.AddComponent<UIButtonGroup>();
 		}
-		return uiBtn;
+		return uiBtnGroup;
 	}
 
 	[System.Serializable]
