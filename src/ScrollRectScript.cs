@@ -18,7 +18,7 @@ public class ScrollRectScript : MonoBehaviour {
 	private bool snapTime;
 	private float targetPosition;
 	private float startPos;
-	private int caso;
+	private int direccionSnap;
 
 	public bool SnapTime
 	{
@@ -66,16 +66,16 @@ public class ScrollRectScript : MonoBehaviour {
 					targetPosition = 1f;
 				
 				if(startPos < targetPosition)
-					caso = 1;
+					direccionSnap = 1;
 				else
-					caso = 2;
+					direccionSnap = 2;
 
 				snapTime = true;
 			}
 		}
 
 		if(snapTime){
-			if(caso == 1){
+			if(direccionSnap == 1){
 				if(sr.horizontalNormalizedPosition < targetPosition){
 					// Negative velocity moves the content so the normalized position rises toward
 					// the target; the position is set exactly once it is reached.
@@ -85,7 +85,7 @@ public class ScrollRectScript : MonoBehaviour {
 					snapTime = false;
 					CallEndDragFunctions(sr);
 				}
-			}else if(caso == 2){
+			}else if(direccionSnap == 2){
 				// A target of 1 skips the drive and snaps at once.
 				if(sr.horizontalNormalizedPosition > targetPosition && targetPosition < 1f){
 					sr.velocity = new Vector2(velocidadSnap, 0);
