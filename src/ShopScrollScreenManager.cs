@@ -700,9 +700,6 @@ public class ShopScrollScreenManager : UIScreenManager {
         obj.transform.localPosition = (Vector2.zero);
         obj.transform.localScale = new Vector3(1f, 1f, 1);
         obj.GetComponent<RectTransform>().pivot = new Vector2(0, 1);
-
-        var gafMc = obj.GetComponent<MovieClip>();
-
     }
 
     private void disableFlashTextfield(GameObject textGameObject) {
@@ -766,8 +763,6 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// first time it is shown.
     /// </summary>
     private void OnButtonSelected(UIButtonGroup uiBtnGroup, UIButton uiBtn) {
-        string shopBtnId = string.Empty;
-
         // Si es el tab, lo que tiene que hacer es enseñar la categoría y miniatura correspondiente.
         if (uiBtnGroup.isTabController) {
             soundManager.playSound(soundManager.tabs);
@@ -879,10 +874,9 @@ public class ShopScrollScreenManager : UIScreenManager {
 
     private void setCurrentTab() {
         for (int i = 0; i < tabList.Count; i++) {
-            int nroTab = i;
             for (int j = 0; j < tabList[i].elementosTab.Length; j++) {
                 GameObject uiMCBg = tabList[i].elementosTab[j];
-                if (nroTab != currentTab) {
+                if (i != currentTab) {
                     uiMCBg.SetActive(false);
                 }
             }
@@ -1431,7 +1425,6 @@ public class ShopScrollScreenManager : UIScreenManager {
     private void setButtonsListeners() {
         UIButtonGroup lastUiBtnGroup = null;
         for (int i = 0; i < tabList.Count; i++) {
-            int nroTab = i;
             for (int j = 0; j < tabList[i].elementosTab.Length; j++) {
                 UIButtonGroup uiBtnGroup = tabList[i].elementosTab[j].GetComponent<UIButtonGroup>();
                 if (uiBtnGroup != null) {
@@ -1726,7 +1719,6 @@ public class ShopScrollScreenManager : UIScreenManager {
         int stepValue = 0;
 
         for (int i = 0; i < tabList.Count; i++) {
-            int nroTab = i;
             for (int j = 0; j < tabList[i].elementosTab.Length; j++) {
                 UIButtonGroup buttonGroup = tabList[i].elementosTab[j].GetComponent<UIButtonGroup>();
                 if (buttonGroup != null) {
@@ -1756,8 +1748,6 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// </summary>
     private void setIconsForPowerUpButtons(UIButtonGroup uiBtnGroup) {
         string bgName = getStringFromBgName(uiBtnGroup.buttonGroupName);
-
-        GameObject icon = null;
 
         List<string> arrPowerup = new List<string>();
 
@@ -1845,8 +1835,7 @@ public class ShopScrollScreenManager : UIScreenManager {
             if (text.name.Contains("precio")) {
                 // An array cost shows its first entry.
                 if ((itemsToShow[nroItemToShow][1]).IsArray) {
-                    int nroWorld = 0;
-                    text.text = (itemsToShow[nroItemToShow][1][nroWorld]).ToString();
+                    text.text = (itemsToShow[nroItemToShow][1][0]).ToString();
                 } else {
                     text.text = (itemsToShow[nroItemToShow][1]).ToString();
                 }
@@ -1867,9 +1856,9 @@ public class ShopScrollScreenManager : UIScreenManager {
         // Ajustar tamaño de textos si tiene el asset "TextScript".
         TextScript txtScript = text.gameObject.GetComponent<TextScript>();
         if (txtScript != null) {
-            MeshRenderer cotnainerRenderer = textGameObject.GetComponent<MeshRenderer>();
-            if (cotnainerRenderer != null) {
-                txtScript.referencia = cotnainerRenderer;
+            MeshRenderer containerRenderer = textGameObject.GetComponent<MeshRenderer>();
+            if (containerRenderer != null) {
+                txtScript.referencia = containerRenderer;
             }
         }
     }
@@ -1895,9 +1884,9 @@ public class ShopScrollScreenManager : UIScreenManager {
         itemsToWin = new List<ItemToWinData>();
 
         int cantItemToShow = 0;
-        int cantWorldos = (Config.Instance.GetItem("items", -1)).Count;
+        int cantGroups = (Config.Instance.GetItem("items", -1)).Count;
         string bgName = string.Empty;
-        for (int i = 0; i < cantWorldos; i++) {
+        for (int i = 0; i < cantGroups; i++) {
             bgName = (Config.Instance.GetItem("items", -1))[i][0].ToString();
             int cantItemsInJson = (Config.Instance.GetItem("items", -1)[i][1].Count);
             int cantButtons = getShopItemsAmount(getPositionInJson(bgName));
@@ -2293,7 +2282,6 @@ public class ShopScrollScreenManager : UIScreenManager {
         GameObject uiMCBg;
         ArrayList botonesNavegacion;
         for (int i = 0; i < tabList.Count; i++) {
-            int nroTab = i;
             for (int j = 0; j < tabList[i].elementosTab.Length; j++) {
                 uiMCBg = tabList[i].elementosTab[j];
                 if (uiMCBg.GetComponent<UIButtonGroup>() != null) {
@@ -2350,8 +2338,8 @@ public class ShopScrollScreenManager : UIScreenManager {
                     // the right is 6-(2+2)=2. The move is 2 buttons of 1/(7-3)=0.25 each, so the
                     // position rises by 0.5.
                     float minHorMov = Mathf.Min(distanciaIzquierda, distanciaDerecha);
-                    float posYBotonParaScroll = uiBtnGroupDistance / tamMask;
-                    uiBtnGroup.ScrollRect.horizontalNormalizedPosition = (uiBtnGroup.ScrollRect.horizontalNormalizedPosition + (posYBotonParaScroll * minHorMov) * ajusteMask);
+                    float scrollPerButton = uiBtnGroupDistance / tamMask;
+                    uiBtnGroup.ScrollRect.horizontalNormalizedPosition = (uiBtnGroup.ScrollRect.horizontalNormalizedPosition + (scrollPerButton * minHorMov) * ajusteMask);
                 }
             } else if (uiBtn.name.Contains("prev") && actualScroll > 0) { // Si tocan prev
 
@@ -2367,8 +2355,8 @@ public class ShopScrollScreenManager : UIScreenManager {
                 // Prev: the move is the smaller of the first visible index and a page of 3. From
                 // index 2 it is 2 buttons, so the position drops by 0.5 with 7 buttons.
                 float minHorMov = Mathf.Min(distanciaIzquierda, distanciaDerecha);
-                float posYBotonParaScroll = uiBtnGroupDistance / tamMask;
-                uiBtnGroup.ScrollRect.horizontalNormalizedPosition = (uiBtnGroup.ScrollRect.horizontalNormalizedPosition - (posYBotonParaScroll * minHorMov) * ajusteMask);
+                float scrollPerButton = uiBtnGroupDistance / tamMask;
+                uiBtnGroup.ScrollRect.horizontalNormalizedPosition = (uiBtnGroup.ScrollRect.horizontalNormalizedPosition - (scrollPerButton * minHorMov) * ajusteMask);
             }
         }
     }
@@ -2394,7 +2382,6 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// </summary>
     private void setExtraButtonsMask(int nroTab, int usingFlashMasks) {
         GameObject uiMCBg;
-        GameObject mask;
         ArrayList botonesNavegacion;
         int cantBotonesFull = cantBotonesEnFlash;
         Transform botonParent = null;
@@ -2464,7 +2451,7 @@ public class ShopScrollScreenManager : UIScreenManager {
 
                     // A Unity UI Mask needs a Graphic on the same object to clip, so an Image is
                     // added and hidden through showMaskGraphic.
-                    Image img = btnGroupParent.AddComponent<Image>();
+                    btnGroupParent.AddComponent<Image>();
                     RectTransform srRT = btnGroupParent.GetComponent<RectTransform>();
                     ScrollRect sr = btnGroupParent.AddComponent<ScrollRect>();
                     ScrollRectScript suavizado = sr.gameObject.AddComponent<ScrollRectScript>();
@@ -2472,9 +2459,8 @@ public class ShopScrollScreenManager : UIScreenManager {
                     suavizado.cantBotones = uiBtnGroup.GroupItemButtons.Count;
                     suavizado.distance = uiBtnGroupDistance;
 
-                    Mask mask2 = null;
-                    mask2 = btnGroupParent.AddComponent<Mask>();
-                    mask2.showMaskGraphic = false;
+                    Mask mask = btnGroupParent.AddComponent<Mask>();
+                    mask.showMaskGraphic = false;
 
                     EventTrigger evtrig = btnGroupParent.AddComponent<EventTrigger>();
                     uiBtnGroup.setMyEventTrigger(evtrig);
@@ -2539,17 +2525,17 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// Searches the parent of the given object's parent, skipping "_reseter" masks.
     /// </summary>
     private GameObject getMaskInGameObject(GameObject btnGameObj) {
-        GameObject txt = null;
+        GameObject mask = null;
 
-        Transform[] textContainer = btnGameObj.transform.parent.gameObject.GetComponentsInChildren<Transform>();
-        foreach (Transform text in textContainer) {
-            if (text.name.Contains("_mask") && !text.name.Contains("_reseter")) {
-                txt = text.gameObject;
+        Transform[] tArr = btnGameObj.transform.parent.gameObject.GetComponentsInChildren<Transform>();
+        foreach (Transform t in tArr) {
+            if (t.name.Contains("_mask") && !t.name.Contains("_reseter")) {
+                mask = t.gameObject;
                 break;
             }
         }
 
-        return txt;
+        return mask;
     }
     
     /// <summary>
@@ -2628,13 +2614,13 @@ public class ShopScrollScreenManager : UIScreenManager {
                 if (uiBtnGroup.buttonGroupName.Contains("powerup")) {
                     string bgName = getStringFromBgName(uiBtnGroup.buttonGroupName);
                     int nroValue = Persistence.Instance.GetIntInSlot("levelowned_" + bgName + "_" + uiBtn.Id, -1, 0);
-                    float tamDivPowerupLevel = int.Parse(Config.Instance.GetItem("powerup_max_amount", -1).ToString());
+                    float maxValuePowerup = int.Parse(Config.Instance.GetItem("powerup_max_amount", -1).ToString());
 
                     if (nroValue == 0) {
                         gaf.settings.playAutomatically = false;
                         gaf.settings.wrapMode = GAFWrapMode.Once;
                         gaf.gotoAndStop(1);
-                    } else if (nroValue == tamDivPowerupLevel) {
+                    } else if (nroValue == maxValuePowerup) {
                         uiBtn.GetComponentInChildren<UIButton>().playAutomatically = false;
                         uiBtn.GetComponentInChildren<GAFMovieClip>().setSequence("owned_idle", true);
                     }
@@ -2822,7 +2808,7 @@ public class ShopScrollScreenManager : UIScreenManager {
         int nroCantpowerup2 = 0;
 
         // Only powerup ids 1 to 5 are considered when refilling a slot.
-        string[] cantPowerups = new string[5] {"1", "2", "3", "4", "5"};
+        string[] powerupIds = new string[5] {"1", "2", "3", "4", "5"};
 
         //por si nroPowerup1 está igualado con nroPowerup2 (habia pasado que el persitente de nroPowerup2 estaba seteado en nroPowerup1 igual)
         if(nroPowerup2 == nroPowerup1) {
@@ -2841,13 +2827,13 @@ public class ShopScrollScreenManager : UIScreenManager {
         // Example: slot 1 holds 3 (count 0) and slot 2 holds 4 (count 2), while id 1 has 0 and id
         // 2 has 1. Slot 2 is kept and slot 1 becomes 2.
         if (nroPowerup2 > 0 && nroCantpowerup2 <= 0) {
-            foreach (string nroPowerupStr in cantPowerups) {
+            foreach (string nroPowerupStr in powerupIds) {
                 int nroPowerup = int.Parse(nroPowerupStr);
                 if (nroPowerup != nroPowerup1 && nroPowerup != nroPowerup2) {
-                    int nroTemp = Persistence.Instance.GetIntInSlot("levelowned_" + "powerup" + "_" + nroPowerupStr, -1, 0);
-                    if (nroTemp > 0) {
+                    int cantOwned = Persistence.Instance.GetIntInSlot("levelowned_" + "powerup" + "_" + nroPowerupStr, -1, 0);
+                    if (cantOwned > 0) {
                         nroPowerup2 = nroPowerup;
-                        nroCantpowerup2 = nroTemp;
+                        nroCantpowerup2 = cantOwned;
                         Persistence.Instance.SetIntInSlot("powerupSlot_" + 2, nroPowerup);
                         break;
                     }
@@ -2856,13 +2842,13 @@ public class ShopScrollScreenManager : UIScreenManager {
         }
 
         if (nroPowerup1 > 0 && nroCantpowerup1 <= 0) {
-            foreach (string nroPowerupStr in cantPowerups) {
+            foreach (string nroPowerupStr in powerupIds) {
                 int nroPowerup = int.Parse(nroPowerupStr);
                 if (nroPowerup != nroPowerup1 && nroPowerup != nroPowerup2) {
-                    int nroTemp = Persistence.Instance.GetIntInSlot("levelowned_" + "powerup" + "_" + nroPowerupStr, -1, 0);
-                    if (nroTemp > 0) {
+                    int cantOwned = Persistence.Instance.GetIntInSlot("levelowned_" + "powerup" + "_" + nroPowerupStr, -1, 0);
+                    if (cantOwned > 0) {
                         nroPowerup1 = nroPowerup;
-                        nroCantpowerup1 = nroTemp;
+                        nroCantpowerup1 = cantOwned;
                         Persistence.Instance.SetIntInSlot("powerupSlot_" + 1, nroPowerup);
                         break;
                     }
@@ -2897,7 +2883,6 @@ public class ShopScrollScreenManager : UIScreenManager {
                         // placeInSlot writes a count of 0 first, and refreshPowerupSlotText then
                         // writes the real count, so the two calls must stay in this order.
                         placeInSlot((nroSlot - 1), nroPowerupInSlot.ToString());
-                        Text powerupSlotText = gft.gameObject.GetComponentInChildren<Text>();
                         refreshPowerupSlotText(gft.gameObject, nroPowerupInSlot);
                     } else {
                         gft.setSequence("slot_hideIcon", true);
@@ -2908,7 +2893,7 @@ public class ShopScrollScreenManager : UIScreenManager {
                         gft.gameObject.AddComponent<MovieClip>();
                         UIButton btn = gft.gameObject.AddComponent<UIButton>();
                         btn.playAutomatically = false;
-                        MCButtonManager mcbtnmgr = gft.transform.parent.gameObject.AddComponent<MCButtonManager>();
+                        gft.transform.parent.gameObject.AddComponent<MCButtonManager>();
                         btn.AddOnClickCallback(BotonNavegacionClick);
                         gft.setSequence("idle", true);
                     }
@@ -2998,15 +2983,15 @@ public class ShopScrollScreenManager : UIScreenManager {
     /// listed. Callers subtract 1 to get a list index.
     /// </summary>
     private int nroStartPosInArray(int nroStart) {
-        int sumador = 0;
+        int pos = 0;
         for (int i = 0; i < powerupOwned.Count; i++) {
             if (nroStart == getNroFromPersistenceName(powerupOwned[i])) {
-                sumador = i;
+                pos = i;
                 break;
             }
         }
 
-        return sumador + 1;
+        return pos + 1;
     }
 
     /// <summary>
