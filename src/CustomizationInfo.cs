@@ -30,8 +30,8 @@ public class CustomizationInfo
     public static CustomizationInfo solveFusion(CustomizationInfo body1, CustomizationInfo body2)
     {
         CustomizationInfo fusionInfo = new CustomizationInfo();
-        CustomizationInfo body1Male = new CustomizationInfo();
-        CustomizationInfo body1Female = new CustomizationInfo();
+        CustomizationInfo maleBody = new CustomizationInfo();
+        CustomizationInfo femaleBody = new CustomizationInfo();
 
         Debug.Log("BODY 1: " + body1.bodyType + " - uniform: " + body1.uniform + " - hair: " + body1.hair + " - color: " + body1.color + " - earth: " + body1.earth + " - weapon: " + body1.weapon);
         Debug.Log("BODY 2: " + body2.bodyType + " - uniform: " + body2.uniform + " - hair: " + body2.hair + " - color: " + body2.color + " - earth: " + body2.earth + " - weapon: " + body2.weapon);
@@ -41,13 +41,13 @@ public class CustomizationInfo
         {
             if (body1.bodyType == "Quartz")
             {
-                body1Male = body1;
-                body1Female = body2;
+                maleBody = body1;
+                femaleBody = body2;
             }
             else
             {
-                body1Male = body2;
-                body1Female = body1;
+                maleBody = body2;
+                femaleBody = body1;
             }
 
         }
@@ -55,38 +55,38 @@ public class CustomizationInfo
         {
             if (body1.bodyType == "Pearl")
             {
-                body1Male = body1;
-                body1Female = body2;
+                maleBody = body1;
+                femaleBody = body2;
             }
             else
             {
-                body1Male = body2;
-                body1Female = body1;
+                maleBody = body2;
+                femaleBody = body1;
             }
 
         }
 
 
         //Color pelo
-        if (body1Female.bodyType == "Ruby")
+        if (femaleBody.bodyType == "Ruby")
         {
-            fusionInfo.color = body1Female.color;
-            fusionInfo.hair = body1Female.hair;
-            body1Male.fusionHair = body1Female.hair;
+            fusionInfo.color = femaleBody.color;
+            fusionInfo.hair = femaleBody.hair;
+            maleBody.fusionHair = femaleBody.hair;
         }
-		else if (body1Female.bodyType == "Pearl")
+		else if (femaleBody.bodyType == "Pearl")
 		{
-			fusionInfo.color = body1Female.color;
-			fusionInfo.hair = body1Female.hair;
+			fusionInfo.color = femaleBody.color;
+			fusionInfo.hair = femaleBody.hair;
 		}
 
         // "0" means nothing is equipped.
         fusionInfo.earth = "0"; //a Ninguna tierra no lo tengo 
         fusionInfo.weapon = "0"; //no tengo ninguna arma equipada;
-        fusionInfo.uniform = body1Male.uniform;
+        fusionInfo.uniform = maleBody.uniform;
 
         // The name is male type then female type, for example "FusionQuartzRuby".
-        fusionInfo.bodyType = "Fusion" + body1Male.bodyType + body1Female.bodyType;
+        fusionInfo.bodyType = "Fusion" + maleBody.bodyType + femaleBody.bodyType;
 
         Debug.Log("FUSION RESULT -> " + fusionInfo);
 
