@@ -22,8 +22,8 @@ public class GemsonaScript : MonoBehaviour {
 	/// <summary>
 	/// Keeps only names containing "move"; repeated calls append, so duplicates are not filtered.
 	/// </summary>
-	public void setDanceSequences(List<string> tempList){
-		foreach (string s in tempList) {
+	public void setDanceSequences(List<string> sequences){
+		foreach (string s in sequences) {
 			if(s.Contains(seqName)){
 				danceSequences.Add(s);
 			}
