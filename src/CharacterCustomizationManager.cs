@@ -35,19 +35,19 @@ public class CharacterCustomizationManager : MonoBehaviour
         {
             // Each colour group under this body type and colour id holds hue, saturation and
             // brightness, applied to every partial name listed for that group in colorgroups.
-            foreach (string k in Config.Instance.GetItem("colorData", -1)[bodyType][colorId].Keys)
+            foreach (string colorGroup in Config.Instance.GetItem("colorData", -1)[bodyType][colorId].Keys)
             {
-                if (string.IsNullOrEmpty(forceThisColorGroup) || forceThisColorGroup == k)
+                if (string.IsNullOrEmpty(forceThisColorGroup) || forceThisColorGroup == colorGroup)
                 {
                     // float.Parse follows the current culture, so a comma-decimal locale can
                     // misread or reject these strings.
-                    float hue = float.Parse(Config.Instance.GetItem("colorData", -1)[bodyType][colorId][k]["hue"].ToString());
-                    float sat = float.Parse(Config.Instance.GetItem("colorData", -1)[bodyType][colorId][k]["saturation"].ToString());
-                    float bright = float.Parse(Config.Instance.GetItem("colorData", -1)[bodyType][colorId][k]["brightness"].ToString());
+                    float hue = float.Parse(Config.Instance.GetItem("colorData", -1)[bodyType][colorId][colorGroup]["hue"].ToString());
+                    float sat = float.Parse(Config.Instance.GetItem("colorData", -1)[bodyType][colorId][colorGroup]["saturation"].ToString());
+                    float bright = float.Parse(Config.Instance.GetItem("colorData", -1)[bodyType][colorId][colorGroup]["brightness"].ToString());
 
-                    for (int i = 0; i < Config.Instance.GetItem("colorgroups", -1)[k].Count; i++)
+                    for (int i = 0; i < Config.Instance.GetItem("colorgroups", -1)[colorGroup].Count; i++)
                     {
-                        String partialName = Config.Instance.GetItem("colorgroups", -1)[k][i].ToString();
+                        String partialName = Config.Instance.GetItem("colorgroups", -1)[colorGroup][i].ToString();
                         mc.AdjustColor(partialName, hue, sat, bright, skipInvisibleObjects, onlyObjectsWithTheseRootInstances);
                     }
                 }
@@ -78,10 +78,10 @@ public class CharacterCustomizationManager : MonoBehaviour
     public static void CustomizeFromPersistence(String bodyType, MovieClip mc, bool skipInvisibleObjects = true, String[] onlyObjectsWithTheseRootInstances = null, bool setSymbolPermanent = false, int slot = -1)
     {
         var itensToLoad = new[] { "uniform", "hair", "weapon", "earth" };
-        foreach (var lid in itensToLoad)
+        foreach (var assetId in itensToLoad)
         {
-            var pathSymbol = getCustomizationValueFromPersistence(lid, slot, bodyType);
-            mc.setSymbol(lid, pathSymbol, setSymbolPermanent);
+            var pathSymbol = getCustomizationValueFromPersistence(assetId, slot, bodyType);
+            mc.setSymbol(assetId, pathSymbol, setSymbolPermanent);
         }
 
         var colorName = getCustomizationValueFromPersistence("color", slot, bodyType);
