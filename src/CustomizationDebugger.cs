@@ -176,7 +176,7 @@ public class CustomizationDebugger : MonoBehaviour
                 if (attributeIndex == customizationAttributeIndex)
                 {
                     Debug.Log("Changing attribute " + key);
-                    int maxArrayCount = Config.Instance.GetItem("atributos", -1)[key.ToString()].Count;
+                    int maxArrayCount = Config.Instance.GetItem("atributos", -1)[key].Count;
                     customizationIndexes[attributeIndex] += 1;
                     if (customizationIndexes[attributeIndex] >= maxArrayCount)
                     {
@@ -221,7 +221,7 @@ public class CustomizationDebugger : MonoBehaviour
             if (attributeNumberToUpdate < 0 || attributeNumberToUpdate == attributeIndex)
             {
                 var id = Config.Instance.GetItem("atributos", -1)[key][customizationIndexes[attributeIndex]].ToString();
-                mcGemsona.setSymbol(key.ToString(), id);
+                mcGemsona.setSymbol(key, id);
             }
             attributeIndex++;
         }
