@@ -847,12 +847,12 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		buttonsToShowId = new List<int> ();
 
-		int k = 0;
-		int fromJson = assetsIds.Keys.Count;
+		int cantItemsToShow = 0;
+		int cantGroups = assetsIds.Keys.Count;
 		string jsonBname = string.Empty;
 
 
-		for (int i = 0; i < fromJson; i++) {
+		for (int i = 0; i < cantGroups; i++) {
 
 			// [i][0] and [i][1] are the first and second properties of each group entry, so
 			// property order in the config matters. Only the first assetsIds.Count groups are
@@ -880,12 +880,12 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 								// The free path reads the id as the item's first property, while
 								// owned items use "id". Both must hold the same value.
 								buttonsToShowId.Add(int.Parse(Config.Instance.GetItem("items", -1)[i][1][j][0] + ""));
-								k++;
+								cantItemsToShow++;
 							}
 						}
 					} else {
 						buttonsToShowId.Add(int.Parse(Config.Instance.GetItem("items", -1)[i][1][j][0] + ""));
-						k++;
+						cantItemsToShow++;
 					}
 						
 				} else {
@@ -893,7 +893,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 					if (Persistence.Instance.GetIntInSlot("levelowned_" + jsonBname + "_" + itemId) >= 1) {	
 						buttonsToShowId.Add(int.Parse(itemId));
 
-						k++;
+						cantItemsToShow++;
 					}
 					
 				}
@@ -902,15 +902,15 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 			// Scrollable groups arrive with cantBotonesEnFlash buttons already, so only the
 			// surplus is cloned. For example, 5 items for this body type give 5 - 3 = 2 clones,
-			// and 3 or fewer give none. k restarts for each group.
-			int cantBotonesEnPantalla = k - cantBotonesEnFlash;
+			// and 3 or fewer give none. cantItemsToShow restarts for each group.
+			int cantBotonesEnPantalla = cantItemsToShow - cantBotonesEnFlash;
 			UIButtonGroup bGroup = getButtonGroupFromName(jsonBname);
 			UIButtonGroup component = bGroup.GetComponent<UIButtonGroup>();
 
 			if (component.scrollable && cantBotonesEnPantalla > 0) {
 				createButton(cantBotonesEnPantalla, bGroup);
 			}
-			k = 0;
+			cantItemsToShow = 0;
 		}
 	}
 
@@ -920,17 +920,17 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		// There is no break, so the last group whose "group" equals bgName wins, and group 0 is
 		// used when none matches. The index comes back as a string, and only if item nroBoton in
 		// that group has searchedKey.
-		int a = 0;
+		int groupIndex = 0;
 		for (int i = 0; i < Config.Instance.GetItem("items", -1).Count; i++) {			
 			if (bgName == Config.Instance.GetItem("items", -1)[i]["group"] + "") {				
-				a = i;
+				groupIndex = i;
 			}
 		}
 
-		foreach(string key in Config.Instance.GetItem("items", -1)[a][1][nroBoton].Keys){
+		foreach(string key in Config.Instance.GetItem("items", -1)[groupIndex][1][nroBoton].Keys){
 
 			if(key == searchedKey) {
-				return a + "";
+				return groupIndex + "";
 			}
 
 		}
@@ -1117,15 +1117,15 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 	}
 
 	int getItemsGuardados(string bgName) {
-		int y = 0;
+		int cantGuardados = 0;
 		// Ownership is keyed by the item's id, as the shop writes it.
 		for(int i = 0; i < Config.Instance.GetItem("items", -1)[getPositionInJson(bgName)][1].Count; i++) {
 
 			if(Persistence.Instance.GetIntInSlot("levelowned_" + bgName + "_" + Config.Instance.GetItem("items", -1)[getPositionInJson(bgName)][1][i]["id"]) > 0) {
-				y++;
+				cantGuardados++;
 			}
 		}
-		return y;
+		return cantGuardados;
 	}
 
 	void blockTab(string tabName, int nro) {
@@ -1933,25 +1933,25 @@ public class CustomizationScrollScreenManager : UIScreenManager {
         objActivity.Call("sendBroadcast", objIntent);
     }
 
-	int getPositionInJson(string str) {
-		int clase = 0;
-		// This finds the first group whose first property equals str. A result of 0 means either
+	int getPositionInJson(string groupName) {
+		int groupIndex = 0;
+		// This finds the first group whose first property equals groupName. A result of 0 means either
 		// the first group matched or nothing matched.
 		for (int i = 0; i < Config.Instance.GetItem("items", -1).Count; i++) {
 
-			if (Config.Instance.GetItem("items", -1)[i][0] + "" == str) {
+			if (Config.Instance.GetItem("items", -1)[i][0] + "" == groupName) {
 
-				clase = i;
+				groupIndex = i;
 				break;
 			}
 		}
-		return clase;
+		return groupIndex;
 	}
 
 	public void setRandomGemsona() {
 
 		foreach(var value in assetsIds.Values) {
-			string nroRandom = getCantItems(value) + "";
+			string nroRandom = getRandomItemId(value) + "";
 			Persistence.Instance.SetStringInSlot("customization_" + value, nroRandom);
 		}
 
@@ -1963,14 +1963,14 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 	}
 
-	int getCantItems(string nombre) {
+	int getRandomItemId(string nombre) {
 		List<int> availableItemIds = new List<int> ();
 		int myItem = 0;
 		int cantBotonesLibres = 0;
-		int cantItems = assetsIds.Keys.Count;
+		int cantGroups = assetsIds.Keys.Count;
 		string jsonBname = string.Empty;
 
-		for (int i = 0; i < cantItems; i++) {
+		for (int i = 0; i < cantGroups; i++) {
 
 			jsonBname = Config.Instance.GetItem("items", -1)[i][0] + "";
 			int cantFromJson = Config.Instance.GetItem("items", -1)[i][1].Count;
