@@ -1222,7 +1222,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		string myStringFromBgName = getStringFromBgName(uiBtnGroup.buttonGroupName);
 		int myJsonLocation = getPositionInJson(myStringFromBgName);
-		int j = getFreeItemsAmount(myJsonLocation);
+		int cantFreeItems = getFreeItemsAmount(myJsonLocation);
 
 		if (myStringFromBgName == "earth") {
 			uiBtnGroupDistance = distanceEarth;
@@ -1230,11 +1230,11 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 			uiBtnGroupDistance = distance;
 		}
 
-		float maximo = (j - cantBotonesEnFlash) * uiBtnGroupDistance;
+		float maximo = (cantFreeItems - cantBotonesEnFlash) * uiBtnGroupDistance;
 
 		int desde = 0;
 		int hasta = 0;
-		bool gaf = true;
+		bool hasScrollRect = true;
 
 		// si entro por aca no tiene MASCARAS DE FLASH();
 		if (uiBtnGroup.ScrollRect != null) { // recordemos q por esto los botones q tienen mascaras de flash no dan null();
@@ -1245,13 +1245,13 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 			// 800 / 200) = 2.
 			desde = (int)Mathf.Round(uiBtnGroup.ScrollRect.horizontalNormalizedPosition * maximo / uiBtnGroupDistance);
 			hasta = desde + cantBotonesEnFlash + 1;
-			gaf = true;
+			hasScrollRect = true;
 
 		} else {
-			gaf = false;
+			hasScrollRect = false;
 		}
 
-		if (gaf) {
+		if (hasScrollRect) {
 			GameObject botonParent = getButtonParent(uiBtn.gameObject, uiBtnGroup.buttonsName);
 			Debug.Log("botonParent: " + botonParent);
 			// Buttons sit at whole multiples of the spacing (see createButton), so dividing the
@@ -1379,7 +1379,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		UIButtonGroup btnGroup = uiBtn.GetComponentInParent<UIButtonGroup>();
 		float cantBotonMax;
 		float cantBotonMin;
-		float desde = 0;
+		float cantBotonesAMover = 0;
 		string myStringFromBgName = getStringFromBgName(btnGroup.buttonGroupName);
 		if (myStringFromBgName == "earth") {
 			uiBtnGroupDistance = distanceEarth;
@@ -1390,7 +1390,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		// Content width is set to (button count + 1) * spacing in setExtraButtonsMask, so this
 		// recovers button count + 1. For example, 6 buttons give cantBotones 7 and maximo 4 *
 		// spacing. Changing either formula shifts every arrow step.
-		float cantBotones = Mathf.Round(btnGroup.ScrollRect.content.sizeDelta.x / uiBtnGroupDistance);;
+		float cantBotones = Mathf.Round(btnGroup.ScrollRect.content.sizeDelta.x / uiBtnGroupDistance);
 		float maximo = (cantBotones - cantBotonesEnFlash) * uiBtnGroupDistance;
 		float primerBoton = Mathf.Round((btnGroup.ScrollRect.horizontalNormalizedPosition * maximo) / uiBtnGroupDistance);
 
@@ -1414,19 +1414,19 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 				cantBotonMax = hasta - desde2;
 
 				int cantTotalBotones = btnGroup.GroupItemButtons.Count;
-				int i = cantBotonesEnFlash - 1 + btnGroup.PosPrimerBoton;
+				int ultimoBoton = cantBotonesEnFlash - 1 + btnGroup.PosPrimerBoton;
 
-				cantBotonMin = cantTotalBotones - i;
+				cantBotonMin = cantTotalBotones - ultimoBoton;
 
 				// Next moves by a full page of cantBotonesEnFlash buttons, or by fewer near the
 				// end. Example: 6 buttons with the first visible at 0 give min(3, 6 - 2) = 3.
-				desde = Mathf.Min(cantBotonMax, cantBotonMin);
+				cantBotonesAMover = Mathf.Min(cantBotonMax, cantBotonMin);
 			
 				// This is one button's share of the normalized range. With maximo = 4 * spacing
 				// each button is worth 0.25, so the 3-button step above adds 0.75.
 				float cantPixelxHorizontalPosition = (uiBtnGroupDistance / maximo);
 
-				btnGroup.ScrollRect.horizontalNormalizedPosition += cantPixelxHorizontalPosition * desde;
+				btnGroup.ScrollRect.horizontalNormalizedPosition += cantPixelxHorizontalPosition * cantBotonesAMover;
 			}
 
 			//##### (ARRIBA IZQUIERDA");
@@ -1441,18 +1441,18 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 				cantBotonMax = hasta - desde2;
 
-				int pibonBase = btnGroup.PosPrimerBoton - 1;
-				int i = pibonBase + cantBotonesEnFlash;
+				int antesPrimerBoton = btnGroup.PosPrimerBoton - 1;
+				int ultimoBoton = antesPrimerBoton + cantBotonesEnFlash;
 
-				cantBotonMin = i - pibonBase;
+				cantBotonMin = ultimoBoton - antesPrimerBoton;
 
 				// Prev moves back by a full page or by the number of buttons left of the view,
 				// whichever is smaller. With the first visible at 2 it moves back 2.
-				desde = Mathf.Min(cantBotonMax, cantBotonMin);
+				cantBotonesAMover = Mathf.Min(cantBotonMax, cantBotonMin);
 
 				float cantPixelxHorizontalPosition = (uiBtnGroupDistance / maximo);
 
-				btnGroup.ScrollRect.horizontalNormalizedPosition -= cantPixelxHorizontalPosition * desde;
+				btnGroup.ScrollRect.horizontalNormalizedPosition -= cantPixelxHorizontalPosition * cantBotonesAMover;
 			}
 		}
 	}
@@ -1681,8 +1681,6 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		UIButtonGroup uiBtnGroup = sr.GetComponentInParent<UIButtonGroup>();
 
-		UIButtonGroup b = sr.GetComponentInParent<UIButtonGroup>();
-
 		float maximo = (uiBtnGroup.GroupItemButtons.Count - cantBotonesEnFlash) * distance;
 		int desde = (int)Mathf.Round((sr.horizontalNormalizedPosition * maximo) / distance);
 		int hasta = desde + cantBotonesEnFlash;
@@ -1700,7 +1698,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 				// "selected_idle". OnBtnClicked then ignores that button. The sequence name must
 				// contain an underscore.
 				if (btn != null && btn.MC.CurrentSequence.Contains("down")) {
-					b.setBotonPressedForDrag(int.Parse(btn.Id));
+					uiBtnGroup.setBotonPressedForDrag(int.Parse(btn.Id));
 
 					string currentSeqBtn = btn.MC.CurrentSequence;
 					string seqName = currentSeqBtn.Substring(0, currentSeqBtn.IndexOf("_"));
