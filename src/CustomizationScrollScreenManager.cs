@@ -968,9 +968,9 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		// The text after the first underscore must be an integer: "buttonCustomization_4" gives 4,
 		// and anything else makes int.Parse throw.
-		string name = buttonName.Substring(buttonName.IndexOf("_") + 1, buttonName.Length - buttonName.IndexOf("_") - 1);
+		string nroText = buttonName.Substring(buttonName.IndexOf("_") + 1, buttonName.Length - buttonName.IndexOf("_") - 1);
 
-		return int.Parse(name);
+		return int.Parse(nroText);
 	}
 
 	void createButton(int cant, UIButtonGroup uiBtnGroup) {
@@ -978,9 +978,9 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		Transform parentButton = null;
 		GameObject btn = null;
 
-		string buttonName = ((uiBtnGroup as UIButtonGroup).buttonsName);
+		string buttonName = uiBtnGroup.buttonsName;
 
-		string mcInsideButtonName = ((uiBtnGroup as UIButtonGroup).mcInsideButtonName);
+		string mcInsideButtonName = uiBtnGroup.mcInsideButtonName;
 
 		GameObject buttonCustomizationContainer = null;
 		string bgName = getStringFromBgName(uiBtnGroup.buttonGroupName);
@@ -1062,13 +1062,12 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 					var bgName = getStringFromBgName (uiBtnGrup.buttonGroupName);
 					int myJsonLocation = getPositionInJson (bgName);
 					int cantFreeItems = getFreeItemsAmount(myJsonLocation);
-					int cantBonesToCreate = cantFreeItems;
 					List<UIButton> groupItemButtons = uiBtnGrup.GroupItemButtons;
 					int cantItemsGuardados = getItemsGuardados(bgName);
 					int cantAllItems = cantFreeItems + cantItemsGuardados;
 
 					if (cantAllItems >= 0) {
-						for (int k = 0; k < cantBonesToCreate + cantItemsGuardados; k++) {
+						for (int k = 0; k < cantFreeItems + cantItemsGuardados; k++) {
 
 							loadButtonsIcons(uiBtnGrup, uiBtnGrup.GroupItemButtons[k]);
 							// buttonsToShowId holds every group's ids back to back in config
@@ -1082,8 +1081,8 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 						// With fewer items than cantBotonesEnFlash, authored buttons past the last
 						// item are hidden. If none of the items is free, the tab itself is locked.
 						if (cantAllItems < cantBotonesEnFlash) {
-							hideButtons(uiBtnGrup, (cantBonesToCreate + cantItemsGuardados));
-							if (cantBonesToCreate <= 0) {
+							hideButtons(uiBtnGrup, (cantFreeItems + cantItemsGuardados));
+							if (cantFreeItems <= 0) {
 								blockTab(bgName, i);
 							}
 						}
@@ -1096,17 +1095,17 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		
 	void SetIcon(UIButtonGroup buttonGroup, int buttonIdx, int nroItem) {
 		UIButton btn = buttonGroup.GroupItemButtons[buttonIdx];
-		string name = getStringFromBgName(buttonGroup.buttonGroupName);
+		string assetName = getStringFromBgName(buttonGroup.buttonGroupName);
 		string nroItemFromList = buttonsToShowId[nroItem] + "";
 		string value;
 
 		if (buttonGroup.buttonGroupName == "bg_color") {
 			value = bodyType + "_" + nroItemFromList;
 		} else {
-			value = name + "_" + nroItemFromList;
+			value = assetName + "_" + nroItemFromList;
 		}	
 
-		if (((UIButtonGroup)buttonGroup).name.Contains("color")) {
+		if (buttonGroup.name.Contains("color")) {
 			btn.MC.setSymbol(buttonGroup.mcInsideButtonName,value);
 		} else {
 			GameObject childMaskButton = GameObjectUtils.FindChild(btn.gameObject, "iconShop");
@@ -1130,9 +1129,9 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 	void blockTab(string tabName, int nro) {
 		nro++;
-		GAFMovieClip[] MC = UITabs.GetComponentsInChildren<GAFMovieClip>();
+		GAFMovieClip[] tabClips = UITabs.GetComponentsInChildren<GAFMovieClip>();
 
-		foreach(GAFMovieClip mc in MC) {
+		foreach(GAFMovieClip mc in tabClips) {
 			// Tab clips are matched by a name that contains the 1-based tab number, so nro = 0
 			// looks for "1".
 			if(mc.name.Contains(nro + "")) {
@@ -1205,8 +1204,6 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		GameObject btn = null;
 
 		for (int i = 0; i < tabList.Count; i++) {   
-
-			int nroTabGroup = i;
 
 			for (int j = 0; j < this.tabList[i].elementosTab.Length; j++) {
 				
@@ -1319,20 +1316,20 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		foreach(var value in assetsIds.Values) {
 
-			string varCustomias = CharacterCustomizationManager.getCustomizationValueFromPersistence(value);
+			string savedValue = CharacterCustomizationManager.getCustomizationValueFromPersistence(value);
 			// Persisted values must parse as ints. Only the first free + owned buttons are
 			// searched for the match.
-			int nroItemCust = int.Parse(varCustomias);
+			int nroItemCust = int.Parse(savedValue);
 			UIButtonGroup buttonGroup = getButtonGroupFromName(value);
 			int cantTotalItemsGratuitos = getFreeItemsAmount(getPositionInJson(value));
 			int cantItemsGuardados = getItemsGuardados(value);
 
 			for (int k = 0; k < buttonGroup.GroupItemButtons.Count; k++) {
 
-				UIButton items = buttonGroup.GroupItemButtons [k];
+				UIButton boton = buttonGroup.GroupItemButtons [k];
 
-				if (items != null) {
-					items.GetComponentInChildren<MovieClip> ().setSequence ("init_idle", false, true);
+				if (boton != null) {
+					boton.GetComponentInChildren<MovieClip> ().setSequence ("init_idle", false, true);
 				}
 			}
 
