@@ -847,12 +847,12 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		buttonsToShowId = new List<int> ();
 
-		int k = 0;
-		int fromJson = assetsIds.Keys.Count;
+		int cantItemsToShow = 0;
+		int cantGroups = assetsIds.Keys.Count;
 		string jsonBname = string.Empty;
 
 
-		for (int i = 0; i < fromJson; i++) {
+		for (int i = 0; i < cantGroups; i++) {
 
 			// [i][0] and [i][1] are the first and second properties of each group entry, so
 			// property order in the config matters. Only the first assetsIds.Count groups are
@@ -880,12 +880,12 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 								// The free path reads the id as the item's first property, while
 								// owned items use "id". Both must hold the same value.
 								buttonsToShowId.Add(int.Parse(Config.Instance.GetItem("items", -1)[i][1][j][0] + ""));
-								k++;
+								cantItemsToShow++;
 							}
 						}
 					} else {
 						buttonsToShowId.Add(int.Parse(Config.Instance.GetItem("items", -1)[i][1][j][0] + ""));
-						k++;
+						cantItemsToShow++;
 					}
 						
 				} else {
@@ -893,7 +893,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 					if (Persistence.Instance.GetIntInSlot("levelowned_" + jsonBname + "_" + itemId) >= 1) {	
 						buttonsToShowId.Add(int.Parse(itemId));
 
-						k++;
+						cantItemsToShow++;
 					}
 					
 				}
@@ -902,15 +902,15 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 			// Scrollable groups arrive with cantBotonesEnFlash buttons already, so only the
 			// surplus is cloned. For example, 5 items for this body type give 5 - 3 = 2 clones,
-			// and 3 or fewer give none. k restarts for each group.
-			int cantBotonesEnPantalla = k - cantBotonesEnFlash;
+			// and 3 or fewer give none. cantItemsToShow restarts for each group.
+			int cantBotonesEnPantalla = cantItemsToShow - cantBotonesEnFlash;
 			UIButtonGroup bGroup = getButtonGroupFromName(jsonBname);
 			UIButtonGroup component = bGroup.GetComponent<UIButtonGroup>();
 
 			if (component.scrollable && cantBotonesEnPantalla > 0) {
 				createButton(cantBotonesEnPantalla, bGroup);
 			}
-			k = 0;
+			cantItemsToShow = 0;
 		}
 	}
 
@@ -920,17 +920,17 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		// There is no break, so the last group whose "group" equals bgName wins, and group 0 is
 		// used when none matches. The index comes back as a string, and only if item nroBoton in
 		// that group has searchedKey.
-		int a = 0;
+		int groupIndex = 0;
 		for (int i = 0; i < Config.Instance.GetItem("items", -1).Count; i++) {			
 			if (bgName == Config.Instance.GetItem("items", -1)[i]["group"] + "") {				
-				a = i;
+				groupIndex = i;
 			}
 		}
 
-		foreach(string key in Config.Instance.GetItem("items", -1)[a][1][nroBoton].Keys){
+		foreach(string key in Config.Instance.GetItem("items", -1)[groupIndex][1][nroBoton].Keys){
 
 			if(key == searchedKey) {
-				return a + "";
+				return groupIndex + "";
 			}
 
 		}
@@ -968,9 +968,9 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		// The text after the first underscore must be an integer: "buttonCustomization_4" gives 4,
 		// and anything else makes int.Parse throw.
-		string name = buttonName.Substring(buttonName.IndexOf("_") + 1, buttonName.Length - buttonName.IndexOf("_") - 1);
+		string nroText = buttonName.Substring(buttonName.IndexOf("_") + 1, buttonName.Length - buttonName.IndexOf("_") - 1);
 
-		return int.Parse(name);
+		return int.Parse(nroText);
 	}
 
 	void createButton(int cant, UIButtonGroup uiBtnGroup) {
@@ -978,9 +978,9 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		Transform parentButton = null;
 		GameObject btn = null;
 
-		string buttonName = ((uiBtnGroup as UIButtonGroup).buttonsName);
+		string buttonName = uiBtnGroup.buttonsName;
 
-		string mcInsideButtonName = ((uiBtnGroup as UIButtonGroup).mcInsideButtonName);
+		string mcInsideButtonName = uiBtnGroup.mcInsideButtonName;
 
 		GameObject buttonCustomizationContainer = null;
 		string bgName = getStringFromBgName(uiBtnGroup.buttonGroupName);
@@ -1062,13 +1062,12 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 					var bgName = getStringFromBgName (uiBtnGrup.buttonGroupName);
 					int myJsonLocation = getPositionInJson (bgName);
 					int cantFreeItems = getFreeItemsAmount(myJsonLocation);
-					int cantBonesToCreate = cantFreeItems;
 					List<UIButton> groupItemButtons = uiBtnGrup.GroupItemButtons;
 					int cantItemsGuardados = getItemsGuardados(bgName);
 					int cantAllItems = cantFreeItems + cantItemsGuardados;
 
 					if (cantAllItems >= 0) {
-						for (int k = 0; k < cantBonesToCreate + cantItemsGuardados; k++) {
+						for (int k = 0; k < cantFreeItems + cantItemsGuardados; k++) {
 
 							loadButtonsIcons(uiBtnGrup, uiBtnGrup.GroupItemButtons[k]);
 							// buttonsToShowId holds every group's ids back to back in config
@@ -1082,8 +1081,8 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 						// With fewer items than cantBotonesEnFlash, authored buttons past the last
 						// item are hidden. If none of the items is free, the tab itself is locked.
 						if (cantAllItems < cantBotonesEnFlash) {
-							hideButtons(uiBtnGrup, (cantBonesToCreate + cantItemsGuardados));
-							if (cantBonesToCreate <= 0) {
+							hideButtons(uiBtnGrup, (cantFreeItems + cantItemsGuardados));
+							if (cantFreeItems <= 0) {
 								blockTab(bgName, i);
 							}
 						}
@@ -1096,17 +1095,17 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		
 	void SetIcon(UIButtonGroup buttonGroup, int buttonIdx, int nroItem) {
 		UIButton btn = buttonGroup.GroupItemButtons[buttonIdx];
-		string name = getStringFromBgName(buttonGroup.buttonGroupName);
+		string assetName = getStringFromBgName(buttonGroup.buttonGroupName);
 		string nroItemFromList = buttonsToShowId[nroItem] + "";
 		string value;
 
 		if (buttonGroup.buttonGroupName == "bg_color") {
 			value = bodyType + "_" + nroItemFromList;
 		} else {
-			value = name + "_" + nroItemFromList;
+			value = assetName + "_" + nroItemFromList;
 		}	
 
-		if (((UIButtonGroup)buttonGroup).name.Contains("color")) {
+		if (buttonGroup.name.Contains("color")) {
 			btn.MC.setSymbol(buttonGroup.mcInsideButtonName,value);
 		} else {
 			GameObject childMaskButton = GameObjectUtils.FindChild(btn.gameObject, "iconShop");
@@ -1117,22 +1116,22 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 	}
 
 	int getItemsGuardados(string bgName) {
-		int y = 0;
+		int cantGuardados = 0;
 		// Ownership is keyed by the item's id, as the shop writes it.
 		for(int i = 0; i < Config.Instance.GetItem("items", -1)[getPositionInJson(bgName)][1].Count; i++) {
 
 			if(Persistence.Instance.GetIntInSlot("levelowned_" + bgName + "_" + Config.Instance.GetItem("items", -1)[getPositionInJson(bgName)][1][i]["id"]) > 0) {
-				y++;
+				cantGuardados++;
 			}
 		}
-		return y;
+		return cantGuardados;
 	}
 
 	void blockTab(string tabName, int nro) {
 		nro++;
-		GAFMovieClip[] MC = UITabs.GetComponentsInChildren<GAFMovieClip>();
+		GAFMovieClip[] tabClips = UITabs.GetComponentsInChildren<GAFMovieClip>();
 
-		foreach(GAFMovieClip mc in MC) {
+		foreach(GAFMovieClip mc in tabClips) {
 			// Tab clips are matched by a name that contains the 1-based tab number, so nro = 0
 			// looks for "1".
 			if(mc.name.Contains(nro + "")) {
@@ -1206,8 +1205,6 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		for (int i = 0; i < tabList.Count; i++) {   
 
-			int nroTabGroup = i;
-
 			for (int j = 0; j < this.tabList[i].elementosTab.Length; j++) {
 				
 				btn = this.tabList [i].elementosTab [j];
@@ -1222,7 +1219,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		string myStringFromBgName = getStringFromBgName(uiBtnGroup.buttonGroupName);
 		int myJsonLocation = getPositionInJson(myStringFromBgName);
-		int j = getFreeItemsAmount(myJsonLocation);
+		int cantFreeItems = getFreeItemsAmount(myJsonLocation);
 
 		if (myStringFromBgName == "earth") {
 			uiBtnGroupDistance = distanceEarth;
@@ -1230,11 +1227,11 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 			uiBtnGroupDistance = distance;
 		}
 
-		float maximo = (j - cantBotonesEnFlash) * uiBtnGroupDistance;
+		float maximo = (cantFreeItems - cantBotonesEnFlash) * uiBtnGroupDistance;
 
 		int desde = 0;
 		int hasta = 0;
-		bool gaf = true;
+		bool hasScrollRect = true;
 
 		// si entro por aca no tiene MASCARAS DE FLASH();
 		if (uiBtnGroup.ScrollRect != null) { // recordemos q por esto los botones q tienen mascaras de flash no dan null();
@@ -1245,13 +1242,13 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 			// 800 / 200) = 2.
 			desde = (int)Mathf.Round(uiBtnGroup.ScrollRect.horizontalNormalizedPosition * maximo / uiBtnGroupDistance);
 			hasta = desde + cantBotonesEnFlash + 1;
-			gaf = true;
+			hasScrollRect = true;
 
 		} else {
-			gaf = false;
+			hasScrollRect = false;
 		}
 
-		if (gaf) {
+		if (hasScrollRect) {
 			GameObject botonParent = getButtonParent(uiBtn.gameObject, uiBtnGroup.buttonsName);
 			Debug.Log("botonParent: " + botonParent);
 			// Buttons sit at whole multiples of the spacing (see createButton), so dividing the
@@ -1319,20 +1316,20 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		foreach(var value in assetsIds.Values) {
 
-			string varCustomias = CharacterCustomizationManager.getCustomizationValueFromPersistence(value);
+			string savedValue = CharacterCustomizationManager.getCustomizationValueFromPersistence(value);
 			// Persisted values must parse as ints. Only the first free + owned buttons are
 			// searched for the match.
-			int nroItemCust = int.Parse(varCustomias);
+			int nroItemCust = int.Parse(savedValue);
 			UIButtonGroup buttonGroup = getButtonGroupFromName(value);
 			int cantTotalItemsGratuitos = getFreeItemsAmount(getPositionInJson(value));
 			int cantItemsGuardados = getItemsGuardados(value);
 
 			for (int k = 0; k < buttonGroup.GroupItemButtons.Count; k++) {
 
-				UIButton items = buttonGroup.GroupItemButtons [k];
+				UIButton boton = buttonGroup.GroupItemButtons [k];
 
-				if (items != null) {
-					items.GetComponentInChildren<MovieClip> ().setSequence ("init_idle", false, true);
+				if (boton != null) {
+					boton.GetComponentInChildren<MovieClip> ().setSequence ("init_idle", false, true);
 				}
 			}
 
@@ -1379,7 +1376,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		UIButtonGroup btnGroup = uiBtn.GetComponentInParent<UIButtonGroup>();
 		float cantBotonMax;
 		float cantBotonMin;
-		float desde = 0;
+		float cantBotonesAMover = 0;
 		string myStringFromBgName = getStringFromBgName(btnGroup.buttonGroupName);
 		if (myStringFromBgName == "earth") {
 			uiBtnGroupDistance = distanceEarth;
@@ -1390,7 +1387,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 		// Content width is set to (button count + 1) * spacing in setExtraButtonsMask, so this
 		// recovers button count + 1. For example, 6 buttons give cantBotones 7 and maximo 4 *
 		// spacing. Changing either formula shifts every arrow step.
-		float cantBotones = Mathf.Round(btnGroup.ScrollRect.content.sizeDelta.x / uiBtnGroupDistance);;
+		float cantBotones = Mathf.Round(btnGroup.ScrollRect.content.sizeDelta.x / uiBtnGroupDistance);
 		float maximo = (cantBotones - cantBotonesEnFlash) * uiBtnGroupDistance;
 		float primerBoton = Mathf.Round((btnGroup.ScrollRect.horizontalNormalizedPosition * maximo) / uiBtnGroupDistance);
 
@@ -1414,19 +1411,19 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 				cantBotonMax = hasta - desde2;
 
 				int cantTotalBotones = btnGroup.GroupItemButtons.Count;
-				int i = cantBotonesEnFlash - 1 + btnGroup.PosPrimerBoton;
+				int ultimoBoton = cantBotonesEnFlash - 1 + btnGroup.PosPrimerBoton;
 
-				cantBotonMin = cantTotalBotones - i;
+				cantBotonMin = cantTotalBotones - ultimoBoton;
 
 				// Next moves by a full page of cantBotonesEnFlash buttons, or by fewer near the
 				// end. Example: 6 buttons with the first visible at 0 give min(3, 6 - 2) = 3.
-				desde = Mathf.Min(cantBotonMax, cantBotonMin);
+				cantBotonesAMover = Mathf.Min(cantBotonMax, cantBotonMin);
 			
 				// This is one button's share of the normalized range. With maximo = 4 * spacing
 				// each button is worth 0.25, so the 3-button step above adds 0.75.
 				float cantPixelxHorizontalPosition = (uiBtnGroupDistance / maximo);
 
-				btnGroup.ScrollRect.horizontalNormalizedPosition += cantPixelxHorizontalPosition * desde;
+				btnGroup.ScrollRect.horizontalNormalizedPosition += cantPixelxHorizontalPosition * cantBotonesAMover;
 			}
 
 			//##### (ARRIBA IZQUIERDA");
@@ -1441,18 +1438,18 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 				cantBotonMax = hasta - desde2;
 
-				int pibonBase = btnGroup.PosPrimerBoton - 1;
-				int i = pibonBase + cantBotonesEnFlash;
+				int antesPrimerBoton = btnGroup.PosPrimerBoton - 1;
+				int ultimoBoton = antesPrimerBoton + cantBotonesEnFlash;
 
-				cantBotonMin = i - pibonBase;
+				cantBotonMin = ultimoBoton - antesPrimerBoton;
 
 				// Prev moves back by a full page or by the number of buttons left of the view,
 				// whichever is smaller. With the first visible at 2 it moves back 2.
-				desde = Mathf.Min(cantBotonMax, cantBotonMin);
+				cantBotonesAMover = Mathf.Min(cantBotonMax, cantBotonMin);
 
 				float cantPixelxHorizontalPosition = (uiBtnGroupDistance / maximo);
 
-				btnGroup.ScrollRect.horizontalNormalizedPosition -= cantPixelxHorizontalPosition * desde;
+				btnGroup.ScrollRect.horizontalNormalizedPosition -= cantPixelxHorizontalPosition * cantBotonesAMover;
 			}
 		}
 	}
@@ -1681,8 +1678,6 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 		UIButtonGroup uiBtnGroup = sr.GetComponentInParent<UIButtonGroup>();
 
-		UIButtonGroup b = sr.GetComponentInParent<UIButtonGroup>();
-
 		float maximo = (uiBtnGroup.GroupItemButtons.Count - cantBotonesEnFlash) * distance;
 		int desde = (int)Mathf.Round((sr.horizontalNormalizedPosition * maximo) / distance);
 		int hasta = desde + cantBotonesEnFlash;
@@ -1700,7 +1695,7 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 				// "selected_idle". OnBtnClicked then ignores that button. The sequence name must
 				// contain an underscore.
 				if (btn != null && btn.MC.CurrentSequence.Contains("down")) {
-					b.setBotonPressedForDrag(int.Parse(btn.Id));
+					uiBtnGroup.setBotonPressedForDrag(int.Parse(btn.Id));
 
 					string currentSeqBtn = btn.MC.CurrentSequence;
 					string seqName = currentSeqBtn.Substring(0, currentSeqBtn.IndexOf("_"));
@@ -1933,25 +1928,25 @@ public class CustomizationScrollScreenManager : UIScreenManager {
         objActivity.Call("sendBroadcast", objIntent);
     }
 
-	int getPositionInJson(string str) {
-		int clase = 0;
-		// This finds the first group whose first property equals str. A result of 0 means either
+	int getPositionInJson(string groupName) {
+		int groupIndex = 0;
+		// This finds the first group whose first property equals groupName. A result of 0 means either
 		// the first group matched or nothing matched.
 		for (int i = 0; i < Config.Instance.GetItem("items", -1).Count; i++) {
 
-			if (Config.Instance.GetItem("items", -1)[i][0] + "" == str) {
+			if (Config.Instance.GetItem("items", -1)[i][0] + "" == groupName) {
 
-				clase = i;
+				groupIndex = i;
 				break;
 			}
 		}
-		return clase;
+		return groupIndex;
 	}
 
 	public void setRandomGemsona() {
 
 		foreach(var value in assetsIds.Values) {
-			string nroRandom = getCantItems(value) + "";
+			string nroRandom = getRandomItemId(value) + "";
 			Persistence.Instance.SetStringInSlot("customization_" + value, nroRandom);
 		}
 
@@ -1963,14 +1958,14 @@ public class CustomizationScrollScreenManager : UIScreenManager {
 
 	}
 
-	int getCantItems(string nombre) {
+	int getRandomItemId(string nombre) {
 		List<int> availableItemIds = new List<int> ();
 		int myItem = 0;
 		int cantBotonesLibres = 0;
-		int cantItems = assetsIds.Keys.Count;
+		int cantGroups = assetsIds.Keys.Count;
 		string jsonBname = string.Empty;
 
-		for (int i = 0; i < cantItems; i++) {
+		for (int i = 0; i < cantGroups; i++) {
 
 			jsonBname = Config.Instance.GetItem("items", -1)[i][0] + "";
 			int cantFromJson = Config.Instance.GetItem("items", -1)[i][1].Count;
