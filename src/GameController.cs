@@ -96,8 +96,7 @@ public class GameController : UIScreenManager
 	
 	private void WinLevel()
 	{
-		// Value -2 is SleepTimeout.SystemSetting, handing sleep back to the OS.
-		Screen.sleepTimeout = -2;
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
 		Debug.Log ("WinLevel");
 
@@ -132,7 +131,7 @@ public class GameController : UIScreenManager
 
 	private void LoseLevel()
 	{
-		Screen.sleepTimeout = -2;
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
 		Debug.Log ("LoseLevel");
 		

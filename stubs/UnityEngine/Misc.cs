@@ -12,8 +12,8 @@ namespace UnityEngine
 
 	public static class SleepTimeout
 	{
-		public const int NeverSleep = -2;
-		public const int SystemSetting = -1;
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
 	}
 
 	public class AndroidJavaObject
