@@ -27,7 +27,7 @@ public class Obstacle : MonoBehaviour
                     // The broken version appears at the same pose and scale. Each piece gets an
                     // impulse away from the player, and this obstacle is only hidden, so Reset can
                     // show it again.
-                    GameObject destroyedObstacleGameObject = (GameObject)Instantiate(destroyedObstacle, this.transform.position, this.transform.rotation);
+                    GameObject destroyedObstacleGameObject = Instantiate(destroyedObstacle, this.transform.position, this.transform.rotation);
                     destroyedObstacleGameObject.transform.localScale = gameObject.transform.localScale;
                     foreach (Rigidbody rigidbody in destroyedObstacleGameObject.GetComponentsInChildren<Rigidbody>()) {
                         rigidbody.AddExplosionForce(explosionForce, player.transform.position, explosionRadius, 0, ForceMode.Impulse);

@@ -1794,7 +1794,7 @@ public class ShopScrollScreenManager : UIScreenManager {
         Text[] t = textContainer.GetComponentsInChildren<Text>();
         foreach(Text txt in t) {
             if (txt.name == gafTextGameObject.name) {
-                GameObject textFieldGenerado = GameObject.Instantiate(txt.gameObject) as GameObject;
+                GameObject textFieldGenerado = GameObject.Instantiate(txt.gameObject);
                 textFieldGenerado.name = txt.name;
                 crearTextfield(textFieldGenerado.GetComponentInChildren<Text>(), gafTextGameObject, uiBtnGroup, nroItemToShow);
             }
